@@ -1,0 +1,60 @@
+using System.Diagnostics;
+using TagManager.Entities;
+
+namespace TagManager.ExternalDB
+{
+    /// <summary>
+    /// Kill transaction: a transfer whose destination PIC is fixed rather than entered, so only
+    /// movement date, source PIC, vendor declaration and third-party fields reach the user.
+    /// </summary>
+    internal class NLISDeceasedTransfer : NLISTransfer
+    {
+        public NLISDeceasedTransfer(NLIS nlis)
+            : base(nlis)
+        {
+            Name = "Kill";
+            // Hidden, not remembered and excluded from import/export, so the user never supplies
+            // or persists a destination PIC for this transaction.
+            param_pic_to = new NLIS_PIC_Parameter(Database)
+            {
+                Name = "PIC To",
+                PerTransaction = true,
+                PerTag = false,
+                Required = false,
+                Hidden = true,
+                ImportExport = false,
+                Remember = ParameterRememberOption.None
+            };
+            Params = new Entities.Parameter[] { param_move_date, param_pic_from, param_pic_to, param_vendor_dec, param_third_party_authority, param_third_party_firstname, param_third_party_surname };
+        }
+
+        /// <summary>
+        /// Offered to every NLIS user type except saleyards and processors.
+        /// </summary>
+        public override bool IsVisible()
+        {
+            return ((NLIS)Database).NLIS_UserType != NLIS.NLISUserType.Saleyard && ((NLIS)Database).NLIS_UserType != NLIS.NLISUserType.Processor;
+        }
+
+        public override string DisplayedName
+        {
+            get { return Name; }
+        }
+
+        protected override bool load_instance()
+        {
+            // Runs only in debug builds; release builds do not validate the fixed destination
+            // value.
+            Debug.Assert(param_pic_to.ValidateInput("deceased"));
+
+            if (base.load_instance())
+            {
+                SummaryText = DisplayedName + ":\r\n" + InstanceData.Tags.Count + " animals\r\n";
+
+                return true;
+            }
+            else
+                return false;
+        }
+    }
+}

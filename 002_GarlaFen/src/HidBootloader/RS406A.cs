@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+namespace HidBootloader
+{
+} // namespace HidBootloader
