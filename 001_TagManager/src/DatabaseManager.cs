@@ -39,7 +39,8 @@ namespace TagManager
         /// </summary>
         static readonly DatabaseManager instance = new DatabaseManager();
         /// <summary>
-        /// The path is relative, so the database is placed under the process working directory.
+        /// The database file sits in a Data folder under the program's folder in the user's
+        /// application data.
         /// </summary>
         private string db_file;
         /// <summary>
@@ -58,7 +59,7 @@ namespace TagManager
 
         private DatabaseManager()
         {
-            db_file = "Data\\etm.db";
+            db_file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TagManager", "Data", "etm.db");
 
             // ExposeConfiguration passes the finished configuration to BuildSchema before
             // BuildSessionFactory runs, so the schema is ready before any session can open.
@@ -86,9 +87,9 @@ namespace TagManager
             }
             else
             {
-                if (!Directory.Exists("Data"))
+                if (!Directory.Exists(Path.GetDirectoryName(db_file)))
                 {
-                    Directory.CreateDirectory("Data");
+                    Directory.CreateDirectory(Path.GetDirectoryName(db_file));
                 }
                 var export = new SchemaExport(config);
                 export.Create(true, true); //script = true to print to console
@@ -174,6 +175,7 @@ namespace TagManager
                     // cascade convention saves the reads together with the group. The method
                     // returns true on commit, and failures surface as exceptions, never as false.
                     TagGroup file = new TagGroup() { Name = name, FieldNames = fields, CreateDate = created, SaveDate = DateTime.Now, TagCount = tags.Count };
+                    file.Tags = new List<TagRead>();
 
                     foreach (TagRead tag in tags)
                     {

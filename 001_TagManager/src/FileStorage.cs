@@ -17,7 +17,9 @@ namespace TagManager
     using System.Linq;
 	using TagManager.Properties;
     using TagManager.Entities;
+    using TagRead = TagManager.Entities.TagRead;
 	using NPOI.XSSF.UserModel;
+	using NPOI.HSSF.UserModel;
 
 	internal class FileStorage
     {
@@ -25,7 +27,8 @@ namespace TagManager
 		private const int MIN_FILES = 10;
 		
 		/// <summary>
-		/// Save the list of files as Excel XLSX files to the given file.
+		/// Save the list of files as an Excel file to the given file: .xls names get the old
+		/// binary format, any other name XLSX.
 		/// </summary>
 		/// <param name="file"></param>
 		/// <param name="filename"></param>
@@ -40,7 +43,7 @@ namespace TagManager
 			// written to the stream only at the end.
 			using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write))
 			{
-				NPOI.SS.UserModel.IWorkbook xslxWorkbook = new XSSFWorkbook();
+				NPOI.SS.UserModel.IWorkbook xslxWorkbook = Path.GetExtension(filename).ToLower() == ".xls" ? (NPOI.SS.UserModel.IWorkbook)new HSSFWorkbook() : new XSSFWorkbook();
 				NPOI.SS.UserModel.ISheet sheet = xslxWorkbook.CreateSheet("Sheet1");
 				if (captions)
 				{
@@ -287,11 +290,13 @@ namespace TagManager
 
 			tf.Tags = new List<TagRead>();
 			// Data starts on the row after the header. r.ToArray gives ICell values that
-			// read_tag_row turns into text. A missing row or bad cell fails with the zero-based
-			// sheet row index.
+			// read_tag_row turns into text. A blank row is skipped; a bad cell fails with the
+			// zero-based sheet row index.
 			for (int index = start_row + 1; index < end_row; index++)
 			{
 				NPOI.SS.UserModel.IRow r = sheet.GetRow(index);
+				if (r == null)
+					continue;
 				try
 				{
 					tf.Tags.Add(read_tag_row(r.ToArray(), i_tag, i_time, i_recnum));

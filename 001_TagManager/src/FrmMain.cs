@@ -1371,17 +1371,14 @@ namespace TagManager
             {
                 string[] xparts = x.Split('.');
                 string[] yparts = y.Split('.');
-                // Version strings with different part counts always compare as 1, whatever their
-                // values; for example "1.2" against "1.2.0" returns 1.
-                if(xparts.Length != yparts.Length)
-                    return 1;
-                for(int i = 0; i < xparts.Length; i++)
+                // A missing part counts as 0, so "1.2" against "1.2.0" returns 0.
+                for(int i = 0; i < Math.Max(xparts.Length, yparts.Length); i++)
                 {
                     // Each part goes through int.Parse, so a non-numeric part throws
                     // FormatException. Example: "1.10.0" against "1.9.3" returns 1, because 10 > 9
                     // in the second part.
-                    int xpart = int.Parse(xparts[i]);
-                    int ypart = int.Parse(yparts[i]);
+                    int xpart = i < xparts.Length ? int.Parse(xparts[i]) : 0;
+                    int ypart = i < yparts.Length ? int.Parse(yparts[i]) : 0;
                     if(xpart > ypart)
                         return 1;
                     else if(xpart < ypart)

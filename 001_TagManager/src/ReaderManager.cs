@@ -231,12 +231,11 @@ namespace TagManager
             // Each test creates a fresh instance of every protocol, and this local array hides the
             // devices field. Order matters: the first protocol whose Connect succeeds claims the
             // link, and the rest are not tried.
-            ReaderProtocol[] devices ={new AllflexRS420(),
-                                      new AllflexRS420Plus(),
-                                      new AllflexRS320(),
-                                      new AllflexLpr(),
+            ReaderProtocol[] devices ={new ValbelioRS420(),
+                                      new ValbelioRS420Plus(),
+                                      new ValbelioRS320(),
+                                      new ValbelioLpr(),
                                       new Dorlavia9000(),
-                                      new DorlaviaStocky(),
                                       new DorlaviaNXM(),
                                       new HPR(),
                                       new HPRLogger()

@@ -84,7 +84,7 @@ namespace TagManager
             // The tool is expected in a FlashSimple folder next to the running executable;
             // Process.Start returns at once, and the settings file stays on disk for the tool to
             // read.
-            Process.Start(execPath.Remove(execPath.LastIndexOf('\\')) + "\\FlashSimple\\FLASHSimple.exe");
+            Process.Start(Path.Combine(Path.GetDirectoryName(execPath), "FlashSimple", "FLASHSimple.exe"));
 
         }
     }

@@ -61,13 +61,17 @@ namespace TagManager
 
             DateTime now = DateTime.Now;
             DateTime lastcheck = Settings.Default.Updates_LastCheck;
-            Settings.Default.Updates_LastCheck = now;
 
+            bool due;
             if (checkatruntime == Update_freq.Update_Weekly)
-                return now.Subtract(lastcheck).TotalDays >= 7;
+                due = now.Subtract(lastcheck).TotalDays >= 7;
             else
                 // Monthly
-                return now.Subtract(lastcheck).TotalDays >= 30;
+                due = now.Subtract(lastcheck).TotalDays >= 30;
+            // The date moves on only when a check is due, so launches in between keep the period running.
+            if (due)
+                Settings.Default.Updates_LastCheck = now;
+            return due;
         }
 
         /// <summary>
@@ -106,21 +110,21 @@ namespace TagManager
             {
                 WebClient client = new WebClient();
                 page = client.DownloadString(Settings.Default.Updates_Address + softwarename + "/versions.txt");
+
+                StringReader page_read = new StringReader(page);
+                if (page_read.ReadLine().Trim() != softwarename + "Update") return false;
+
+                update.Version = page_read.ReadLine().Trim();
+                update.FileUri = page_read.ReadLine().Trim();
+                update.Message = page_read.ReadToEnd();
+
+                return version_compare.Compare(update.Version, current_ver) > 0;
             }
             catch (Exception ex)
             {
                 update.Message = ex.Message;
                 return false;
             }
-
-            StringReader page_read = new StringReader(page);
-            if (page_read.ReadLine().Trim() != softwarename + "Update") return false;
-
-            update.Version = page_read.ReadLine().Trim();
-            update.FileUri = page_read.ReadLine().Trim();
-            update.Message = page_read.ReadToEnd();
-
-            return version_compare.Compare(update.Version, current_ver) > 0;
         }
 
         /// <summary>

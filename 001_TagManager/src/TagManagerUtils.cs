@@ -31,16 +31,6 @@ namespace TagManager {
         UserFieldStart = 7,
     }
 
-    /// <summary>
-    /// The leading underscores are there because C# identifiers cannot start with a digit.
-    /// </summary>
-    public enum RfidDisplayFormat {
-        _15Digit,
-        _16Digit,
-        _27Digit,
-        Hex
-    }
-
 	/// <summary>
 	/// Specifies the available geographic regions for RFID tag compliance
 	/// </summary>
