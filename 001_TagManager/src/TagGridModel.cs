@@ -15,6 +15,8 @@ using System.Windows.Forms;
 using GarlaFen;
 using TagManager.Entities;
 using TagManager.Properties;
+using TagRead = TagManager.Entities.TagRead;
+using Settings = TagManager.Properties.Settings;
 
 namespace TagManager
 {
@@ -170,6 +172,8 @@ namespace TagManager
                 headerDataTable.Columns.Add(c.Name, c.Type).Caption = c.DisplayName;
 
             }
+            // A row typed into a grid's new-row line starts ticked, like every added tag.
+            headerDataTable.Columns[Select].DefaultValue = true;
             
             if(HeaderReset != null)
             {
@@ -187,6 +191,7 @@ namespace TagManager
             // The lookup column state follows the display and region settings through
             // Setting_changed_handler.
             Settings.Default.PropertyChanged += Setting_changed_handler;
+            update_NLIS_column();
         }
 
         /// <summary>
@@ -311,6 +316,7 @@ namespace TagManager
         public void AddTag(string group, TagRead t)
         {
             addTag(group, t);
+            send_tags_changed();
         }
 
         /// <summary>
@@ -320,16 +326,25 @@ namespace TagManager
         public int AddTagsField(string field_name)
 		{
             _userFields.Add(field_name);
+
+            // A blank or repeated name gets a free column name of its own; the caption keeps the
+            // field name.
+            string column_name = field_name;
+            for (int i = headerDataTable.Columns.Count; column_name == "" || headerDataTable.Columns.Contains(column_name); i++)
+            {
+                column_name = fieldName(i);
+            }
         
-			var col = headerDataTable.Columns.Add(field_name, typeof(string));
+			var col = headerDataTable.Columns.Add(column_name, typeof(string));
             col.Caption = field_name;
 
             foreach (KeyValuePair<string, DataTable> entry in _gridTableData)
 			{
                 DataTable group = entry.Value;
-                group.Columns.Add(field_name, typeof(string));
+                group.Columns.Add(column_name, typeof(string));
             }
-			
+
+            send_tags_changed();
 			return _userFields.Count -1;		
 		}
 
@@ -370,7 +385,8 @@ namespace TagManager
                 DataTable group = entry.Value;
                 group.Columns.RemoveAt(index);
             }              
-            
+            _userFields.RemoveAt(index - constantColumns.Count);
+            send_tags_changed();
 		}
 
         public int ColumnCount()
@@ -482,7 +498,7 @@ namespace TagManager
         /// <summary>
         /// columns, when given, runs parallel to the user fields. Unticked entries are removed from
         /// the end backwards so earlier positions stay valid: for fields A, B, C and columns true,
-        /// false, true, FieldNames becomes A, C.
+        /// false, true, FieldNames becomes A, C. With lookup, the lookup field comes first.
         /// </summary>
         public TagGroup[] GetTagGroups(bool ticked_only = true, bool[] columns = null, bool lookup = false)
         {
@@ -503,6 +519,11 @@ namespace TagManager
                 }
             }
 
+            if (lookup && lookup_field != null)
+            {
+                fieldNames.Insert(0, lookup_field);
+            }
+
             foreach (string group in _gridTableData.Keys)
             {
                 
@@ -517,25 +538,21 @@ namespace TagManager
                         TagRead controlTag = new TagRead();
                         controlTag.TagType = TagTypeFromString(t[TagType].ToString());
                         controlTag.RFID = (long)RFIDTag.FromString(t[RFID].ToString(), true);
-                        controlTag.Timestamp = (DateTime?)t[Timestamp];
+                        controlTag.Timestamp = t[Timestamp] as DateTime?;
                         controlTag.FieldData = new List<string>();
 
-                        // Values are read by caption through getColumnName, so they follow the
-                        // remaining field names in order.
-                        foreach (string fieldName in fieldNames)
+                        if (lookup && lookup_field != null)
                         {
-                            string columnName = getColumnName(fieldName);
-                            controlTag.FieldData.Add(t[columnName].ToString());
+                            controlTag.FieldData.Add(t[Lookup].ToString());
                         }
 
-                        if(columns != null)
+                        // Values are read by position, skipping the columns left out, so they
+                        // follow the remaining field names in order.
+                        for (int i = 0; i < _userFields.Count; i++)
                         {
-                            for(int i = columns.Length - 1; i >=0; i--)
+                            if (columns == null || i >= columns.Length || columns[i])
                             {
-                                if (!columns[i] && i < controlTag.FieldData.Count)
-                                {
-                                    controlTag.FieldData.RemoveAt(i);
-                                }
+                                controlTag.FieldData.Add(t[constantColumns.Count + i].ToString());
                             }
                         }
 
@@ -605,8 +622,17 @@ namespace TagManager
 
         }
 
-        private void delete_rows(int[] indexes)
+        /// <summary>
+        /// indexes are row positions in the group's table (Rows.IndexOf); the rows are removed from
+        /// the highest position down so the others keep their places, and Index is renumbered.
+        /// </summary>
+        public void delete_rows(string group, int[] indexes)
         {
+            foreach (int i in indexes.OrderByDescending(x => x))
+            {
+                _gridTableData[group].Rows.RemoveAt(i);
+            }
+            send_tags_changed();
         }
       
         private void delete_group(string group)
@@ -792,6 +818,7 @@ namespace TagManager
             RemoveEmptyColumns(false);
 
             close_busy_message();
+            start_fill_lookup(group, file);
             
 
                 // Asks only when this load met an RFID already seen, in this file or in an earlier
@@ -932,9 +959,29 @@ namespace TagManager
             }
         }
 
+        /// <summary>
+        /// Runs on the lookup thread and stops at the next row after a cancel. Each value is written
+        /// to its row on the thread that owns the window, since the rows are bound to the grid.
+        /// </summary>
         private void fill_lookup_values()
         {
-           
+            Control owner = _parent as Control;
+            foreach (DataTable table in _gridTableData.Values.ToList())
+            {
+                foreach (DataRow row in table.Rows.Cast<DataRow>().ToList())
+                {
+                    lock (lookup_thread_sync)
+                    {
+                        if (lookup_abort)
+                            return;
+                    }
+                    string value = GetLookupValue(new TagRead { RFID = (long)RFIDTag.FromString(row[RFID].ToString(), true) });
+                    if (owner != null && owner.InvokeRequired)
+                        owner.BeginInvoke(new Action(() => row[Lookup] = value));
+                    else
+                        row[Lookup] = value;
+                }
+            }
         }
 
         public string GetLookupValue(TagRead tag)
@@ -957,12 +1004,46 @@ namespace TagManager
             lookup_thread = null; //thread has finished
         }
 
+        /// <summary>
+        /// Removes user columns that are empty in every row. With ignore_headings false, a named
+        /// column always counts as used.
+        /// </summary>
         public void RemoveEmptyColumns(bool ignore_headings)
         {
+            bool[] use_columns = new bool[_userFields.Count];
+            for (int i = 0; i < use_columns.Length; i++)
+            {
+                use_columns[i] = !ignore_headings && !string.IsNullOrEmpty(headerDataTable.Columns[constantColumns.Count + i].Caption);
+            }
+
+            foreach (DataTable table in _gridTableData.Values)
+            {
+                foreach (DataRow row in table.Rows)
+                {
+                    for (int i = 0; i < use_columns.Length; i++)
+                    {
+                        if (!use_columns[i] && !string.IsNullOrEmpty(row[constantColumns.Count + i].ToString()))
+                        {
+                            use_columns[i] = true;
+                        }
+                    }
+                }
+            }
+
+            // Deletes from the highest index down, so earlier deletions don't shift the ones still
+            // pending.
+            for (int i = use_columns.Length - 1; i >= 0; i--)
+            {
+                if (!use_columns[i])
+                {
+                    delete_column(constantColumns.Count + i);
+                }
+            }
         }
         
         private void delete_column(int i)
         {
+            RemoveUserField(i);
         }
         
         public void RenameTagsField(int viewIndex,string field_name)
