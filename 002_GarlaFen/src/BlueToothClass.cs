@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Management;
 using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Sockets;
@@ -59,7 +60,7 @@ namespace GarlaFen
             }
 
             //Find Physical ports
-            BluetoothDevicesFound = bluetoothClient.DiscoverDevices(255, true, true, false, false);
+            BluetoothDevicesFound = bluetoothClient.PairedDevices.ToArray();
 
             //Find Associated port that have been used
             RegistryDevices = GetRegistryDevicesBluetooth();
@@ -113,7 +114,7 @@ namespace GarlaFen
             string fDeviceString;
 
             BluetoothClient bluetoothClient = new BluetoothClient();
-            BluetoothDeviceInfo[] devicesDiscovered = bluetoothClient.DiscoverDevices();
+            BluetoothDeviceInfo[] devicesDiscovered = bluetoothClient.DiscoverDevices().ToArray();
 
             GetBtPortAddrMap();
 
@@ -294,7 +295,7 @@ namespace GarlaFen
 
         public static bool SeeDeviceExists()
         {
-            BluetoothRadio Radio = BluetoothRadio.PrimaryRadio;
+            BluetoothRadio Radio = BluetoothRadio.Default;
             if (Radio == null) return false;
             return true;
         }
@@ -378,7 +379,7 @@ namespace GarlaFen
             InTheHand.Net.Sockets.BluetoothDeviceInfo bp = new InTheHand.Net.Sockets.BluetoothDeviceInfo(direccion);
 
             bool resultado = true;
-            bp.SetServiceState(InTheHand.Net.Bluetooth.BluetoothService.SerialPort, resultado, true);
+            bp.SetServiceState(InTheHand.Net.Bluetooth.BluetoothService.SerialPort, resultado);
 
             return true;
         }
@@ -390,7 +391,7 @@ namespace GarlaFen
         {
             string sAddress;
             InTheHand.Net.BluetoothAddress pBluetoothAddr = null;
-            InTheHand.Net.Bluetooth.BluetoothRadio pBluetoothRadio = BluetoothRadio.PrimaryRadio;
+            InTheHand.Net.Bluetooth.BluetoothRadio pBluetoothRadio = BluetoothRadio.Default;
             sAddress = "";
             if (pBluetoothRadio != null)
             {

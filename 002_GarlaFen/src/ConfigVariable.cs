@@ -83,45 +83,65 @@ namespace GarlaFen
     {
         //Standard
 
-        public readonly static ConfigIdCodeFormat FactoryDefaults =
+        private readonly static ConfigIdCodeFormat FactoryDefaults_format =
             new ConfigIdCodeFormat(0, Translations.Factory_Defaults, Translations.Set_reader_to_Factory_defaults, "", 0);
-        public readonly static ConfigIdCodeFormat FactoryDefaults_6000 =
+        private readonly static ConfigIdCodeFormat FactoryDefaults_6000_format =
             new ConfigIdCodeFormat(0, Translations.Factory_Defaults + "(6000)", Translations.Set_reader_to_Factory_defaults, "", 0);
-        public readonly static ConfigIdCodeFormat FactoryDefaults_8030 =
+        private readonly static ConfigIdCodeFormat FactoryDefaults_8030_format =
             new ConfigIdCodeFormat(0, Translations.Factory_Defaults + "(8030/50)", Translations.Set_reader_to_Factory_defaults, "", 0);
-        public readonly static ConfigIdCodeFormat FactoryDefaults_9030 =
+        private readonly static ConfigIdCodeFormat FactoryDefaults_9030_format =
             new ConfigIdCodeFormat(0, Translations.Factory_Defaults + "(9030/50)", Translations.Set_reader_to_Factory_defaults, "", 0);
-        public readonly static ConfigIdCodeFormat FactoryDefaults_9060 =
+        private readonly static ConfigIdCodeFormat FactoryDefaults_9060_format =
             new ConfigIdCodeFormat(0, Translations.Factory_Defaults + "(9060)", Translations.Set_reader_to_Factory_defaults, "", 0);
 
         //ID code formats
-        public readonly static ConfigIdCodeFormat _15digit =
+        private readonly static ConfigIdCodeFormat _15digit_format =
             new ConfigIdCodeFormat(0, "15 " + Translations.digits, Translations.Set_ID_code_format_to + " 15 " + Translations.digits, "999000012345678", 1);
-        public readonly static ConfigIdCodeFormat _16digit =
+        private readonly static ConfigIdCodeFormat _16digit_format =
             new ConfigIdCodeFormat(0, "16 " + Translations.digits, Translations.Set_ID_code_format_to + " 16 " + Translations.digits, "999 000012345678", 1);
-        public readonly static ConfigIdCodeFormat _27digit =
+        private readonly static ConfigIdCodeFormat _27digit_format =
             new ConfigIdCodeFormat(0, "27 " + Translations.digits, Translations.Set_ID_code_format_to + " 27 " + Translations.digits, "A 00000 0 0982 000079862582", 1);
-        public readonly static ConfigIdCodeFormat _hex =
+        private readonly static ConfigIdCodeFormat _hex_format =
             new ConfigIdCodeFormat(0, "hex format", Translations.Set_ID_code_format_to + " hex", "8000F9C0075BCD15", 1);
-        public readonly static ConfigIdCodeFormat _iso_time =
+        private readonly static ConfigIdCodeFormat _iso_time_format =
             new ConfigIdCodeFormat(0, "ISO 24631-6 " + Translations.with_timestamp, Translations.format_to_ISO_246316 + " (" + Translations.with_timestamp + ")", "(STX)11040009990000123456781208311840", 1);
-        public readonly static ConfigIdCodeFormat _iso_notime =
+        private readonly static ConfigIdCodeFormat _iso_notime_format =
             new ConfigIdCodeFormat(0, "ISO 24631-6", Translations.format_to_ISO_246316, "(STX)1104000999000012345678", 1);
-        public readonly static ConfigIdCodeFormat _rs3x0_default =//This fixes a bug in format settings for RS320/340, so it not really a standard format, but rather a idcodeformat that should be used with RS320s
+        private readonly static ConfigIdCodeFormat _rs3x0_default_format =//This fixes a bug in format settings for RS320/340, so it not really a standard format, but rather a idcodeformat that should be used with RS320s
             new ConfigIdCodeFormat(0, Translations.RS3x0_default_ID_code_format, Translations.Set_to_default_format_RS320_RS340, "LA FRA 000012345678", 1);
         //New predefined settings
-        public readonly static ConfigIdCodeFormat _computer =
+        private readonly static ConfigIdCodeFormat _computer_format =
             new ConfigIdCodeFormat(1, Translations.Computer, Translations.Configure_the_reader_to_connect_to_a_computer_in_Slave_mode, "", 2);
-        public readonly static ConfigIdCodeFormat _tru_test15 =
+        private readonly static ConfigIdCodeFormat _tru_test15_format =
             new ConfigIdCodeFormat(1, "Tru-Test XR3000BT - 15 " + Translations.digits, Translations.Adjust_Bluetooth_settings_to_connect_to_XR3000BT_msg, "999000012345678", 2);
-        public readonly static ConfigIdCodeFormat _tru_test16 =
+        private readonly static ConfigIdCodeFormat _tru_test16_format =
             new ConfigIdCodeFormat(1, "Tru-Test XR3000BT - 16 " + Translations.digits, Translations.Adjust_Bluetooth_settings_to_connect_to_XR3000BT_msg, "999 000012345678", 2);
-        public readonly static ConfigIdCodeFormat _zebra_printer =
+        private readonly static ConfigIdCodeFormat _zebra_printer_format =
             new ConfigIdCodeFormat(1, Translations.Zebra_Printer, Translations.This_configuration_prepare_the_reader_to_Zebra_printer_msg, "", 2);
-        public readonly static ConfigIdCodeFormat _country_uruguay =
+        private readonly static ConfigIdCodeFormat _country_uruguay_format =
             new ConfigIdCodeFormat(0, "Uruguay", Translations.Set_ID_code_format_used_in_Uruguay, "#858000012345678", 3);
-        public readonly static ConfigIdCodeFormat _country_us =
+        private readonly static ConfigIdCodeFormat _country_us_format =
             new ConfigIdCodeFormat(0, "US Standard Configuration", Translations.Set_equivalent_settings_used_with_RS320_RS340HD_readers, "999000012345678", 3);
+
+        // One instance each, so ApplyFormat can compare presets with ==.
+        public static ConfigIdCodeFormat FactoryDefaults() { return FactoryDefaults_format; }
+        public static ConfigIdCodeFormat FactoryDefaults_6000() { return FactoryDefaults_6000_format; }
+        public static ConfigIdCodeFormat FactoryDefaults_8030() { return FactoryDefaults_8030_format; }
+        public static ConfigIdCodeFormat FactoryDefaults_9030() { return FactoryDefaults_9030_format; }
+        public static ConfigIdCodeFormat FactoryDefaults_9060() { return FactoryDefaults_9060_format; }
+        public static ConfigIdCodeFormat _15digit() { return _15digit_format; }
+        public static ConfigIdCodeFormat _16digit() { return _16digit_format; }
+        public static ConfigIdCodeFormat _27digit() { return _27digit_format; }
+        public static ConfigIdCodeFormat _hex() { return _hex_format; }
+        public static ConfigIdCodeFormat _iso_time() { return _iso_time_format; }
+        public static ConfigIdCodeFormat _iso_notime() { return _iso_notime_format; }
+        public static ConfigIdCodeFormat _rs3x0_default() { return _rs3x0_default_format; }
+        public static ConfigIdCodeFormat _computer() { return _computer_format; }
+        public static ConfigIdCodeFormat _tru_test15() { return _tru_test15_format; }
+        public static ConfigIdCodeFormat _tru_test16() { return _tru_test16_format; }
+        public static ConfigIdCodeFormat _zebra_printer() { return _zebra_printer_format; }
+        public static ConfigIdCodeFormat _country_uruguay() { return _country_uruguay_format; }
+        public static ConfigIdCodeFormat _country_us() { return _country_us_format; }
     }
 
     /// <summary>

@@ -543,8 +543,8 @@ namespace GarlaFen
         }
 
         /// <summary>
-        /// Builds new preset objects on each call. ApplyFormat finds them in format_vars with ==,
-        /// so a match depends on how ConfigIdCodeFormat defines equality.
+        /// Each PredefinedConfigs call returns the same instance, so ApplyFormat finds it in
+        /// format_vars with ==.
         /// </summary>
         public override ConfigIdCodeFormat[] GetAvailableFormats()
         {

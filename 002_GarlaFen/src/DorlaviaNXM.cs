@@ -55,7 +55,7 @@ namespace GarlaFen
                 txt_file.Append("\r\n");
             }
 
-            uint file_id = upload_file(name, Encoding.ASCII.GetBytes(txt_file.ToString()));
+            uint file_id = (uint)upload_file(name, Encoding.ASCII.GetBytes(txt_file.ToString()));
             return file_id;
         }
         public override ReaderFile[] GetFileList()

@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Collections.Generic;
 using GarlaFen;
-using GarlaFen.Exceptions;
 
 namespace GarlaFen
 {
@@ -680,6 +679,11 @@ namespace GarlaFen
             }
         }
 
+
+        /// <summary>
+        /// These readers have no notion of a current file, so null is returned.
+        /// </summary>
+        public override object CurrentFileID() { return null; }
 
         public bool CompareSession(object file_id, CompareAction alert)
         {

@@ -34,9 +34,9 @@ namespace GarlaFen
                 }
                 else
                 {
-                    if (vars.Find(n => n.ID == 306) != null)
+                    if (vars.Find(n => (int)n.ID == 306) != null)
                     {
-                        available = vars.Find(n => n.ID == 306).Value;
+                        available = vars.Find(n => (int)n.ID == 306).Value;
                     }
                     else
                     {
@@ -148,12 +148,12 @@ namespace GarlaFen
           
                 // A variable is added once for each list that contains its ID. The two ID lists
                 // share no entries.
-                if (basic_var_ids.Contains(var.ID))
+                if (basic_var_ids.Contains((int)var.ID))
                 {
                     result.Add(DorlaviaConfigVariable.CopyToGroup(newVar, Translations.HprLite_Group_Basic_Settings));
                 }
 
-                if (advanced_var_ids.Contains(var.ID))
+                if (advanced_var_ids.Contains((int)var.ID))
                 {
                     result.Add( DorlaviaConfigVariable.CopyToGroup(newVar,Translations.HprLite_Group_Advanced_Settings));
                 }

@@ -14,7 +14,7 @@ namespace GarlaFen
 {
     public class HprLiteSWUpdate : ValbelioSWUpdate
     {
-        public string FolderName => "HprLite";
+        public override string FolderName => "HprLite";
         private const UInt32 m_vid = 0x25E5;
         private const UInt32 m_pid = 0x8139;
 

@@ -62,6 +62,10 @@ namespace GarlaFen
         /// The Bluetooth module hardware version identification, if available.
         /// </summary>
         public virtual string BluetoothVersion { get { return null; } }
+        /// <summary>
+        /// The Bluetooth module hardware identification, if available; empty otherwise.
+        /// </summary>
+        public virtual string BluetoothHardware { get { return string.Empty; } }
 
 
         /// <summary>

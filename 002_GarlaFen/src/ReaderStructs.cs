@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace GarlaFen
 {
@@ -259,6 +260,28 @@ namespace GarlaFen
         public byte[] ToArray()
         {
             return BitConverter.GetBytes( this.rfid );
+        }
+
+        /// <summary>
+        /// FullTagRightAligned reads a full tag as FromString(string) does (the last 15 digits
+        /// count). AnyLengthRightAligned also takes a shorter all-digit number as the right end of
+        /// the tag: "12345" gives country code 0 and ID 12345.
+        /// </summary>
+        public enum RFIDParseMode
+        {
+            FullTagRightAligned,
+            AnyLengthRightAligned
+        }
+
+        public static RFIDTag FromString(string txt, RFIDParseMode mode)
+        {
+            if (mode == RFIDParseMode.AnyLengthRightAligned)
+            {
+                string digits = txt.Replace(" ", "");
+                if (digits.Length > 0 && digits.Length < 15 && digits.All(char.IsDigit))
+                    txt = digits.PadLeft(15, '0');
+            }
+            return FromString(txt);
         }
 
         public static RFIDTag FromString(string txt, bool strict_length=true)

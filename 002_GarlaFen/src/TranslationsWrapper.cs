@@ -7,7 +7,7 @@ using System.Resources;
 using System.Reflection;
 using System.Globalization;
 
-namespace GarlaFen
+namespace GarlaFen.Localization
 {
     //this class was created to provide some wrapper functionality for the Translations resource file
     internal class TranslationsWrapper

@@ -221,13 +221,13 @@ namespace GarlaFen
 		#region Configs
 		public ConfigIdCodeFormat[] GetAvailableFormats()
 		{
-			ConfigIdCodeFormat[] CIF = { PredefinedConfigs._iso_time };
+			ConfigIdCodeFormat[] CIF = { PredefinedConfigs._iso_time() };
 			return CIF;
 		}
 
 		public bool ApplyFormat(ConfigIdCodeFormat id)
 		{
-			if (id == PredefinedConfigs.FactoryDefaults)
+			if (id == PredefinedConfigs.FactoryDefaults())
 			{
 				string reply;
 				// The reply is not checked; any factory-defaults request returns true.

@@ -5,7 +5,6 @@
  * reader. Static helpers reprogram or detect the bootloader without a reader instance.
  */
 using System.Collections.Generic;
-using Valbelio.Common;
 using HIDBootLoader;
 
 namespace GarlaFen

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Valbelio.Common;
 
 namespace GarlaFen
 {

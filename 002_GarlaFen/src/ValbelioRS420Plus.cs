@@ -15,7 +15,6 @@ using System.Linq;
 using System.Management;
 using System.Threading;
 using System.Windows.Forms;
-using GarlaFen.Exceptions;
 using GarlaFen.Localization;
 using HIDBootLoader;
 

@@ -400,9 +400,9 @@ namespace GarlaFen
             }
 
             // When the reader exposes no variable 300, the call does nothing.
-            if (vars.Find(n => n.ID == (ConfigVariableID) 300) != null)
+            if (vars.Find(n => (int)n.ID == 300) != null)
             {
-                configVar = vars.Find(n => n.ID == (ConfigVariableID) 300);
+                configVar = vars.Find(n => (int)n.ID == 300);
             }
             else
             {
@@ -510,7 +510,7 @@ namespace GarlaFen
             for (int i = 0; i < vars.Count; i++)
             {
                 DorlaviaConfigVariable var = (DorlaviaConfigVariable) vars[i];
-                if (var.ID != ConfigVariableID.RS300_BTAddress || var.Type != ConfigVariableType.ByteArray)
+                if ((int)var.ID != (int)ConfigVariableID.RS300_BTAddress || var.Type != ConfigVariableType.ByteArray)
                     continue;
 
                 string mac = "";
