@@ -32,8 +32,8 @@ namespace GarlaFen
         /// <summary>
         /// Writes a header row of the field names, then one row per tag holding the tag and only
         /// its first field, each line ending in CR LF. Field names ID and W with tag T1 whose
-        /// fields are 5 and 6 give ID,W and then T1,5. The boxed uint from upload_file is returned
-        /// as the ID.
+        /// fields are 5 and 6 give ID,W and then T1,5. What upload_file returns (the file name, or
+        /// null on a timeout) is returned as the ID.
         /// </summary>
         public override object UploadFile(string name, string[] field_names, TagRead[] tags)
         {
@@ -55,7 +55,7 @@ namespace GarlaFen
                 txt_file.Append("\r\n");
             }
 
-            uint file_id = (uint)upload_file(name, Encoding.ASCII.GetBytes(txt_file.ToString()));
+            object file_id = upload_file(name, Encoding.ASCII.GetBytes(txt_file.ToString()));
             return file_id;
         }
         public override ReaderFile[] GetFileList()

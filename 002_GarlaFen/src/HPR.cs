@@ -685,9 +685,12 @@ namespace GarlaFen
         /// </summary>
         public override object CurrentFileID() { return null; }
 
+        /// <summary>
+        /// These readers have no compare mode; false tells the caller nothing was started.
+        /// </summary>
         public bool CompareSession(object file_id, CompareAction alert)
         {
-            throw new Exception("CompareSession");
+            return false;
         }
 
         /// <summary>

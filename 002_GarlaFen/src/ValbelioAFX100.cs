@@ -183,7 +183,7 @@ namespace GarlaFen
 				int idValue = -1;
 				foreach (ConfigVariable v in vars)
 				{
-					if (v.ID == var.ID)
+					if (v.ID.Equals(var.ID))
 					{
 						idValue = vars.IndexOf(v);
 					}
