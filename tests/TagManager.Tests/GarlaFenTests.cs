@@ -11,17 +11,17 @@ namespace TagManager.Tests
     /// A reader link in memory: every block sent goes to the responder, whose answer becomes the
     /// bytes to receive.
     /// </summary>
-    internal class FakeConnection : ReaderConnection
+    internal class GarlaFenFakeConnection : ReaderConnection
     {
         private readonly Func<byte[], byte[]> responder;
         private readonly List<byte> incoming = new List<byte>();
         private bool open = true;
 
-        public FakeConnection(Func<byte[], byte[]> responder) { this.responder = responder; }
+        public GarlaFenFakeConnection(Func<byte[], byte[]> responder) { this.responder = responder; }
 
-        public static FakeConnection Text(Func<string, string> responder)
+        public static GarlaFenFakeConnection Text(Func<string, string> responder)
         {
-            return new FakeConnection(tx => Encoding.ASCII.GetBytes(responder(Encoding.ASCII.GetString(tx)) ?? ""));
+            return new GarlaFenFakeConnection(tx => Encoding.ASCII.GetBytes(responder(Encoding.ASCII.GetString(tx)) ?? ""));
         }
 
         public override bool Connected { get { return open; } }
@@ -129,7 +129,7 @@ namespace TagManager.Tests
         private static ValbelioRS420Plus connect(Rs430 unit)
         {
             var reader = new ValbelioRS420Plus();
-            Assert.True(reader.Connect(FakeConnection.Text(unit.Answer)));
+            Assert.True(reader.Connect(GarlaFenFakeConnection.Text(unit.Answer)));
             return reader;
         }
 
@@ -177,6 +177,39 @@ namespace TagManager.Tests
         }
     }
 
+    public class GarlaFenVariableTests
+    {
+        [Fact]
+        public void Variable_listing_builds_variables_and_writes_option_numbers()
+        {
+            var sent = new List<string>();
+            var conn = GarlaFenFakeConnection.Text(tx =>
+            {
+                sent.Add(tx);
+                if (tx == "id\r") return "UNITID(RS430)\r\n";
+                if (tx == "vl\r")
+                    return "1,Enumerate,0,2,\"Sound\",\"Beep volume\",\"1 (Low)\",\"0=Off|1=Low|2=High\"\r\n" +
+                           "303,Boolean,0,1,\"Bluetooth\",\"Bluetooth, on\",\"0\"\r\n" +
+                           "999,Boolean,0,1,\"X\",\"Not basic\",\"1\"\r\nOK\r\n";
+                if (tx.StartsWith("vw ")) return "OK\r\n";
+                return "ERR\r\n";
+            });
+            var reader = new ValbelioRS420Plus();
+            Assert.True(reader.Connect(conn));
+            IList<ConfigVariable> basic = reader.GetBasicVariables();
+            ConfigVariable volume = basic.First(v => (int)v.ID == 1);
+            volume.Value = "2 (High)";
+            Assert.True(reader.SetVariable(volume));
+            reader.Disconnect();
+
+            Assert.Equal(new[] { 1, 303 }, basic.Select(v => (int)v.ID));
+            Assert.Equal("Bluetooth, on", basic[1].Name);
+            Assert.Equal(ConfigVariableType.Enumerate, volume.Type);
+            Assert.Equal("High", volume.Options[2]);
+            Assert.Contains("vw 1 2\r", sent);
+        }
+    }
+
     public class GarlaFenHprFramingTests
     {
         /// <summary>CRC-16/CCITT-FALSE, written out here as the reference for the frames.</summary>
@@ -215,7 +248,7 @@ namespace TagManager.Tests
             };
 
             var reader = new HPR();
-            Assert.True(reader.Connect(new FakeConnection(hpr)));
+            Assert.True(reader.Connect(new GarlaFenFakeConnection(hpr)));
             var upload = Enumerable.Range(0, 4).Select(i => new TagRead(RFIDTag.FromString("982 00012345678" + i), null, new[] { "cow " + i })).ToArray();
             object result = reader.UploadFile("x", null, upload);
             reader.Disconnect();
