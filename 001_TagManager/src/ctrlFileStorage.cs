@@ -104,7 +104,7 @@ namespace TagManager
                                 {
                                     // Built with Select over the same array, so filenames[i]
                                     // always belongs to files[i].
-                                    var filenames = files.Select(x => fbd.SelectedPath + "\\" + fmf.GetFilename(x)).ToArray();
+                                    var filenames = files.Select(x => Path.Combine(fbd.SelectedPath, fmf.GetFilename(x))).ToArray();
                                     save_files(files, filenames);
                                 }
                             }
