@@ -3,6 +3,7 @@ using System.Data;
 using TagManager.ExternalDB;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using RFIDTag = GarlaFen.RFIDTag;
 
 
 namespace TagManager.ExternalDB
@@ -118,7 +119,7 @@ namespace TagManager.ExternalDB
             return true;               
         }
 
-        public override bool Submit()
+        protected override bool submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -137,6 +138,9 @@ namespace TagManager.ExternalDB
             send_message("Processing response...");
             send_progress(1, 1);
             InstanceData.FieldNames.Add("Result");
+            // A list the reply leaves out has no records.
+            if (response.ErrorMovementUpload == null) response.ErrorMovementUpload = new NAITSchema.MovementUploadResponse.ErrorMovementUploadType();
+            if (response.SuccessMovementUpload == null) response.SuccessMovementUpload = new NAITSchema.MovementUploadResponse.SuccessMovementUploadType();
             // Errors and successes each write one Result cell, indexed by the 1-based submitted
             // sequence number.
             foreach (var e in response.ErrorMovementUpload)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using TagManager.Entities;
+using RFIDTag = GarlaFen.RFIDTag;
 
 namespace TagManager.ExternalDB
 {
@@ -12,8 +13,8 @@ namespace TagManager.ExternalDB
     {
         NAITSchema.ReplaceTagsRequest request = null;
 
-        Entities.Parameter param_reason = null;
-        Entities.Parameter param_old_tag = null;
+        Parameter param_reason = null;
+        Parameter param_old_tag = null;
 
         public NAITReplaceTag(NAIT nait) :
             base(nait)
@@ -111,7 +112,7 @@ namespace TagManager.ExternalDB
         /// Sends all replacements in one SOAP call; per-tag results are appended as a new "Result"
         /// column.
         /// </summary>
-        public override bool Submit()
+        protected override bool submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);

@@ -1,5 +1,6 @@
 using System;
 using TagManager.Entities;
+using RFIDTag = GarlaFen.RFIDTag;
 
 namespace TagManager.ExternalDB
 {
@@ -203,7 +204,7 @@ namespace TagManager.ExternalDB
         /// Sends all updates in one SOAP call and records a per-tag "Result" column from the
         /// 1-based sequence numbers.
         /// </summary>
-        public override bool Submit()
+        protected override bool submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -226,8 +227,9 @@ namespace TagManager.ExternalDB
 
             InstanceData.FieldNames.Add("Result");
 
-            // Both result lists are iterated without null checks, unlike the tag-replacement
-            // response handling.
+            // A list the reply leaves out has no records.
+            if (response.ErrorUpdateAnimals == null) response.ErrorUpdateAnimals = new NAITSchema.UpdateAnimalsResponse.ErrorUpdateAnimalsType();
+            if (response.UpdatedAnimals == null) response.UpdatedAnimals = new NAITSchema.UpdateAnimalsResponse.UpdatedAnimalsType();
             foreach (NAITSchema.ErrorUpdateAnimalRecord err in response.ErrorUpdateAnimals)
             {
                 InstanceData.Tags[err.SubmittedRecordSequenceNumber - 1].FieldData.Add(err.ErrorDesc);

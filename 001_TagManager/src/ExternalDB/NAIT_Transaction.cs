@@ -31,10 +31,9 @@ namespace TagManager.ExternalDB
             request.Headers.Add(MessageHeader.CreateHeader("UserName", "http://AnimalTraceCSI.nait.co.nz/Schema/2011/11/Common", ((NAIT)Database).NAIT_Username));
             request.Headers.Add(MessageHeader.CreateHeader("Password", "http://AnimalTraceCSI.nait.co.nz/Schema/2011/11/Common", ((NAIT)Database).NAIT_Password));
             
-            NAITSchema.ExternalClient client = new NAITSchema.ExternalClient();
-            // Overrides the configured endpoint so the server chosen in the NAIT Server parameter
-            // is used.
-            client.Endpoint.Address = new EndpointAddress(((NAIT)Database).NAIT_Server_URL);
+            // The server chosen in the NAIT Server parameter is used; its URL scheme sets the
+            // binding's security.
+            NAITSchema.ExternalClient client = new NAITSchema.ExternalClient(((NAIT)Database).NAIT_Server_URL);
             System.ServiceModel.Channels.Message result;
             try
             {
@@ -90,8 +89,15 @@ namespace TagManager.ExternalDB
         protected Parameter nait_user_type;
         protected Parameter nait_server;
 
-        private readonly string[] server_urls = new string[] {"https://animaltracecsi.nait.co.nz/External.svc",
-            "https://animaltracecsi-uat.nait.co.nz/External.svc" , "https://animaltracecsi-uat2.nait.co.nz/External.svc"};
+        private string[] server_urls
+        {
+            get
+            {
+                return new string[] {"https://animaltracecsi.nait.co.nz/External.svc",
+                    "https://animaltracecsi-uat.nait.co.nz/External.svc" , "https://animaltracecsi-uat2.nait.co.nz/External.svc",
+                    Properties.Settings.Default.NAIT_Local_Address};
+            }
+        }
 
         public static NAIT Instance { get { return instance; } }
         private static NAIT instance = new NAIT();
@@ -134,7 +140,7 @@ namespace TagManager.ExternalDB
             {
                 Name = "NAIT Server",
                 Type = ParameterType.SingleOption,
-                Options = new string[] { "AnimalTraceCSI", "UAT1", "UAT2" },
+                Options = new string[] { "AnimalTraceCSI", "UAT1", "UAT2", "Local" },
                 ImportExport = false,
                 Hidden = true,
                 Advanced = true
@@ -184,10 +190,12 @@ namespace TagManager.ExternalDB
             get
             {
                 int option;
-                if (!Int32.TryParse(nait_server.InputValue, out option))
+                string[] urls = server_urls;
+                // An index outside the list, such as -1 for typed text, also selects the production
+                // server.
+                if (!Int32.TryParse(nait_server.InputValue, out option) || option < 0 || option >= urls.Length)
                     option = 0;
-                // The index is not range-checked, so an option beyond the three URLs throws.
-                return server_urls[option];
+                return urls[option];
             }
         }
     }
@@ -212,9 +220,9 @@ namespace TagManager.ExternalDB
             input = UnnamedValue(input).Key;
 
             int number;
-            // Int32.TryParse limits the number to Int32 range and also accepts a leading sign,
-            // which would make the later digit parse throw.
-            if (!Int32.TryParse(input, out number))
+            // Int32.TryParse limits the number to Int32 range; a sign or blank, which it would
+            // accept, is refused first since every character is read as a digit below.
+            if (input.Any(c => c < '0' || c > '9') || !Int32.TryParse(input, out number))
                 return false;
 
             bool two = true;

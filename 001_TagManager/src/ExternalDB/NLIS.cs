@@ -161,6 +161,11 @@ namespace TagManager.ExternalDB
 			Icon = TagManager.Properties.Resources.NLIS_113;
 		}
 
+		public new NLIS Database
+		{
+			get { return (NLIS)base.Database; }
+		}
+
 		protected byte[] soap_transaction(byte[] tx)
 		{
 			byte[] response = null;
@@ -217,12 +222,20 @@ namespace TagManager.ExternalDB
 		Parameter nlis_server;
 
 		/// <summary>
-		/// Indexed by the NLIS Server option, where 0 is Live and 1 is Stage site.
+		/// Indexed by the NLIS Server option, where 0 is Live, 1 is Stage site and 2 is the local
+		/// address from the settings.
 		/// </summary>
-		readonly string[] server_urls = new string[]{
-			"https://www.nlis.mla.com.au/soap/upload.aspx",
-			"https://uat.nlis.mla.com.au/soap/upload.aspx",
-		};
+		string[] server_urls
+		{
+			get
+			{
+				return new string[]{
+					"https://www.nlis.mla.com.au/soap/upload.aspx",
+					"https://uat.nlis.mla.com.au/soap/upload.aspx",
+					TagManager.Properties.Settings.Default.NLIS_Local_Address,
+				};
+			}
+		}
 
 		private NLIS()
 		{
@@ -268,11 +281,11 @@ namespace TagManager.ExternalDB
 			};
 
 			// Hidden from the user; NLIS_Server_URL falls back to the Live URL when this input is
-			// not a number.
+			// not an option's number.
 			nlis_server = new Parameter {
 				Name = "NLIS Server",
 				Type = ParameterType.SingleOption,
-				Options = new string[] { "Live", "Stage site" },
+				Options = new string[] { "Live", "Stage site", "Local" },
 				ImportExport = false,
 				Hidden = true,
 				Advanced = true
@@ -326,10 +339,12 @@ namespace TagManager.ExternalDB
 			{
 				// If the setting is invalid for some reason, default it silently to the first option.
 				int nlis_server_index;
-				if (!int.TryParse(this.nlis_server.InputValue, out nlis_server_index))
+				string[] urls = server_urls;
+				if (!int.TryParse(this.nlis_server.InputValue, out nlis_server_index)
+					|| nlis_server_index < 0 || nlis_server_index >= urls.Length)
 					nlis_server_index = 0;
 
-				return server_urls[nlis_server_index]; 
+				return urls[nlis_server_index]; 
 			}
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using RFIDTag = GarlaFen.RFIDTag;
 
 namespace TagManager.ExternalDB
 {
@@ -10,7 +11,7 @@ namespace TagManager.ExternalDB
     /// </summary>
     public sealed class NLISBeastReport : NLISTransaction, IDisposable
     {
-        private Entities.Parameter show_pic, show_nlisid, show_eu_status;
+        private Parameter show_pic, show_nlisid, show_eu_status;
 
         public NLISBeastReport(NLIS nlis)
             : base(nlis)
@@ -19,11 +20,11 @@ namespace TagManager.ExternalDB
 
             UsesTags = true;
 
-            show_pic = new Entities.Parameter() { Name = "PIC", Type = Entities.ParameterType.Boolean, Required = true, PerTransaction = true };
-            show_nlisid = new Entities.Parameter() { Name = "NLIS ID", Type = Entities.ParameterType.Boolean, Required = true, PerTransaction = true };
-            show_eu_status = new Entities.Parameter() { Name = "EU Status", Type = Entities.ParameterType.Boolean, Required = true, PerTransaction = true };
+            show_pic = new Parameter() { Name = "PIC", Type = ParameterType.Boolean, Required = true, PerTransaction = true };
+            show_nlisid = new Parameter() { Name = "NLIS ID", Type = ParameterType.Boolean, Required = true, PerTransaction = true };
+            show_eu_status = new Parameter() { Name = "EU Status", Type = ParameterType.Boolean, Required = true, PerTransaction = true };
 
-            Params = new Entities.Parameter[] { show_pic, show_nlisid, show_eu_status };
+            Params = new Parameter[] { show_pic, show_nlisid, show_eu_status };
         }
 
         /// <summary>
@@ -79,7 +80,7 @@ namespace TagManager.ExternalDB
             return true;
         }
 
-        public override bool Submit()
+        protected override bool submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -102,7 +103,7 @@ namespace TagManager.ExternalDB
 
             // Result columns are added in Params order, which must match the order values are
             // appended per tag below.
-            foreach (Entities.Parameter p in Params)
+            foreach (Parameter p in Params)
                 if (InstanceData.GetParamBool(p)) InstanceData.FieldNames.Add(p.Name);
 
             XmlTextReader reader = new XmlTextReader(new MemoryStream(res));

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using TagManager.Entities;
 
 namespace TagManager.ExternalDB
@@ -25,7 +24,7 @@ namespace TagManager.ExternalDB
                 ImportExport = false,
                 Remember = ParameterRememberOption.None
             };
-            Params = new Entities.Parameter[] { param_move_date, param_pic_from, param_pic_to, param_vendor_dec, param_third_party_authority, param_third_party_firstname, param_third_party_surname };
+            Params = new Parameter[] { param_move_date, param_pic_from, param_pic_to, param_vendor_dec, param_third_party_authority, param_third_party_firstname, param_third_party_surname, third_party_disclaimer, param_third_party_disclaimer };
         }
 
         /// <summary>
@@ -43,9 +42,10 @@ namespace TagManager.ExternalDB
 
         protected override bool load_instance()
         {
-            // Runs only in debug builds; release builds do not validate the fixed destination
-            // value.
-            Debug.Assert(param_pic_to.ValidateInput("deceased"));
+            // The fixed destination is set here, after LoadData copied the entered values, so it
+            // also goes into the instance that the base builds the request from.
+            param_pic_to.ValidateInput("deceased");
+            InstanceData.ParamValues[param_pic_to.Name] = param_pic_to.InputValue;
 
             if (base.load_instance())
             {

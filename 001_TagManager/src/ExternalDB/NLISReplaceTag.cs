@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using TagManager.Entities;
+using RFIDTag = GarlaFen.RFIDTag;
 
 namespace TagManager.ExternalDB
 {
@@ -137,7 +138,7 @@ namespace TagManager.ExternalDB
             return true;
         }
 
-        public override bool Submit()
+        protected override bool submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);

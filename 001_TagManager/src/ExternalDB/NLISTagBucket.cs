@@ -160,7 +160,7 @@ namespace TagManager.ExternalDB
             return user_type == NLIS.NLISUserType.Producer || user_type == NLIS.NLISUserType.Processor;
         }
 
-        public override bool Submit()
+        protected override bool submit()
         {
             this.send_message("Uploading...");
             this.send_progress(0, -1);
@@ -206,7 +206,8 @@ namespace TagManager.ExternalDB
             XmlNodeList soapNodeList = soapDoc.GetElementsByTagName("nlis:report-results-grp");
             if (soapNodeList.Count > 0)
             {
-                FrmMain.Instance.TagGrid.ClearTagsGrid(true, true);
+                // Submit runs on a worker thread, so the grid is cleared on the UI thread.
+                FrmMain.Instance.Invoke(new Action(() => FrmMain.Instance.TagGrid.ClearTagsGrid(true, true)));
                 // Each child of the first results group is one device record, indexed by n below.
                 soapNodeList = soapNodeList.Item(0).ChildNodes;
                 int nodeCount = soapNodeList.Count;

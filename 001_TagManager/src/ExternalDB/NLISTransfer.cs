@@ -24,6 +24,11 @@ namespace TagManager.ExternalDB
         /// </summary>
         private MemoryStream xmldoc_memory;
 
+        /// <summary>
+        /// The tags in the order load_instance wrote them, which is the order of the results.
+        /// </summary>
+        private List<TagRead> sent_tags;
+
         private class VendorTags : Dictionary<string /*vendor dec*/, List<TagRead>>
         {
             public IEnumerable<string> VendorDecs { get { return this.Keys; } }
@@ -268,6 +273,7 @@ namespace TagManager.ExternalDB
             string pic2 = null;
             
             BuyerSellerTags sorted_tags = this.sort_tags();
+            this.sent_tags = new List<TagRead>();
 
             this.xmldoc_memory = new MemoryStream();
             XmlTextWriter xmldoc = new XmlTextWriter(this.xmldoc_memory, System.Text.Encoding.UTF8);
@@ -321,6 +327,7 @@ namespace TagManager.ExternalDB
                             // The stored long is cast back to RFIDTag so that it is written in
                             // that type's text form.
                             xmldoc.WriteElementString("nlis:rfid", ((GarlaFen.RFIDTag)tag.RFID).ToString());
+                            this.sent_tags.Add(tag);
                         }
                         
                         xmldoc.WriteEndElement();
@@ -394,7 +401,7 @@ namespace TagManager.ExternalDB
             return tags;
         }
 
-        public override bool Submit()
+        protected override bool submit()
         {
             this.send_message("Uploading...");
             this.send_progress(0, -1);
@@ -424,9 +431,9 @@ namespace TagManager.ExternalDB
             soapReader.XmlResolver = null;
             XmlDocument soapDoc = new XmlDocument();
             soapDoc.Load(soapReader);
-            // Results groups are matched to InstanceData.Tags by position. The nth group's
-            // messages go to the nth tag, so the groups are taken to follow the tag list in order
-            // and number.
+            // Results groups are matched by position to the tags in the order they were sent, which
+            // differs from InstanceData.Tags once the tags were grouped by buyer, seller and vendor
+            // declaration. The nth group's messages go to the nth tag sent.
             int tag_pos = 0;
             XmlNodeList soapNodeList;
             if (this.Database.NLIS_UserType == NLIS.NLISUserType.ThirdParty)
@@ -457,7 +464,7 @@ namespace TagManager.ExternalDB
                             {
                                 if (messageNode.Name == "nlis:text")
                                 {
-                                    this.InstanceData.Tags[tag_pos].FieldData.Add(messageNode.InnerText);
+                                    this.sent_tags[tag_pos].FieldData.Add(messageNode.InnerText);
                                 }
                             }
                         }
