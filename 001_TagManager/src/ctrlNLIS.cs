@@ -28,7 +28,7 @@ namespace TagManager
 
         private void ctrlNLIS_Load(object sender, EventArgs e)
         {
-            frmMain.Instance.TagGrid.TagsChanged += new EventHandler(Instance_TagsChanged);
+            FrmMain.Instance.TagGrid.TagsChanged += new EventHandler(Instance_TagsChanged);
             parameters.InputChanged += new EventHandler(parameters_InputChanged);
         }
 
@@ -38,13 +38,13 @@ namespace TagManager
 
             change_step(0);
 
-            if (frmMain.Instance.TagGrid.TagCount(true) > 0)
+            if (FrmMain.Instance.TagGrid.TagCount(true) > 0)
             {
                 // Answering No clears the tags already in the grid, while Yes keeps them for the
                 // new transaction.
                 if (MessageBox.Show(Resource_Labels.ctrlNLIS_Loaded_msg, Resource_Labels.NLIS, MessageBoxButtons.YesNo) == DialogResult.No)
                 {
-                    frmMain.Instance.TagGrid.ClearTagsGrid(true, true);
+                    FrmMain.Instance.TagGrid.ClearTagsGrid(true, true);
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace TagManager
             }
             else if (step == 2 || step == 3)
             {
-                transaction.MatchColumnNames(frmMain.Instance.TagGrid.GetColumnNames(true));
+                transaction.MatchColumnNames(FrmMain.Instance.TagGrid.GetColumnNames(true));
                 parameters.RefreshDisplay();
 
                 check_tag_only_parameters();
@@ -171,16 +171,16 @@ namespace TagManager
                     lblTitle.Text = Resource_Labels.ctrlNLIS_enter_step_Transaction;
                     lblTransactionName.Text = "";
 
-                    frmMain.Instance.DisplayTagWorkspace(false, true);
+                    FrmMain.Instance.DisplayTagWorkspace(false, true);
 
                     LoadTransactions(ExternalDatabaseManager.Instance.CurrentDatabase);
                     // Caps the height at half the main window while choosing a transaction.
-                    this.MaximumSize = new Size(2000, frmMain.Instance.Height / 2);
+                    this.MaximumSize = new Size(2000, FrmMain.Instance.Height / 2);
                     break;
 
                 case 1: // select tags
                     lblTitle.Text = Resource_Labels.ctrlNLIS_enter_step_Select_Tags;
-                    frmMain.Instance.DisplayTagWorkspace(true, true);
+                    FrmMain.Instance.DisplayTagWorkspace(true, true);
                     openTags1.LoadFileLists();
 
                     // Picks up the list selection only when coming from step 0. Transactions that
@@ -192,7 +192,7 @@ namespace TagManager
 
                         if (!transaction.UsesTags)
                         {
-                            frmMain.Instance.TagGrid.ClearTagsGrid(true, true);
+                            FrmMain.Instance.TagGrid.ClearTagsGrid(true, true);
                             change_step(2);
                             return false;
                         }
@@ -206,13 +206,13 @@ namespace TagManager
                     {
                         // Details need at least one tag when the transaction uses tags, otherwise
                         // the user is sent back to tag selection.
-                        if (transaction.UsesTags && frmMain.Instance.TagGrid.TagCount(true) < 1)
+                        if (transaction.UsesTags && FrmMain.Instance.TagGrid.TagCount(true) < 1)
                         {
                             change_step(1);
                             return false;
                         }
 
-                        transaction.MatchColumnNames(frmMain.Instance.TagGrid.GetColumnNames(true));
+                        transaction.MatchColumnNames(FrmMain.Instance.TagGrid.GetColumnNames(true));
                         parameters.RefreshDisplay();
 
                         check_tag_only_parameters();
@@ -220,7 +220,7 @@ namespace TagManager
 
                     // The tag grid is shown only when some parameter is mapped to a grid column
                     // (Column >= 0).
-                    frmMain.Instance.DisplayTagWorkspace(transaction.Params.Where(x => x.Column >= 0).Count() > 0, true);
+                    FrmMain.Instance.DisplayTagWorkspace(transaction.Params.Where(x => x.Column >= 0).Count() > 0, true);
                     break;
 
                 case 3: // confirm submission
@@ -248,7 +248,7 @@ namespace TagManager
 
                     lblTitle.Text = Resource_Labels.ctrlNLIS_change_step_Submit;
 
-                    frmMain.Instance.DisplayTagWorkspace(false, true);
+                    FrmMain.Instance.DisplayTagWorkspace(false, true);
 
                     lblSummary.Text = Resource_Labels.ctrlNLIS_enter_step_You_are_about_to_perform_ + database.Name + " " + transaction.SummaryText + "\r\n\r\n" + Resource_Labels.ctrlNLIS_enter_step_Click_Submit_to_continue_;
                     chkSave.Visible = true;
@@ -260,7 +260,7 @@ namespace TagManager
                     // The thread starts only when arriving from the confirm step.
                     if (step < 4)
                     {
-                        frmMain.Instance.DisplayTagWorkspace(true, true);
+                        FrmMain.Instance.DisplayTagWorkspace(true, true);
                         begin_transaction(chkSave.Checked);
                     }
 
@@ -298,7 +298,7 @@ namespace TagManager
 
                 // step 1 - select tags
                 case 1:
-                    if (frmMain.Instance.TagGrid.TagCount(true) > 0)
+                    if (FrmMain.Instance.TagGrid.TagCount(true) > 0)
                     {
                         return true;
                     }
@@ -375,16 +375,16 @@ namespace TagManager
 
         private void openTags1_TagFileSelected(object sender, TagGroupSelectEventArgs e)
         {
-            frmMain.Instance.TagGrid.LoadTags(e.File, false);
+            FrmMain.Instance.TagGrid.LoadTags(e.File, false);
             update_navigation_options();
         }
 
         private void load_transaction_data()
         {
-            TagManager.Entities.TagGroup tg = frmMain.Instance.TagGrid.GetTags(true, null, false);
+            TagManager.Entities.TagGroup tg = FrmMain.Instance.TagGrid.GetTags(true, null, false);
             transaction.LoadData(tg.Tags.ToArray());
 
-            frmMain.Instance.TagGrid.LoadTags(transaction.InstanceData, true);
+            FrmMain.Instance.TagGrid.LoadTags(transaction.InstanceData, true);
         }
 
         private void parameters_InputChanged(object sender, EventArgs e)
@@ -404,7 +404,7 @@ namespace TagManager
                 {
                     if (p.Column < 0)
                     {
-                        int col = frmMain.Instance.TagGrid.AddTagsField(p.Name);
+                        int col = FrmMain.Instance.TagGrid.AddTagsField(p.Name);
                         p.AssignColumn(col);
                         missing.Add(p);
                     }
@@ -420,7 +420,7 @@ namespace TagManager
                 }
 
                 MessageBox.Show(msg, transaction.DisplayedName);
-                frmMain.Instance.DisplayTagWorkspace(true, true);
+                FrmMain.Instance.DisplayTagWorkspace(true, true);
             }
         }
 
@@ -512,7 +512,7 @@ namespace TagManager
             }
             else
             {
-                frmMain.Instance.TagGrid.LoadTags(transaction.InstanceData, true);
+                FrmMain.Instance.TagGrid.LoadTags(transaction.InstanceData, true);
                 lblSummary.Text = transaction.SummaryText;
 
                 if (save_for_later)
@@ -550,7 +550,7 @@ namespace TagManager
 
         private void print_report()
         {
-            frmMain.Instance.PrintWorkspace(transaction.InstanceData);
+            FrmMain.Instance.PrintWorkspace(transaction.InstanceData);
         }
 
         /*** Events ***/

@@ -396,6 +396,10 @@ namespace TagManager
             listTransactions.Clear();
             imagesTransaction.Images.Clear();
 
+            // With no current registry (region not Australia or New Zealand) the list stays empty.
+            if (database == null)
+                return;
+
             foreach (var transaction in database.Transactions)
             {
                 if (transaction.IsVisible())
@@ -524,20 +528,40 @@ namespace TagManager
             {
                 msgbox.SetText(Resource_Labels.Saving___);
                 msgbox.SetMode(false, true);
-                t_thread = new Thread(save_transaction_thread);
+                t_thread = new Thread(() => run_worker(save_transaction_thread));
             }
             else
             {
                 msgbox.SetMode(true, false);
+                // The transaction objects live as long as their database, so the handlers of an
+                // earlier submit are removed before they are added again.
+                transaction.Message -= transaction_Message;
+                transaction.Progress -= transaction_Progress;
                 transaction.Message += new EventHandler<StatusEventArgs>(transaction_Message);
                 transaction.Progress += new EventHandler<ProgressEventArgs>(transaction_Progress);
-                t_thread = new Thread(transaction_thread);
+                t_thread = new Thread(() => run_worker(transaction_thread));
             }
             
             // Set before Start so the value is in place before the worker can finish and call
             // transaction_complete.
             save_for_later = save_only;
             t_thread.Start();
+        }
+
+        /// <summary>
+        /// An exception left on the worker thread would end the program (e.g. a reply that is not
+        /// the expected XML), so it ends the run as failed and its message is shown.
+        /// </summary>
+        private void run_worker(ThreadStart work)
+        {
+            try
+            {
+                work();
+            }
+            catch (Exception e)
+            {
+                transaction_complete(false, e.Message);
+            }
         }
 
         private void transaction_Progress(object sender, ProgressEventArgs e)
@@ -583,13 +607,16 @@ namespace TagManager
             transaction_complete(successful);
         }
 
-        private void transaction_complete(bool successful)
+        /// <summary>
+        /// error is the message of an exception that stopped the worker, or null.
+        /// </summary>
+        private void transaction_complete(bool successful, string error = null)
         {
             // Called from the worker thread, so it re-queues itself on the UI thread before
             // touching controls; the thread ends without waiting.
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new System.Action(() => transaction_complete(successful)));
+                this.BeginInvoke(new System.Action(() => transaction_complete(successful, error)));
                 return;
             }
 
@@ -606,6 +633,12 @@ namespace TagManager
             msgbox.SetCloseTimer(1000);
             // Clearing the thread lets Unload succeed again.
             t_thread = null;
+
+            if (error != null)
+            {
+                lblSummary.Text += "\r\n\r\n" + Resource_Labels.Failed + ": " + error;
+                MessageBox.Show(error, database.Name + " " + transaction.DisplayedName);
+            }
 
             // move to the final step
             change_step(this.step + 1);
