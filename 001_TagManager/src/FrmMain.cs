@@ -20,7 +20,6 @@ using System.Threading;
 using System.Data;
 using System.Diagnostics;
 
-using GarlaFen.Helpers;
 using GarlaFen;
 using TagManager.Controls;
 using TagManager.ExternalDB;
@@ -154,11 +153,15 @@ namespace TagManager
             aTimer.Interval = 1000;
             aTimer.Enabled = true;
             // Only device-arrival change events are selected; the watcher raises them on a WMI
-            // thread, and the handler only restarts the timer.
-            WqlEventQuery query = new WqlEventQuery("SELECT * FROM Win32_DeviceChangeEvent WHERE EventType = 2");
-            watcher = new ManagementEventWatcher(query);
-            watcher.EventArrived += new EventArrivedEventHandler(DeviceInsertedEvent);
-            watcher.Start();
+            // thread, and the handler only restarts the timer. Where WMI is missing (Mono) the
+            // start goes on without it: the timer search above still runs.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                WqlEventQuery query = new WqlEventQuery("SELECT * FROM Win32_DeviceChangeEvent WHERE EventType = 2");
+                watcher = new ManagementEventWatcher(query);
+                watcher.EventArrived += new EventArrivedEventHandler(DeviceInsertedEvent);
+                watcher.Start();
+            }
 
             ctrlMenuBar1.MenuItemSelected += OpenSelectedMenuItem;
 
@@ -302,8 +305,8 @@ namespace TagManager
         }
 
         /// <summary>
-        /// The Settings and NlisTransaction pages are tied to an external database; with none
-        /// configured, the stored last page falls back to Reader.
+        /// The Settings, History and both transaction pages are tied to an external database; with
+        /// none configured, the stored last page falls back to Reader.
         /// </summary>
         private void initialise_menu()
         {
@@ -311,7 +314,9 @@ namespace TagManager
             if (ExternalDatabaseManager.Instance.CurrentDatabase == null)
             {
                 if (Settings.Default.MenuLastOpen == (int)CtrlMenuBar.MenuItem.Settings 
-                    || Settings.Default.MenuLastOpen == (int)CtrlMenuBar.MenuItem.NlisTransaction)
+                    || Settings.Default.MenuLastOpen == (int)CtrlMenuBar.MenuItem.NlisTransaction
+                    || Settings.Default.MenuLastOpen == (int)CtrlMenuBar.MenuItem.NaitTransactions
+                    || Settings.Default.MenuLastOpen == (int)CtrlMenuBar.MenuItem.History)
                 {
                     Settings.Default.MenuLastOpen = (int)CtrlMenuBar.MenuItem.Reader;
                 }
@@ -443,9 +448,9 @@ namespace TagManager
             var readers = new IList<string>[] {
                 ReaderCom.AvailableConnections(),
                 ReaderBluetooth.AvailableConnections(),
-                AllflexLprUSB.AvailableConnections(),
-                AllflexRS420USB.AvailableConnections(),
-                AllflexRS420PlusUSB.AvailableConnections(),
+                ValbelioLprUSB.AvailableConnections(),
+                ValbelioRS420USB.AvailableConnections(),
+                ValbelioRS420PlusUSB.AvailableConnections(),
                 ReaderOthers.AvailableConnections()
             };
             // Every item starts disabled. The Enabled flag then marks whether a group has already
@@ -491,13 +496,13 @@ namespace TagManager
             string reader = e.ClickedItem.Text;
             connect_window.Show();
             connect_window.BringToFront();
-            if (AllflexLprUSB.IsPortTypeAllflexUSB(reader))
+            if (ValbelioLprUSB.IsPortTypeValbelioUSB(reader))
             {
-                connect_window.StartConnection(new AllflexLprUSB(e.ClickedItem.Text));
+                connect_window.StartConnection(new ValbelioLprUSB(e.ClickedItem.Text));
             }
-            else if (AllflexRS420USB.IsPortTypeAllflexUSB(reader))
+            else if (ValbelioRS420USB.IsPortTypeValbelioUSB(reader))
             {
-                connect_window.StartConnection(new AllflexRS420USB(e.ClickedItem.Text));
+                connect_window.StartConnection(new ValbelioRS420USB(e.ClickedItem.Text));
             }
             else
             {
@@ -513,20 +518,20 @@ namespace TagManager
         }
 
         /// <summary>
-        /// Any USB entry that the LPR test does not recognise is opened as AllflexRS420USB.
+        /// Any USB entry that the LPR test does not recognise is opened as ValbelioRS420USB.
         /// </summary>
         private void menuConnectUSB_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             string reader = e.ClickedItem.Text;
             connect_window.Show();
             connect_window.BringToFront();
-            if (AllflexLprUSB.IsPortTypeAllflexUSB(reader))
+            if (ValbelioLprUSB.IsPortTypeValbelioUSB(reader))
             {
-                connect_window.StartConnection(new AllflexLprUSB(e.ClickedItem.Text));
+                connect_window.StartConnection(new ValbelioLprUSB(e.ClickedItem.Text));
             }
             else
             {
-                connect_window.StartConnection(new AllflexRS420USB(e.ClickedItem.Text));
+                connect_window.StartConnection(new ValbelioRS420USB(e.ClickedItem.Text));
             }
         }
 
@@ -583,7 +588,7 @@ namespace TagManager
             // with no argument, then the label and status are restored on success.
             if (r9.RemoteConnected)
             {
-                if (r9.RemoteConnect())
+                if (r9.RemoteConnect(null))
                 {
                     MessageBox.Show(Resource_Labels.Remote_address_disconnected);
                     menuRemoteConnectAddress.Text = Resource_Labels.Remote_connect;
@@ -746,7 +751,15 @@ namespace TagManager
         //Menu event to start the remote support tool
         private void helpTeamViewer_Click(object sender, EventArgs e)
         {
-            Process.Start("TeamViewerQS_en.exe");
+            // The tool exists only in a Windows install; a missing file is reported, not fatal.
+            try
+            {
+                Process.Start("TeamViewerQS_en.exe");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, Resource_Labels.Error_opening_file + "TeamViewerQS_en.exe : " + ex.Message, Resource_Labels.Error);
+            }
         }
 
         //Menu event handler to re-install drivers
@@ -920,7 +933,15 @@ namespace TagManager
                 s.UserValues.Add(printdialog.PrinterSettings.PrinterName);
                 DatabaseManager.Instance.SaveParameterValues(s);
                 printdoc.PrinterSettings = printdialog.PrinterSettings;
-                printdoc.Print();
+                // With no printer installed Print throws; the user is told and the program goes on.
+                try
+                {
+                    printdoc.Print();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, ex.Message, Resource_Labels.Print);
+                }
             }
         }
 
@@ -1229,21 +1250,23 @@ namespace TagManager
             return count2;
         }
         /// <summary>
-        /// Maps reader tag formats to the printed type. Formats 03, 60 and 61 print as "FDX", while
-        /// 01 and unknown print as "HDX". Any other value returns null, and that cell is left
-        /// blank.
+        /// Maps tag types to the printed type. The grid's FDX and reader formats 03, 60 and 61 print
+        /// as "FDX", while the grid's HDX and HDXIND, format 01 and unknown print as "HDX". Any other
+        /// value returns null, and that cell is left blank.
         /// </summary>
         string TagTypeToString(GarlaFen.eTagType type)
         {
             string typestr = null;
             switch (type)
             {
+                case eTagType.FDX:
                 case eTagType.Format03FDXB:
-                case eTagType.Format60Allflex:
                 case eTagType.Format61Avid:
                     typestr = "FDX";
                     break;
 
+                case eTagType.HDX:
+                case eTagType.HDXIND:
                 case eTagType.Format01FDXA:
                 case eTagType.FormatUnknown:
                     typestr = "HDX";
@@ -1254,7 +1277,7 @@ namespace TagManager
 
         /// <summary>
         /// Builds the cells in print-column order: count, selected flag, formatted tag number,
-        /// timestamp, tag type, then each extra field.
+        /// lookup value, timestamp, tag type, then each extra field.
         /// </summary>
         private string[] tag_row_to_cells(int count, GridTagRead tag)
         {
@@ -1265,6 +1288,7 @@ namespace TagManager
             // settings.
             RFIDTag rfidtag = (RFIDTag)tag.RFID;
             lst.Add(rfidtag.ToString(Settings.Default.Tag_Display_Format));
+            lst.Add(_tagGridModel.GetLookupValue(tag));
             // A missing timestamp prints as an empty cell.
             lst.Add(tag.Timestamp.HasValue ? tag.Timestamp.ToString() : "");
             lst.Add(TagTypeToString(tag.TagType));

@@ -15,9 +15,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using GarlaFen;
-using TagManager.DbUtils.DbModel;
 using TagManager.Entities;
-using TagManager.Utilities;
 
 namespace TagManager.Controls
 {
@@ -293,6 +291,15 @@ namespace TagManager.Controls
 
             group_table.Table.CellFormatting += dataGridView1_CellFormatting;
 
+            // A row typed into the new-row line starts ticked and stamped, as AddManualTag does, so
+            // later casts of its Checked and Timestamp cells never meet DBNull.
+            group_table.Table.DefaultValuesNeeded += (s, e) =>
+            {
+                e.Row.Cells[TagGridModel.Index].Value = tagsData.Rows.Count + 1;
+                e.Row.Cells[TagGridModel.Select].Value = true;
+                e.Row.Cells[TagGridModel.Timestamp].Value = DateTime.Now;
+            };
+
             // A second MouseClick handler: a click with any button clears the selections in the
             // other groups, while CellMouseClick handles only right clicks.
             group_table.Table.MouseClick += (s, e) => selectionChanged(group_table.Table);
@@ -354,7 +361,7 @@ namespace TagManager.Controls
         /// Compares formatted text, so re-entering the same text is never checked. A changed date
         /// cell that DateTime.TryParse rejects, e.g. "abc", is reverted. RFID and tag-type cells
         /// are reverted when RFIDTag.FromString yields RFIDTag.Empty or TagTypeFromString yields
-        /// eTagType.Default.
+        /// eTagType.INVALID.
         /// </summary>
         void ValidateUserInput(object sender, DataGridViewCellValidatingEventArgs e)
         {
@@ -383,7 +390,7 @@ namespace TagManager.Controls
                 }
 
                 if (_tagGridModel.headerDataTable.Columns[e.ColumnIndex].ColumnName == TagGridModel.TagType 
-                    && TagGridModel.TagTypeFromString(newValue) == eTagType.Default)  // If this is a TagType and not a TagType
+                    && TagGridModel.TagTypeFromString(newValue) == eTagType.INVALID)  // If this is a TagType and not a TagType
                 {
                     e.Cancel = true;
                     dgv.CancelEdit();
@@ -503,8 +510,43 @@ namespace TagManager.Controls
             }
         }
 
+        /// <summary>
+        /// Removes the clicked row from its group's table; the table's RowDeleted handler then
+        /// renumbers the rest. The new-row line holds no data row and is left alone.
+        /// </summary>
         private void deleteRow(DataGridView dgv, int row)
         {
+            if (dgv.Rows[row].IsNewRow)
+                return;
+            DataRow r = ((DataRowView)dgv.Rows[row].DataBoundItem).Row;
+            r.Table.Rows.Remove(r);
+        }
+
+        /// <summary>
+        /// Ticks every row of the given tables, the model's Select column.
+        /// </summary>
+        private void selectRows(IEnumerable<DataTable> tables)
+        {
+            foreach (DataTable table in tables)
+            {
+                foreach (DataRow r in table.Rows)
+                {
+                    r[TagGridModel.Select] = true;
+                }
+            }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Prompts for the field whose latest stored value the Lookup column shows.
+        /// </summary>
+        private void replaceLookup()
+        {
+            FrmInputBox n = new FrmInputBox(Resource_Labels.Column_Lookup, Resource_Labels.Data_to_lookup_, null);
+            if (n.ShowDialog() == DialogResult.OK)
+            {
+                _tagGridModel.SetLookupField(n.Response);
+            }
         }
 
         /// <summary>
@@ -522,6 +564,7 @@ namespace TagManager.Controls
                 m.MenuItems.Add(mi);
 
                 mi = new MenuItem("Replace Lookup...");
+                mi.Click += (se, ev) => replaceLookup();
                 m.MenuItems.Add(mi);
 
                 var index = e.ColumnIndex;
@@ -593,9 +636,11 @@ namespace TagManager.Controls
                 m.MenuItems.Add("-");
 
                 mi = new MenuItem("Select group");
+                mi.Click += (se, ev) => selectRows(new DataTable[] { (DataTable)dgv.DataSource });
                 m.MenuItems.Add(mi);
 
                 mi = new MenuItem("Select all");
+                mi.Click += (se, ev) => selectRows(_tagGridModel._gridTableData.Values);
                 m.MenuItems.Add(mi);
 
                 // Shown at the click point, which is already in this grid's client coordinates.

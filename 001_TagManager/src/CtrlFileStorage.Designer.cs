@@ -1,6 +1,6 @@
 namespace TagManager
 {
-    partial class ctrlFileStorage
+    partial class CtrlFileStorage
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -17,7 +17,7 @@ namespace TagManager
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ctrlFileStorage));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CtrlFileStorage));
             this.btnOpen = new System.Windows.Forms.Button();
             this.listBox1 = new System.Windows.Forms.ListBox();
             this.btnImport = new System.Windows.Forms.Button();
@@ -54,7 +54,7 @@ namespace TagManager
             this.btnSave.UseVisualStyleBackColor = true;
             this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
             // 
-            // ctrlFileStorage
+            // CtrlFileStorage
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
@@ -62,7 +62,7 @@ namespace TagManager
             this.Controls.Add(this.btnImport);
             this.Controls.Add(this.listBox1);
             this.Controls.Add(this.btnOpen);
-            this.Name = "ctrlFileStorage";
+            this.Name = "CtrlFileStorage";
             this.ResumeLayout(false);
             this.PerformLayout();
         }

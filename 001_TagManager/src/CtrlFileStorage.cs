@@ -4,13 +4,12 @@ using System.Linq;
 using System.IO;
 using System.Windows.Forms;
 using System.Threading;
-using Win32Interface;
 using TagManager.Entities;
 using System.Diagnostics;
 
 namespace TagManager
 {
-    public partial class ctrlFileStorage : UserControl,ITagManagerForm
+    public partial class CtrlFileStorage : UserControl,ITagManagerForm
     {
         #region Member variables
 
@@ -20,14 +19,14 @@ namespace TagManager
 
         #endregion
 
-        public ctrlFileStorage()
+        public CtrlFileStorage()
         {
             InitializeComponent();
         }
 
         public void Loaded()
         {
-            frmMain.Instance.DisplayTagWorkspace(true, true);
+            FrmMain.Instance.DisplayTagWorkspace(true, true);
 
             // The history is reloaded from FileStorage each time the panel is shown, replacing any
             // in-memory changes.
@@ -62,19 +61,19 @@ namespace TagManager
         public void Save()
         {
             // Stop before RemoveEmptyColumns so an empty grid is left unchanged.
-            if (frmMain.Instance.TagGrid.TagCount(true) < 1)
+            if (FrmMain.Instance.TagGrid.TagCount(true) < 1)
             {
                 MessageBox.Show(Resource_Labels.Excel_msg3, Resource_Labels.Export);
                 return;
             }
 
             // Remove empty data columns prior saving
-            frmMain.Instance.TagGrid.RemoveEmptyColumns(true);
+            FrmMain.Instance.TagGrid.RemoveEmptyColumns(true);
 
             // Handle possible multiple sessions
-            if (frmMain.Instance.TagGrid.GroupCount() > 1)
+            if (FrmMain.Instance.TagGrid.GroupCount() > 1)
             {
-                var files = frmMain.Instance.TagGrid.GetTagGroups(true, null, true);
+                var files = FrmMain.Instance.TagGrid.GetTagGroups(true, null, true);
                 using (frmMultiFileSave fmf = new frmMultiFileSave())
                 {
                     fmf.LoadFiles(files);
@@ -104,7 +103,7 @@ namespace TagManager
                                 {
                                     // Built with Select over the same array, so filenames[i]
                                     // always belongs to files[i].
-                                    var filenames = files.Select(x => fbd.SelectedPath + "\\" + fmf.GetFilename(x)).ToArray();
+                                    var filenames = files.Select(x => Path.Combine(fbd.SelectedPath, fmf.GetFilename(x))).ToArray();
                                     save_files(files, filenames);
                                 }
                             }
@@ -123,7 +122,7 @@ namespace TagManager
 
                     if (sfd.ShowDialog(this) == DialogResult.OK)
                     {
-                        save_file(frmMain.Instance.TagGrid.GetTags(true, null, true), sfd.FileName);
+                        save_file(FrmMain.Instance.TagGrid.GetTags(true, null, true), sfd.FileName);
                     }
                 }
             }
@@ -330,8 +329,8 @@ namespace TagManager
             {
                 // Clear the grid once, before loading every group, so a multi-session file
                 // replaces the old readings instead of adding to them.
-                frmMain.Instance.TagGrid.ClearTagsGrid(true, true);
-                foreach (TagGroup f in file) frmMain.Instance.TagGrid.LoadTags(f, false);
+                FrmMain.Instance.TagGrid.ClearTagsGrid(true, true);
+                foreach (TagGroup f in file) FrmMain.Instance.TagGrid.LoadTags(f, false);
 
                 FileStorage.AddRecentFile(filename);
                 // Saved files go to the front of the history, but imported files are added at the
