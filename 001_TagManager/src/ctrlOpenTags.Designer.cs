@@ -240,7 +240,10 @@ namespace TagManager
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            this.imageList1.Images.AddRange(new System.Drawing.Image[] {
+            ((System.Drawing.Image)(resources.GetObject("imageList1.Images"))),
+            ((System.Drawing.Image)(resources.GetObject("imageList1.Images1"))),
+            ((System.Drawing.Image)(resources.GetObject("imageList1.Images2")))});
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "filing-cabinet-64.png");
             this.imageList1.Images.SetKeyName(1, "notepad-64.png");
