@@ -1250,8 +1250,8 @@ namespace TagManager
             return count2;
         }
         /// <summary>
-        /// Maps tag types to the printed type. The grid's FDX and reader formats 03, 60 and 61 print
-        /// as "FDX", while the grid's HDX and HDXIND, format 01 and unknown print as "HDX". Any other
+        /// Maps tag types to the printed type. The grid's FDX and reader formats 03 and 61 print as
+        /// "FDX", while the grid's HDX and HDXIND, format 01 and unknown print as "HDX". Any other
         /// value returns null, and that cell is left blank.
         /// </summary>
         string TagTypeToString(GarlaFen.eTagType type)

@@ -151,7 +151,7 @@ namespace TagManager
         /// Combines the file descriptor with the downloaded reads into one group, then hands it to
         /// the host before hiding the waiting picture.
         /// </summary>
-        private void reader_download_complete(ReaderFile file, TagRead[] rtags)
+        private void reader_download_complete(ReaderFile file, GarlaFen.TagRead[] rtags)
         {
             if (InvokeRequired)
             {

@@ -103,6 +103,7 @@ namespace TagManager.Controls
         {
             Button b = new Button()
             {
+                Name = item.ToString(),
                 Height = 36,
                 TextAlign = ContentAlignment.MiddleLeft,
                 ImageAlign = ContentAlignment.MiddleRight,

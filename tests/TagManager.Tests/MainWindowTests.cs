@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using TagManager.Controls;
+using TagManager.Entities;
+using TagManager.ExternalDB;
+using Xunit;
+
+namespace TagManager.Tests
+{
+    /// <summary>
+    /// Starts the one main window of this process (in a fresh settings folder and working
+    /// directory) and answers the modal dialogs the tested jobs open: an input box gets
+    /// <see cref="InputText"/>, any other dialog its accept button or Yes.
+    /// </summary>
+    internal static class MainWindow
+    {
+        public static string InputText = "";
+        private static Timer answer;
+
+        public static FrmMain Start()
+        {
+            if (answer == null)
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "tm-mainui-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
+                Directory.SetCurrentDirectory(dir);
+
+                answer = new Timer() { Interval = 200 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        // A dialog whose OK is still disabled (the update check) is left to finish.
+                        if (!f.Modal || f.Controls.Find("okButton", true).Any(b => !b.Enabled)) continue;
+                        if (f is FrmInputBox input) input.Response = InputText;
+                        if (f.AcceptButton != null) f.AcceptButton.PerformClick();
+                        else f.DialogResult = DialogResult.Yes;
+                    }
+                };
+                answer.Start();
+                // The update check at first start asks this machine, not the internet.
+                TagManager.Properties.Settings.Default.Updates_Address = "http://127.0.0.1:9/";
+                FrmMain.Instance.Show();
+            }
+            Application.DoEvents();
+            return FrmMain.Instance;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        public static void Click(string menuItem)
+        {
+            Find<Button>(Find<CtrlMenuBar>(Start(), "ctrlMenuBar1"), menuItem).PerformClick();
+            Application.DoEvents();
+        }
+
+        public static Control Page()
+        {
+            return Find<SplitContainer>(Start(), "splitContainer1").Panel1.Controls.Cast<Control>().Single();
+        }
+    }
+
+    public class MainWindowTests
+    {
+        [Fact]
+        public void MainWindowStartsWithMenuBarAndWorkspace()
+        {
+            FrmMain main = MainWindow.Start();
+
+            Assert.True(main.Visible);
+            Assert.True(MainWindow.Find<CtrlMenuBar>(main, "ctrlMenuBar1").Visible);
+            Assert.True(MainWindow.Find<UserControl1>(main, "userControl11").Visible);
+            Assert.NotNull(main.TagGrid);
+        }
+
+        [Fact]
+        public void MenuItemsSwitchPagesAndSetSelectedRaisesNothing()
+        {
+            MainWindow.Start();
+            CtrlMenuBar bar = MainWindow.Find<CtrlMenuBar>(FrmMain.Instance, "ctrlMenuBar1");
+            int raised = 0;
+            bar.MenuItemSelected += (s, item) => raised++;
+
+            MainWindow.Click("Files");
+            Assert.IsType<CtrlFileStorage>(MainWindow.Page());
+            MainWindow.Click("Database");
+            Assert.IsType<CtrlLocalDatabase>(MainWindow.Page());
+            Assert.Equal(2, raised);
+
+            bar.SetSelectedMenuItem(CtrlMenuBar.MenuItem.Options);
+            Assert.Equal(2, raised);
+            Assert.IsType<CtrlLocalDatabase>(MainWindow.Page());
+        }
+
+        [Fact]
+        public void OptionsRegionChangeReselectsRegistryAndMenu()
+        {
+            MainWindow.Start();
+            MainWindow.Click("Options");
+            ComboBox region = MainWindow.Find<ComboBox>(MainWindow.Page(), "cmbRegion");
+            Button nlis = MainWindow.Find<Button>(FrmMain.Instance, "NlisTransaction");
+
+            region.SelectedIndex = (int)Region_code.Australia;
+            Application.DoEvents();
+            Assert.IsType<NLIS>(ExternalDatabaseManager.Instance.CurrentDatabase);
+            Assert.True(nlis.Visible);
+            Assert.Equal(ExternalDatabaseManager.Instance.CurrentDatabase.Name, nlis.Text);
+
+            region.SelectedIndex = (int)Region_code.Global;
+            Application.DoEvents();
+            Assert.Null(ExternalDatabaseManager.Instance.CurrentDatabase);
+            Assert.False(nlis.Visible);
+        }
+
+        [Fact]
+        public void FilingCabinetSavesOpensAndDeletesWorkspace()
+        {
+            FrmMain main = MainWindow.Start();
+            main.TagGrid.ClearTagsGrid();
+            main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456781, Timestamp = DateTime.Now, FieldData = new[] { "a" } });
+            main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456782, Timestamp = DateTime.Now, FieldData = new[] { "b" } });
+            string name = "cabinet " + Guid.NewGuid().ToString("N");
+
+            MainWindow.InputText = name;
+            main.SaveToDatabase();
+            TagGroup saved = DatabaseManager.Instance.ListTagGroups().Single(g => g.Name == name);
+            Assert.Equal(2, saved.TagCount);
+
+            main.TagGrid.ClearTagsGrid();
+            DataGridView grid = MainWindow.Find<DataGridView>(MainWindow.Page(), "gridGroups");
+            grid.ClearSelection();
+            grid.Rows.Cast<DataGridViewRow>().Single(r => ((TagGroup)r.Tag).Name == name).Selected = true;
+            MainWindow.Find<Button>(MainWindow.Page(), "btnOpen").PerformClick();
+            Assert.Equal(2, main.TagGrid.TagCount(false));
+
+            MainWindow.Find<Button>(MainWindow.Page(), "btnDelete").PerformClick();
+            Assert.DoesNotContain(DatabaseManager.Instance.ListTagGroups(), g => g.Name == name);
+        }
+    }
+}
