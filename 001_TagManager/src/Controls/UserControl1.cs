@@ -291,15 +291,6 @@ namespace TagManager.Controls
 
             group_table.Table.CellFormatting += dataGridView1_CellFormatting;
 
-            // A row typed into the new-row line starts ticked and stamped, as AddManualTag does, so
-            // later casts of its Checked and Timestamp cells never meet DBNull.
-            group_table.Table.DefaultValuesNeeded += (s, e) =>
-            {
-                e.Row.Cells[TagGridModel.Index].Value = tagsData.Rows.Count + 1;
-                e.Row.Cells[TagGridModel.Select].Value = true;
-                e.Row.Cells[TagGridModel.Timestamp].Value = DateTime.Now;
-            };
-
             // A second MouseClick handler: a click with any button clears the selections in the
             // other groups, while CellMouseClick handles only right clicks.
             group_table.Table.MouseClick += (s, e) => selectionChanged(group_table.Table);
@@ -511,15 +502,23 @@ namespace TagManager.Controls
         }
 
         /// <summary>
-        /// Removes the clicked row from its group's table; the table's RowDeleted handler then
-        /// renumbers the rest. The new-row line holds no data row and is left alone.
+        /// Removes the clicked row through the model, by its position in the group's table (the
+        /// grid may be sorted). The new-row line holds no data row and is left alone.
         /// </summary>
         private void deleteRow(DataGridView dgv, int row)
         {
             if (dgv.Rows[row].IsNewRow)
                 return;
             DataRow r = ((DataRowView)dgv.Rows[row].DataBoundItem).Row;
-            r.Table.Rows.Remove(r);
+            foreach (var kvp in _groups)
+            {
+                if (kvp.Value.Table == dgv)
+                {
+                    // The model's TagsChanged rebuilds _groups, so the loop ends here.
+                    _tagGridModel.delete_rows(kvp.Key, new int[] { r.Table.Rows.IndexOf(r) });
+                    return;
+                }
+            }
         }
 
         /// <summary>
