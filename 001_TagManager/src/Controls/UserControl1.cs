@@ -15,9 +15,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using GarlaFen;
-using TagManager.DbUtils.DbModel;
 using TagManager.Entities;
-using TagManager.Utilities;
 
 namespace TagManager.Controls
 {
@@ -354,7 +352,7 @@ namespace TagManager.Controls
         /// Compares formatted text, so re-entering the same text is never checked. A changed date
         /// cell that DateTime.TryParse rejects, e.g. "abc", is reverted. RFID and tag-type cells
         /// are reverted when RFIDTag.FromString yields RFIDTag.Empty or TagTypeFromString yields
-        /// eTagType.Default.
+        /// eTagType.INVALID.
         /// </summary>
         void ValidateUserInput(object sender, DataGridViewCellValidatingEventArgs e)
         {
@@ -383,7 +381,7 @@ namespace TagManager.Controls
                 }
 
                 if (_tagGridModel.headerDataTable.Columns[e.ColumnIndex].ColumnName == TagGridModel.TagType 
-                    && TagGridModel.TagTypeFromString(newValue) == eTagType.Default)  // If this is a TagType and not a TagType
+                    && TagGridModel.TagTypeFromString(newValue) == eTagType.INVALID)  // If this is a TagType and not a TagType
                 {
                     e.Cancel = true;
                     dgv.CancelEdit();
@@ -503,8 +501,51 @@ namespace TagManager.Controls
             }
         }
 
+        /// <summary>
+        /// Removes the clicked row through the model, by its position in the group's table (the
+        /// grid may be sorted). The new-row line holds no data row and is left alone.
+        /// </summary>
         private void deleteRow(DataGridView dgv, int row)
         {
+            if (dgv.Rows[row].IsNewRow)
+                return;
+            DataRow r = ((DataRowView)dgv.Rows[row].DataBoundItem).Row;
+            foreach (var kvp in _groups)
+            {
+                if (kvp.Value.Table == dgv)
+                {
+                    // The model's TagsChanged rebuilds _groups, so the loop ends here.
+                    _tagGridModel.delete_rows(kvp.Key, new int[] { r.Table.Rows.IndexOf(r) });
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Ticks every row of the given tables, the model's Select column.
+        /// </summary>
+        private void selectRows(IEnumerable<DataTable> tables)
+        {
+            foreach (DataTable table in tables)
+            {
+                foreach (DataRow r in table.Rows)
+                {
+                    r[TagGridModel.Select] = true;
+                }
+            }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Prompts for the field whose latest stored value the Lookup column shows.
+        /// </summary>
+        private void replaceLookup()
+        {
+            FrmInputBox n = new FrmInputBox(Resource_Labels.Column_Lookup, Resource_Labels.Data_to_lookup_, null);
+            if (n.ShowDialog() == DialogResult.OK)
+            {
+                _tagGridModel.SetLookupField(n.Response);
+            }
         }
 
         /// <summary>
@@ -522,6 +563,7 @@ namespace TagManager.Controls
                 m.MenuItems.Add(mi);
 
                 mi = new MenuItem("Replace Lookup...");
+                mi.Click += (se, ev) => replaceLookup();
                 m.MenuItems.Add(mi);
 
                 var index = e.ColumnIndex;
@@ -593,9 +635,11 @@ namespace TagManager.Controls
                 m.MenuItems.Add("-");
 
                 mi = new MenuItem("Select group");
+                mi.Click += (se, ev) => selectRows(new DataTable[] { (DataTable)dgv.DataSource });
                 m.MenuItems.Add(mi);
 
                 mi = new MenuItem("Select all");
+                mi.Click += (se, ev) => selectRows(_tagGridModel._gridTableData.Values);
                 m.MenuItems.Add(mi);
 
                 // Shown at the click point, which is already in this grid's client coordinates.
