@@ -166,12 +166,9 @@ namespace TagManager
             }
 
             //if the connection is closed, clear the controls
-            reader.ConnectionClose += delegate(object s, ReaderConnectionChangeEventArgs e)
-            {
-                // A dropped connection empties the screen; ClearControls moves itself onto the UI
-                // thread.
-                ClearControls();
-            };
+            // Removed first so that loading the same reader again doesn't stack handlers.
+            reader.ConnectionClose -= reader_ConnectionClose;
+            reader.ConnectionClose += reader_ConnectionClose;
 
             if (reader is IReaderClock) { groupBox1.Controls.Add(btnReaderClock); }
             if (reader is IReaderProfiles) { groupBox1.Controls.Add(btnProfiles); }
@@ -214,6 +211,13 @@ namespace TagManager
                 // screen.
                 ClearControls();
             }
+        }
+
+        private void reader_ConnectionClose(object s, ReaderConnectionChangeEventArgs e)
+        {
+            // A dropped connection empties the screen; ClearControls moves itself onto the UI
+            // thread.
+            ClearControls();
         }
 
         public bool Unload()
@@ -285,8 +289,9 @@ namespace TagManager
             bool success = false;
             string message = null;
 
-            // Get variable list from reader
-            config_list.Clear();
+            // Get variable list from reader. A new list replaces the null a failed download
+            // left.
+            config_list = new List<ConfigVariable>();
             try
             {
                 config_list.AddRange((reader as IReaderConfig).GetVariables());

@@ -65,6 +65,8 @@ namespace TagManager
 
 		private void LoadPredefinedSettings()
 		{
+			// The groups of an earlier visit are removed, so each visit shows one set.
+			m_PanelPredefined.Controls.Clear();
 			if(reader == null) return;
 			configFormats = reader.GetAvailableFormats();
 			DisplayPredefinedTypes();

@@ -357,7 +357,7 @@ namespace TagManager
             }
             else
             {
-                MessageBox.Show(this, LangManager.GetLabel(Resource_Labels.ReaderDownload_Error) + Environment.NewLine + message, LangManager.GetLabel(Resource_Labels.Download), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, Resource_Labels.ReaderDownload_Error + Environment.NewLine + message, Resource_Labels.Download, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         #endregion
@@ -425,13 +425,24 @@ namespace TagManager
             }
             object session = null;
             // Upload and session comparison run in sequence on one worker thread. CompareSession
-            // gets the object UploadFile returned, or null when the upload threw. It runs after
-            // upload_file_complete has been posted, so it can overlap the list refresh that call
-            // starts.
+            // runs only when the upload returned a session and the reader can compare; it runs
+            // after upload_file_complete has been posted, so it can overlap the list refresh that
+            // call starts. A reader that fails to compare must not end the process from this
+            // thread.
             Action AsyncCall = delegate ()
             {
                 session = this.upload_file_thread(name, tags_list);
-                uploader.CompareSession(session, action);
+                if (session != null && uploader.CanCompareSessions)
+                {
+                    try
+                    {
+                        uploader.CompareSession(session, action);
+                    }
+                    catch (Exception expt)
+                    {
+                        Console.WriteLine(expt.Message);
+                    }
+                }
             };
 
             Thread t = new Thread(AsyncCall.Invoke);
@@ -559,15 +570,15 @@ namespace TagManager
             if (isBusyState)
                 return;
 
-            // Collects grid row positions and uses them directly as indexes into files; rows are
-            // added in files order, with colID equal to the position.
+            // Collects the selected rows' colID values, the indexes into files, as download does,
+            // so a sorted grid still deletes the chosen sessions.
             int i = 0;
             List<int> del_list = new List<int>();
             for (i = 0; i < gridFileList.RowCount; i++)
             {
                 if (gridFileList.Rows[i].Selected == true)
                 {
-                    del_list.Add(i);
+                    del_list.Add(Convert.ToInt32(gridFileList.Rows[i].Cells["colID"].Value));
                 }
             }
             if (del_list.Count > 0)
@@ -664,7 +675,7 @@ namespace TagManager
             SCR_mode = SCR_Mode.Ignore;
 
             // Support SCR tag scanning in RS-420
-            if ((reader.ProtocolName == "Allflex RS420") &&
+            if ((reader.ProtocolName == "Valbelio RS420") &&
                 (reader.DeviceName == "RS420NFC"))
             {
                 // The user is asked for a mode only when both the protocol and device names match

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.IO;
 using Lannelin.Common.Win32Interface;
 using GarlaFen;
-using Allflex.Tag;
 
 namespace TagManager
 {
@@ -604,7 +603,6 @@ namespace TagManager
         private Label label5;
         private Label label4;
 
-        private Dictionary<EIDTag, EarTag> m_lTagBag = new Dictionary<EIDTag, EarTag>();
 
 
 

@@ -145,7 +145,7 @@ namespace TagManager
       private void listBlutooth_Click(object sender, System.EventArgs e)
       {
           // Column 1 holds the port and column 2 the address. The colons are removed to undo
-          // FormatAddressBluetooth before the address is passed to BluetoothClass.
+          // FormatAddressBluetooth before the address is passed to BlueToothClass.
           this._PortCom = this.listBlutooth.SelectedItems[0].SubItems[this.listBlutooth.Columns[1].Index].Text.Trim();
           this._address = this.listBlutooth.SelectedItems[0].SubItems[this.listBlutooth.Columns[2].Index].Text.Replace(":","");
 
@@ -186,7 +186,7 @@ namespace TagManager
               {
                   // Only queries when the cache is null, which is the case on first load or after
                   // Discovery cleared it.
-                  if (devicenames == null) devicenames = (IList<string>)GarlaFen.BluetoothClass.GetDevicesBluetooth();
+                  if (devicenames == null) devicenames = (IList<string>)GarlaFen.BlueToothClass.GetDevicesBluetooth();
               }
               catch
               {
@@ -221,9 +221,9 @@ namespace TagManager
               }
               break;
             case "pair_device":
-                  if (GarlaFen.BluetoothClass.Pairbluetooth(_address, btpin))
+                  if (GarlaFen.BlueToothClass.Pairbluetooth(_address, btpin))
                 {
-                      if (!GarlaFen.BluetoothClass.Connect(_address))
+                      if (!GarlaFen.BlueToothClass.Connect(_address))
                     {
                         e.Result = 2;
                     }
@@ -234,7 +234,7 @@ namespace TagManager
                   }
                   // The port is looked up whatever the pairing result was. It is only written into
                   // the row when the result is 0.
-                  _PortCom = GarlaFen.BluetoothClass.GetBluetoothSerialPort(_address);
+                  _PortCom = GarlaFen.BlueToothClass.GetBluetoothSerialPort(_address);
                   break;
               
             case "connect_reader":
@@ -312,7 +312,7 @@ namespace TagManager
 
         this.m_buttDisconnect.Enabled = false;
         this.m_buttProtocol.Enabled = false;
-        if (GarlaFen.BluetoothClass.RemoveDevice(_address))
+        if (GarlaFen.BlueToothClass.RemoveDevice(_address))
         {
           // Removing the device that owns the port passed to the constructor also drops the
           // current reader.
@@ -421,7 +421,8 @@ namespace TagManager
         // 
         // m_imageList_Bluetooth
         // 
-        this.m_imageList_Bluetooth.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("m_imageList_Bluetooth.ImageStream")));
+        for (int i = 0; i < 8; i++)
+            this.m_imageList_Bluetooth.Images.Add((System.Drawing.Image)resources.GetObject("m_imageList_Bluetooth.Images" + (i == 0 ? "" : i.ToString())));
         this.m_imageList_Bluetooth.Tag = "0";
         this.m_imageList_Bluetooth.TransparentColor = System.Drawing.Color.Transparent;
         this.m_imageList_Bluetooth.Images.SetKeyName(0, "DownloadTagFromRead.png");

@@ -376,7 +376,8 @@ namespace TagManager
 			// 
 			// imageList1
 			// 
-			this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+			for (int i = 0; i < 4; i++)
+				this.imageList1.Images.Add((System.Drawing.Image)resources.GetObject("imageList1.Images" + (i == 0 ? "" : i.ToString())));
 			this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList1.Images.SetKeyName(0, "11.png");
 			this.imageList1.Images.SetKeyName(1, "10.png");
