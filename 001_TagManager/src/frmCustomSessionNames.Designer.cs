@@ -85,7 +85,7 @@ namespace TagManager
             // imageList1
             // 
             for (int i = 0; i < 4; i++)
-            	this.imageList1.Images.Add((System.Drawing.Image)resources.GetObject("imageList1.Images" + (i == 0 ? "" : i.ToString())));
+                this.imageList1.Images.Add((System.Drawing.Image)resources.GetObject("imageList1.Images" + (i == 0 ? "" : i.ToString())));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "11.png");
             this.imageList1.Images.SetKeyName(1, "10.png");
