@@ -148,11 +148,11 @@ namespace TagManager
         {
             chkEnabled = new CheckBox() { Location = new Point(12, 10), Size = new Size(300, 22), Text = Resource_Labels.Enabled };
             lvLists = new ListView() { Location = new Point(12, 38), Size = new Size(330, 200), View = View.Details, CheckBoxes = true, FullRowSelect = true, MultiSelect = false, HideSelection = false };
-            lvLists.Columns.Add("", 160);
-            lvLists.Columns.Add("", 90);
-            lvLists.Columns.Add("", 60);
+            lvLists.Columns.Add("Name", 160);
+            lvLists.Columns.Add("Short name", 90);
+            lvLists.Columns.Add("Items", 60);
             btnAdd = new Button() { Location = new Point(350, 38), Size = new Size(92, 26), Text = Resource_Labels.Add_ };
-            btnEdit = new Button() { Location = new Point(350, 70), Size = new Size(92, 26), Text = "..." };
+            btnEdit = new Button() { Location = new Point(350, 70), Size = new Size(92, 26), Text = "Edit" };
             btnDelete = new Button() { Location = new Point(350, 102), Size = new Size(92, 26), Text = Resource_Labels.Delete };
             btnOk = new Button() { Location = new Point(252, 248), Size = new Size(92, 26), Text = Resource_Labels.OK };
             btnCancel = new Button() { Location = new Point(350, 248), Size = new Size(92, 26), Text = Resource_Labels.Cancel, DialogResult = DialogResult.Cancel };
