@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Collections.Generic;
 using GarlaFen;
-using GarlaFen.Exceptions;
 
 namespace GarlaFen
 {
@@ -681,9 +680,17 @@ namespace GarlaFen
         }
 
 
+        /// <summary>
+        /// These readers have no notion of a current file, so null is returned.
+        /// </summary>
+        public override object CurrentFileID() { return null; }
+
+        /// <summary>
+        /// These readers have no compare mode; false tells the caller nothing was started.
+        /// </summary>
         public bool CompareSession(object file_id, CompareAction alert)
         {
-            throw new Exception("CompareSession");
+            return false;
         }
 
         /// <summary>
