@@ -33,7 +33,8 @@ namespace TagManager
 
             // One keeps only the latest value. Multiple keeps a history with the most recent
             // first: equal entries are removed, the value goes to the front and the list is cut to
-            // ten. Example: ["b","a"] after saving "a" becomes ["a","b"].
+            // ten. Example: ["b","a"] after saving "a" becomes ["a","b"]. The history is read
+            // back in plain text, so stored passwords are encrypted once, not again.
             if (param.Remember == ExternalDB.ParameterRememberOption.One)
             {
                 pvals.UserValues.Clear();
@@ -41,7 +42,7 @@ namespace TagManager
             }
             else if (param.Remember == ExternalDB.ParameterRememberOption.Multiple)
             {
-                List<string> values = new List<string>(pvals.UserValues);
+                List<string> values = new List<string>(LoadValues(param));
                 values.RemoveAll(x => x == value);
                 values.Insert(0, value);
                 while (values.Count > 10)

@@ -146,6 +146,19 @@ namespace TagManager.Tests
         }
 
         [Fact]
+        public void RememberedPasswordsAreStoredEncryptedAndReadBack()
+        {
+            var store = new StoreParametersDB("Core tests");
+            var password = new ExternalDB.Parameter { Name = "Password", Type = ExternalDB.ParameterType.Password, Remember = ExternalDB.ParameterRememberOption.Multiple };
+            store.ReplaceValues(password, new string[0]);
+            store.SaveValue(password, "secret1");
+            store.SaveValue(password, "secret2");
+
+            Assert.Equal(new[] { "secret2", "secret1" }, store.LoadValues(password));
+            Assert.DoesNotContain("secret1", DatabaseManager.Instance.GetParameterValues("Core tests", "Password").UserValues);
+        }
+
+        [Fact]
         public void GridParsesTypedTagTextAndType()
         {
             var model = new TagGridModel(null);
