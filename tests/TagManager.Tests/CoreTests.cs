@@ -34,9 +34,17 @@ namespace TagManager.Tests
             return Path.Combine(Path.GetTempPath(), "core-" + Guid.NewGuid().ToString("N") + ext);
         }
 
+        /// <summary>The model's busy box, without centring itself on the main window (which would build it).</summary>
+        class BusyBox : MsgBoxProgress
+        {
+            public BusyBox() : base("Tag Workspace", "", true) { }
+            protected override void OnShown(EventArgs e) { }
+        }
+
         /// <summary>LoadTags, answering the duplicate prompt (a modal box) with the given button.</summary>
         static void Load(TagGridModel model, TagGroup file, DialogResult answer = DialogResult.No)
         {
+            typeof(TagGridModel).GetField("msg_box", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(model, new BusyBox());
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = answer; };
             timer.Start();
