@@ -984,6 +984,17 @@ namespace TagManager
             }
         }
 
+        /// <summary>
+        /// Replaces the field whose latest stored value the Lookup column shows, names the column
+        /// after it and fills the column again.
+        /// </summary>
+        public void SetLookupField(string field)
+        {
+            lookup_field = field;
+            RenameTagsField(headerDataTable.Columns.IndexOf(Lookup), field);
+            start_fill_lookup(null, null);
+        }
+
         public string GetLookupValue(TagRead tag)
         {            
                 // Returns the latest stored value of lookup_field for the tag's RFID, or an empty
