@@ -10,6 +10,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
+using GarlaFen;
 using TagManager.ExternalDB;
 using Settings = TagManager.Properties.Settings;
 

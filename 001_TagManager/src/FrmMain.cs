@@ -1355,11 +1355,16 @@ namespace TagManager
 #endregion
         /// <summary>
         /// When the external database changes, the stored last page is checked again, so the next
-        /// start does not open a page that is no longer available.
+        /// start does not open a page that is no longer available, and the lookup column is filled
+        /// from the new database's animal key.
         /// </summary>
         private void ExternalDatabaseChanged(object sender, EventArgs e)
         {
             initialise_menu();
+            // The lookup column follows the new database's animal key.
+            IExternalDatabase database = ExternalDatabaseManager.Instance.CurrentDatabase;
+            if (database != null && database.AnimalIDKey != null)
+                _tagGridModel.SetLookupField(database.AnimalIDKey);
         }
 
         private void open_software_update() {

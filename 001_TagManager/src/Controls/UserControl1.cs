@@ -277,7 +277,9 @@ namespace TagManager.Controls
             // widths come only from the header.
             group_table.Table.RowTemplate.Height = 18;
 
-            //Assign source
+            //Assign source. With a binding context of its own the grid makes its columns at once
+            // (Mono waits for a handle), so the widths and visibilities below find them.
+            group_table.Table.BindingContext = new BindingContext();
             group_table.Table.DataSource = tagsData;
 
             _groups.Add(groupName, group_table);
