@@ -1041,15 +1041,6 @@ namespace TagManager
             return _userFields.Count();
         }
 
-        /// <summary>
-        /// Sets the field whose latest stored value the Lookup column shows, and fills the column.
-        /// </summary>
-        public void SetLookupField(string field)
-        {
-            lookup_field = field;
-            start_fill_lookup(null, null);
-        }
-
         #region Settings
 
         /// <summary>
