@@ -425,23 +425,15 @@ namespace TagManager
             }
             object session = null;
             // Upload and session comparison run in sequence on one worker thread. CompareSession
-            // runs only when the upload returned a session and the reader can compare; it runs
-            // after upload_file_complete has been posted, so it can overlap the list refresh that
-            // call starts. A reader that fails to compare must not end the process from this
-            // thread.
+            // runs only when the upload returned a session and the reader can compare (the dialog
+            // offers an alert only then); it runs after upload_file_complete has been posted, so
+            // it can overlap the list refresh that call starts.
             Action AsyncCall = delegate ()
             {
                 session = this.upload_file_thread(name, tags_list);
                 if (session != null && uploader.CanCompareSessions)
                 {
-                    try
-                    {
-                        uploader.CompareSession(session, action);
-                    }
-                    catch (Exception expt)
-                    {
-                        Console.WriteLine(expt.Message);
-                    }
+                    uploader.CompareSession(session, action);
                 }
             };
 
