@@ -564,10 +564,14 @@ def write_mono_files(directory, com, bt_com, src_config):
         f.write('</values>\n')
     with open(src_config) as f:
         text = f.read()
+    # set_signal (TIOCMGET/TIOCMSET, which a pty rejects) becomes getpid. The entry sits in its
+    # own dllmap placed BEFORE the library's: Mono takes the library of the first matching
+    # dllmap for every function, so inside the library's own dllmap it would send all of
+    # MonoPosixHelper to libc.
     entry = '<dllentry dll="libc.so.6" name="set_signal" target="getpid"/>'
     if entry not in text:
-        text, n = re.subn(r'(<dllmap dll="MonoPosixHelper"[^>]*?)\s*/>',
-                          r'\1>\n\t\t' + entry + '\n\t</dllmap>', text)
+        text, n = re.subn(r'(\s*)(<dllmap dll="MonoPosixHelper"[^>]*?)\s*/>',
+                          r'\1\2>' + entry + r'</dllmap>\1\2 />', text)
         if n != 1:
             sys.exit('no MonoPosixHelper dllmap in ' + src_config)
     config = os.path.join(directory, 'mono-config')
