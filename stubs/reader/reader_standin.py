@@ -113,7 +113,7 @@ def default_variables():
         Variable(331, 'Boolean', 0, 1, bt, 'Bluetooth auto connect', 0),
         Variable(306, 'Enumerate', 0, 1, rec, 'Memory mode', 0, {0: 'Keep', 1: 'Overwrite'}),
         Variable(312, 'Enumerate', 1, 4, rec, 'Compare alert', 4,
-                 {1: 'All tags', 2: 'Found', 3: 'Not found', 4: 'Off'}),
+                 {1: 'Both', 2: 'Found', 3: 'Not found', 4: 'Off'}),
         Variable(313, 'Boolean', 0, 1, rec, 'Timestamp', 1),
         Variable(344, 'Boolean', 0, 1, rec, 'Data entry', 0),
     ]
