@@ -617,6 +617,9 @@ def main():
 
     directory = os.path.abspath(args.dir)
     os.makedirs(directory, exist_ok=True)
+    env_path = os.path.join(directory, 'reader.env')  # written once ready, removed at exit
+    if os.path.exists(env_path):
+        os.unlink(env_path)
     reader = Reader(args)
     links = []
     env_lines = []
@@ -662,7 +665,6 @@ def main():
 
     threading.Thread(target=watch_control, daemon=True).start()
 
-    env_path = os.path.join(directory, 'reader.env')
     with open(env_path, 'w') as f:
         f.write('\n'.join(env_lines + ['cd %s' % directory]) + '\n')
     print('Reader stand-in (%s) ready.' % reader.unit_id)
@@ -684,8 +686,8 @@ def main():
     except KeyboardInterrupt:
         pass
     finally:
-        for path in symlinks:
-            if os.path.islink(path):
+        for path in symlinks + [env_path]:
+            if os.path.lexists(path):
                 os.unlink(path)
 
 
