@@ -509,7 +509,11 @@ class WifiLink(Link):
     def listen_udp(self):
         u = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
         u.setsockopt(socket.SOL_SOCKET, socket.SO_BROADCAST, 1)
-        u.bind(('255.255.255.255', 7755))
+        try:
+            u.bind(('255.255.255.255', 7755))
+        except OSError as e:
+            log('wifi: cannot bind 255.255.255.255:7755 (%s); no broadcast answered' % e)
+            return
         log('wifi: listening for the discovery broadcast on 255.255.255.255:7755')
         while True:
             data, addr = u.recvfrom(1024)
