@@ -114,6 +114,8 @@ namespace TagManager.Tests
             TagRead[] replaced = { Tag("982000000000001", "982000000000011"), Tag("982000000000002", "982000000000012") };
             string replace = Run(Find(nlis, "Tag Replacement"), new[] { "Old RFID" }, replaced, "Date", "2026-03-04");
             Assert.Contains("<nlis:old-rfid>" + ((RFIDTag)Rfid("982000000000012")).ToString() + "</nlis:old-rfid>", replace);
+            // The column bound in the run before is not kept when the grid has no such column.
+            Assert.Throws<Exception>(() => Run(Find(nlis, "Tag Replacement"), new string[0], replaced, "Date", "2026-03-04"));
 
             string bucket = Run(Find(nlis, "Tag Bucket"), new string[0], new TagRead[0], "PIC", "3ABCD007");
             Assert.Contains("<nlis:param>3ABCD007</nlis:param>", bucket);

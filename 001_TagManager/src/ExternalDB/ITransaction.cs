@@ -137,13 +137,13 @@ namespace TagManager.ExternalDB
         }
 
         /// <summary>
-        /// Continues a saved transaction; LoadData then fills the same record, keeping its column
-        /// names.
+        /// Continues a saved transaction; LoadData then fills the same record. The grid shows the
+        /// saved tags, so the parameters are bound to the saved column names.
         /// </summary>
         public void LoadInstance(Transaction saved)
         {
             InstanceData = saved;
-            column_names = null;
+            MatchColumnNames(new List<string>(saved.FieldNames).ToArray());
         }
 
         /// <summary>
