@@ -116,7 +116,7 @@ namespace TagManager.ExternalDB
 
             var query_result_grp = responsedoc.GetElementsByTagName("nlis:query-results-grp");
             // The results group is present only on a successful query; otherwise no rows are
-            // filled and the success count stays 0.
+            // filled, the success count stays 0 and the query counts as failed.
             if (query_result_grp.Count > 0) //no error
             {
                 var beast_results = responsedoc.GetElementsByTagName("nlis:beast-result");
@@ -142,6 +142,14 @@ namespace TagManager.ExternalDB
 
                     i++;
                 }
+            }
+            else
+            {
+                // A failed query, such as a refused login, shows the error's description.
+                SummaryText = DisplayedName + " failed:\r\n";
+                foreach (XmlNode node in responsedoc.GetElementsByTagName("nlis:description"))
+                    SummaryText += node.InnerText + "\r\n";
+                return false;
             }
             // Counts beast-result elements returned, not tags submitted.
             InstanceData.SuccessCount = i;
