@@ -134,6 +134,11 @@ namespace TagManager.ExternalDB
         {
             InstanceData = (Transaction)this;
             column_names = null;
+
+            // Property parameters offer the locations remembered in the registry settings.
+            foreach (Parameter p in Params)
+                if (p.Remember != ParameterRememberOption.None)
+                    p.LoadRememberedValues(Database.GetParameterStore());
         }
 
         /// <summary>
