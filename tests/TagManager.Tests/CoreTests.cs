@@ -181,6 +181,28 @@ namespace TagManager.Tests
         }
 
         [Fact]
+        public void WorkspaceRowsAndUserColumnsAreDeleted()
+        {
+            var model = new TagGridModel(null);
+            model.AddTagsField("Weight");
+            model.AddTagsField("Sex");
+            model.AddTagsField("Note");
+            model.AddTag("Pen", Tag("982 000000000001", "450", "F", ""));
+            model.AddTag("Pen", Tag("982 000000000002", "470", "M", ""));
+            model.AddTag("Pen", Tag("982 000000000003", "480", "F", ""));
+
+            model.delete_rows("Pen", new[] { 0, 2 });
+            model.RemoveUserField(7);
+            model.RemoveEmptyColumns(true);
+
+            TagRead t = model.GetTags(false, null, false).Tags.Single();
+            Assert.Equal(Rfid("982 000000000002"), t.RFID);
+            Assert.Equal(new[] { "Weight" }, model.GetColumnNames(true));
+            Assert.Equal(new[] { "470" }, t.FieldData);
+            Assert.Equal(1, (int)model._gridTableData["Pen"].Rows[0][TagGridModel.Index]);
+        }
+
+        [Fact]
         public void LoadMatchesFileColumnsToUserFieldsByName()
         {
             var model = new TagGridModel(null);
