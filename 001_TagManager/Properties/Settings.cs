@@ -10,10 +10,11 @@ namespace TagManager.Properties {
         }
         
         private void SettingsSavingEventHandler(object sender, global::System.ComponentModel.CancelEventArgs e) {
-            // Mono saves a setting that still holds its default as an empty value, which reads
-            // back as an empty string (an empty Updates_Address or COM_Databits). Such a setting
-            // is saved as its default text instead.
+            // Mono saves a setting that still holds its default, or that was never read, as an
+            // empty value, which reads back as an empty string (an empty Updates_Address or
+            // COM_Databits). Such a setting is saved as its default text instead.
             foreach (global::System.Configuration.SettingsPropertyValue value in this.PropertyValues) {
+                object current = value.PropertyValue;
                 if (value.UsingDefaultValue) {
                     value.SerializedValue = value.Property.DefaultValue;
                 }
