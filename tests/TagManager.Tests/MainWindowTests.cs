@@ -10,8 +10,7 @@ using Xunit;
 namespace TagManager.Tests
 {
     /// <summary>
-    /// Starts the one main window of this process (in a fresh settings folder and working
-    /// directory) and answers the modal dialogs the tested jobs open: an input box gets
+    /// Starts the one main window of this process (in a fresh settings folder) and answers the modal dialogs the tested jobs open: an input box gets
     /// <see cref="InputText"/>, any other dialog its accept button or Yes.
     /// </summary>
     internal static class MainWindow
@@ -26,7 +25,6 @@ namespace TagManager.Tests
                 string dir = Path.Combine(Path.GetTempPath(), "tm-mainui-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
-                Directory.SetCurrentDirectory(dir);
 
                 answer = new Timer() { Interval = 200 };
                 answer.Tick += (s, e) =>
@@ -40,13 +38,37 @@ namespace TagManager.Tests
                         else f.DialogResult = DialogResult.Yes;
                     }
                 };
-                answer.Start();
                 // The update check at first start asks this machine, not the internet.
                 TagManager.Properties.Settings.Default.Updates_Address = "http://127.0.0.1:9/";
-                FrmMain.Instance.Show();
+                Answer(() =>
+                {
+                    FrmMain.Instance.Show();
+                    // Shown opens the update dialog at the first start; it is answered here.
+                    for (int i = 0; i < 10; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(100);
+                    }
+                });
             }
             Application.DoEvents();
             return FrmMain.Instance;
+        }
+
+        /// <summary>
+        /// Runs the action with the dialogs answered; other tests' dialogs are left alone.
+        /// </summary>
+        public static void Answer(Action action)
+        {
+            answer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                answer.Stop();
+            }
         }
 
         public static T Find<T>(Control parent, string name) where T : Control
@@ -128,7 +150,7 @@ namespace TagManager.Tests
             string name = "cabinet " + Guid.NewGuid().ToString("N");
 
             MainWindow.InputText = name;
-            main.SaveToDatabase();
+            MainWindow.Answer(main.SaveToDatabase);
             TagGroup saved = DatabaseManager.Instance.ListTagGroups().Single(g => g.Name == name);
             Assert.Equal(2, saved.TagCount);
 
@@ -136,10 +158,10 @@ namespace TagManager.Tests
             DataGridView grid = MainWindow.Find<DataGridView>(MainWindow.Page(), "gridGroups");
             grid.ClearSelection();
             grid.Rows.Cast<DataGridViewRow>().Single(r => ((TagGroup)r.Tag).Name == name).Selected = true;
-            MainWindow.Find<Button>(MainWindow.Page(), "btnOpen").PerformClick();
+            MainWindow.Answer(MainWindow.Find<Button>(MainWindow.Page(), "btnOpen").PerformClick);
             Assert.Equal(2, main.TagGrid.TagCount(false));
 
-            MainWindow.Find<Button>(MainWindow.Page(), "btnDelete").PerformClick();
+            MainWindow.Answer(MainWindow.Find<Button>(MainWindow.Page(), "btnDelete").PerformClick);
             Assert.DoesNotContain(DatabaseManager.Instance.ListTagGroups(), g => g.Name == name);
         }
     }
