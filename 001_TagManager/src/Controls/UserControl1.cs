@@ -109,6 +109,9 @@ namespace TagManager.Controls
             // Binding generates the header columns from the table, so the sort-mode loop below
             // must run after this line.
             dataGridViewHeader.DataSource = _tagGridModel.headerDataTable;
+            // Mono makes the columns again when the window shows; the names and visibilities are
+            // then set again.
+            dataGridViewHeader.DataBindingComplete += (s, e) => { updateUserNames(); updateColumnVisibilities(); };
 
             foreach (DataGridViewColumn c in dataGridViewHeader.Columns)
             {
