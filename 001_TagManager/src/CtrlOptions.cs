@@ -51,10 +51,11 @@ namespace TagManager
 
         public CtrlOptions()
         {
-            table = new TableLayoutPanel() { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true };
+            table = new TableLayoutPanel() { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2 };
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 220F));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             Controls.Add(table);
+            AutoScroll = true;
 
             cmbLanguage = add_combo("cmbLanguage", Resource_Labels.Language, Resource_Labels.English, Resource_Labels.French, Resource_Labels.Spanish, Resource_Labels.Portuguese);
             cmbRegion = add_combo("cmbRegion", Resource_Labels.Region, Resource_Labels.Update_Region_Global, Resource_Labels.Update_Region_Uruguay,

@@ -1,8 +1,8 @@
 /*
  * A small always-on-top dialog that shows a message, an optional cancel button and a progress bar
- * that can be hidden, filled in blocks or run as a marquee. SetText, SetMode and SetProgress can
- * be called from any thread: each one re-posts itself to the UI thread with BeginInvoke and
- * returns. SetProgress drives SetMode and switches to a marquee when the total is negative.
+ * that can be hidden, filled in blocks or run as a marquee. SetText, SetMode, SetProgress and
+ * SetCloseTimer can be called from any thread: each one re-posts itself to the UI thread with
+ * BeginInvoke and returns. SetProgress drives SetMode and switches to a marquee when the total is negative.
  * SetText cancels any close timer started by SetCloseTimer. When shown, the dialog centres itself
  * over the main form.
  */
@@ -102,6 +102,14 @@ namespace TagManager
 
         public void SetCloseTimer(int length)
         {
+            // Callers on worker threads (the end of a lookup fill) need the timer started on the UI
+            // thread, where it ticks.
+            if (InvokeRequired)
+            {
+                this.BeginInvoke(new Action(() => SetCloseTimer(length)));
+                return;
+            }
+
             // length is the timer interval in milliseconds. A value of zero or less closes the
             // dialog at once.
             if (length > 0)
