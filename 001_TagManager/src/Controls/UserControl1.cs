@@ -272,13 +272,17 @@ namespace TagManager.Controls
                 RowHeadersVisible = false,
                 BorderStyle = BorderStyle.None,
                 ReadOnly = false,
+                // Tags are added with the Add tag button; a new-row line would leave rows of DBNull
+                // cells (and under Mono hides the rows added below it).
+                AllowUserToAddRows = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None
 
             };
 
             // Row height is fixed, and users cannot resize rows or columns in group grids; column
             // widths come only from the header.
-            group_table.Table.RowTemplate.Height = 18;
+            // 20, not 18: under Mono an 18-pixel first row is drawn without its text.
+            group_table.Table.RowTemplate.Height = 20;
 
             //Assign source. With a binding context of its own the grid makes its columns at once
             // (Mono waits for a handle), so the widths and visibilities below find them.
