@@ -88,7 +88,21 @@ namespace TagManager.Tests
         }
     }
 
-    public class MainWindowTests
+    /// <summary>
+    /// Disposes the main window and the dialogs it owns after the tests, on this thread; left to
+    /// the finalizers at unload they lay out a window whose images are already gone.
+    /// </summary>
+    public class MainWindowFixture : IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (Form f in FrmMain.Instance.OwnedForms)
+                f.Dispose();
+            FrmMain.Instance.Dispose();
+        }
+    }
+
+    public class MainWindowTests : IClassFixture<MainWindowFixture>
     {
         [Fact]
         public void MainWindowStartsWithMenuBarAndWorkspace()
