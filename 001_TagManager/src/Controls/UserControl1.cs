@@ -212,6 +212,15 @@ namespace TagManager.Controls
         /// </summary>
         private void refreshGrids()
         {
+            // Mono adds no header column for a field added to the bound table; binding again makes
+            // it, and the widths recorded by name are put back.
+            if (dataGridViewHeader.ColumnCount != _tagGridModel.headerDataTable.Columns.Count)
+            {
+                dataGridViewHeader.DataSource = null;
+                dataGridViewHeader.DataSource = _tagGridModel.headerDataTable;
+                headerResetFixWidths();
+            }
+
             // Old grids are only dropped from the dictionary here; UpdateGroups removes them from
             // the layout.
             _groups.Clear();
@@ -288,6 +297,8 @@ namespace TagManager.Controls
             // (Mono waits for a handle), so the widths and visibilities below find them.
             group_table.Table.BindingContext = new BindingContext();
             group_table.Table.DataSource = tagsData;
+            // Mono makes the columns again when the grid shows; widths and visibilities then follow.
+            group_table.Table.DataBindingComplete += (s, e) => { updateColumnWidths(); updateColumnVisibilities(); };
 
             _groups.Add(groupName, group_table);
 
