@@ -340,8 +340,8 @@ namespace TagManager.Controls
 
         /// <summary>
         /// Runs for every cell painted and reads the row's RFID cell by column name; rows whose
-        /// RFID the model reports as duplicated are drawn in red. Rows with a null RFID value are
-        /// skipped.
+        /// RFID the model reports as duplicated are drawn in red, the others in the default colour.
+        /// Rows with a null RFID value are skipped.
         /// </summary>
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
@@ -352,10 +352,9 @@ namespace TagManager.Controls
             {
                 var rfid = objc_value.ToString();
 
-                if (_tagGridModel.isTagDuplicate(rfid))
-                {
-                    grid.Rows[e.RowIndex].DefaultCellStyle.ForeColor = Color.Red;
-                }
+                // Other rows go back to the default colour: after a row is deleted the grid's rows
+                // hold other tags.
+                grid.Rows[e.RowIndex].DefaultCellStyle.ForeColor = _tagGridModel.isTagDuplicate(rfid) ? Color.Red : Color.Empty;
             }
         }
 
