@@ -522,12 +522,10 @@ namespace TagManager.Controls
 
         /// <summary>
         /// Removes the clicked row through the model, by its position in the group's table (the
-        /// grid may be sorted). The new-row line holds no data row and is left alone.
+        /// grid may be sorted).
         /// </summary>
         private void deleteRow(DataGridView dgv, int row)
         {
-            if (dgv.Rows[row].IsNewRow)
-                return;
             DataRow r = ((DataRowView)dgv.Rows[row].DataBoundItem).Row;
             foreach (var kvp in _groups)
             {
