@@ -10,8 +10,9 @@ using Xunit;
 namespace TagManager.Tests
 {
     /// <summary>
-    /// Starts the one main window of this process (in a fresh settings folder) and answers the modal dialogs the tested jobs open: an input box gets
-    /// <see cref="InputText"/>, any other dialog its accept button or Yes.
+    /// Starts the one main window of this process (in a fresh settings folder) and answers the
+    /// modal dialogs the tested jobs open: an input box gets <see cref="InputText"/>, any other
+    /// dialog its accept button or Yes.
     /// </summary>
     internal static class MainWindow
     {
