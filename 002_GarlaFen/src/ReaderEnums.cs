@@ -39,7 +39,8 @@ namespace GarlaFen
     /// <summary>
     /// Kind of a reader configuration variable. The first block is this library's own set (also
     /// the one CtrlConfigureReader.2 switches on); the second block holds the names
-    /// CtrlConfigureReader switches on.
+    /// CtrlConfigureReader switches on, each the same kind as its counterpart, in the order of the
+    /// two switches.
     /// </summary>
     public enum ConfigVariableType
     {
@@ -58,14 +59,14 @@ namespace GarlaFen
         MACAddress,
 
         READONLY,
-        BOOLEAN,
-        MAN8N,
-        MAN16N,
-        MAN32N,
-        MANHEX,
-        MANCOMB,
-        MANSTRING,
-        MANMASKED,
+        BOOLEAN = Boolean,
+        MAN8N = ByteSignedRange,
+        MAN16N = ByteUnsignedRange,
+        MAN32N = IntSignedRange,
+        MANHEX = Bytes,
+        MANCOMB = Enumerate,
+        MANSTRING = String,
+        MANMASKED = MaskedByte,
     }
 
     /// <summary>
