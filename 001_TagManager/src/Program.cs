@@ -86,12 +86,12 @@ namespace TagManager
 
         public static void LoadProxySettings()
         {
-            if (!Uri.TryCreate(Settings.Default.ProxyAddress, UriKind.Absolute, out _))
+            if (!Uri.TryCreate(Settings.Default.ProxyAddress, UriKind.Absolute, out Uri address) || address.Host.Length == 0)
                 return;
 
             if (Settings.Default.ProxyEnable)
             {
-                WebProxy proxy = new WebProxy(Settings.Default.ProxyAddress, Settings.Default.ProxyPort);
+                WebProxy proxy = new WebProxy(address.Host, Settings.Default.ProxyPort);
                 byte[] encryptedText = Convert.FromBase64String(Settings.Default.ProxyPassword);
                 byte[] decryptedText = System.Security.Cryptography.ProtectedData.Unprotect(encryptedText, null, DataProtectionScope.CurrentUser);
                 proxy.Credentials = new NetworkCredential(Settings.Default.ProxyUsername, Encoding.UTF8.GetString(decryptedText));
