@@ -21,12 +21,12 @@ namespace TagManager.Tests
             return RFIDTag.FromString(digits, RFIDTag.RFIDParseMode.FullTagRightAligned);
         }
 
-        static TagRead Tag(string digits, params string[] fields)
+        internal static TagRead Tag(string digits, params string[] fields)
         {
             return new TagRead { RFID = Rfid(digits), Timestamp = DateTime.Now, FieldData = new List<string>(fields) };
         }
 
-        static void Set(IEnumerable<Parameter> ps, string name, string value)
+        internal static void Set(IEnumerable<Parameter> ps, string name, string value)
         {
             Assert.True(ps.First(p => p.Name == name).ValidateInput(value), name);
         }
@@ -57,7 +57,7 @@ namespace TagManager.Tests
             throw new InvalidOperationException("no request field");
         }
 
-        static string Run(ITransaction t, string[] columns, TagRead[] tags, params string[] name_values)
+        internal static string Run(ITransaction t, string[] columns, TagRead[] tags, params string[] name_values)
         {
             t.NewInstance();
             t.MatchColumnNames(columns);
