@@ -585,6 +585,14 @@ namespace TagManager
             // assumption: everything that's in the grid needs to be sent to the external provider
             var successful = transaction.Submit();
 
+            // With "Automatically remember" ticked on the registry settings page, a property code
+            // typed for this run joins the remembered list that page edits.
+            if (Properties.Settings.Default.EDB_Remember_Props)
+                foreach (var p in transaction.Params.OfType<PropertyParameter>())
+                    if (p.Remember != ParameterRememberOption.None && !string.IsNullOrEmpty(p.InputValue)
+                        && !p.RememberedValues.Any(v => PropertyParameter.UnnamedValue(v).Key == PropertyParameter.UnnamedValue(p.InputValue).Key))
+                        p.SaveRememberedValue(database.GetParameterStore(), p.InputValue);
+
             // Submit's result is refined by SuccessCount when present. For example, Submit true
             // with SuccessCount 3 of 5 tags gives partially successful, SuccessCount 0 gives
             // failed, and null leaves Submit's result; Submit false with a count equal to the tag
