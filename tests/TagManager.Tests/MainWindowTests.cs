@@ -90,8 +90,9 @@ namespace TagManager.Tests
     }
 
     /// <summary>
-    /// Disposes the main window and the dialogs it owns after the tests, on this thread; left to
-    /// the finalizers at unload they lay out a window whose images are already gone.
+    /// Disposes the main window and the dialogs it owns after every test class that uses it (the
+    /// "Main window" collection), on this thread; left to the finalizers at unload they lay out a
+    /// window whose images are already gone.
     /// </summary>
     public class MainWindowFixture : IDisposable
     {
@@ -103,7 +104,13 @@ namespace TagManager.Tests
         }
     }
 
-    public class MainWindowTests : IClassFixture<MainWindowFixture>
+    [CollectionDefinition("Main window")]
+    public class MainWindowCollection : ICollectionFixture<MainWindowFixture>
+    {
+    }
+
+    [Collection("Main window")]
+    public class MainWindowTests
     {
         [Fact]
         public void MainWindowStartsWithMenuBarAndWorkspace()

@@ -73,6 +73,7 @@ namespace TagManager.Tests
     /// Every registry job sent to the stand-ins as the wizard runs it; a tag ending in 13 is
     /// refused by the stand-in, the other is taken.
     /// </summary>
+    [Collection("Main window")]
     public class RegistryJobTests : IClassFixture<RegistryStandIns>
     {
         const string Ok = "982000000000012", Refused = "982000000000013";

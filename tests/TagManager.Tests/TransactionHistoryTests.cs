@@ -7,6 +7,7 @@ using Xunit;
 
 namespace TagManager.Tests
 {
+    [Collection("Main window")]
     public class TransactionHistoryTests
     {
         static void Menu(ListView list, string item)
