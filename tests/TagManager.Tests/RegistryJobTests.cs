@@ -87,6 +87,10 @@ namespace TagManager.Tests
                 RegistryTests.Set(db.Params, "Email", "a@b.com");
         }
 
+        /// <summary>
+        /// Runs a job as the wizard does under the account type that shows it: a name starting with
+        /// ! under type 1 (Third Party, Meat Processor), with + under type 2 (Abattoir), else type 0.
+        /// </summary>
         static ITransaction Send(IExternalDatabase db, string type, string name, string[] columns, TagRead[] tags, params string[] name_values)
         {
             RegistryTests.Set(db.Params, type, "0");
@@ -117,8 +121,9 @@ namespace TagManager.Tests
         }
 
         /// <summary>One of the two tags taken, the refused one carrying the stand-in's reason.</summary>
-        static void OneOfTwo(ITransaction t, string reason = "not registered")
+        static void OneOfTwo(ITransaction t)
         {
+            const string reason = "not registered";
             Assert.True(1 == t.InstanceData.SuccessCount, t.SummaryText);
             Assert.Contains("1 successful", t.SummaryText);
             Assert.Contains("1 failed", t.SummaryText);
