@@ -186,8 +186,12 @@ namespace TagManager.Tests
         {
             OneOfTwo(Nait("Tag Replacement", new[] { "Old RFID" }, new[] {
                 RegistryTests.Tag(Ok, "982000000000021"), RegistryTests.Tag(Refused, "982000000000031") }, "Reason", "0"));
-            OneOfTwo(Nait("Update Animal", new string[0], Tags(), "Date of Death", "2026-03-04", "Slaughter", "1",
-                " Disposal Method", "0", "NAIT Number", "1236"));
+            // The three dates exclude each other on parameters every run shares, so the others are cleared.
+            ITransaction update = Nait("Update Animal", new string[0], Tags(), "Missing date", null, "Found date", null,
+                "Date of Death", "2026-03-04", "Slaughter", "1", " Disposal Method", "0", "NAIT Number", "1236");
+            OneOfTwo(update);
+            Assert.Contains("DateOfDeath>2026-03-04<", RegistryTests.Request(update));
+            RegistryTests.Set(update.Params, "Date of Death", null);
             OneOfTwo(Nait("Animal Registration", new string[0], Tags(), "Registration Date", "2026-03-04", "Animal Type", "1", "NAIT Number", "10009"));
         }
 

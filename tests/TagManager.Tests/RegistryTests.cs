@@ -38,7 +38,7 @@ namespace TagManager.Tests
 
         /// <summary>The request a transaction's LoadData built: its SOAP bytes (NLIS) or its body
         /// contract (NAIT), as text.</summary>
-        static string Request(ITransaction t)
+        internal static string Request(ITransaction t)
         {
             for (Type type = t.GetType(); type != null; type = type.BaseType)
             {
