@@ -132,6 +132,35 @@ namespace TagManager.Tests
         }
 
         [Fact]
+        public void Check_at_start_follows_the_update_frequency_and_a_weekly_check_is_due_a_week_after_the_last()
+        {
+            Update_freq freq = Settings.Default.Application_Update;
+            DateTime last = Settings.Default.Updates_LastCheck;
+            try
+            {
+                Settings.Default.Application_Update = Update_freq.Update_Never;
+                Assert.False(SoftwareUpdater.TimeToCheck());
+                Settings.Default.Application_Update = Update_freq.Update_Always;
+                Assert.True(SoftwareUpdater.TimeToCheck());
+
+                Settings.Default.Application_Update = Update_freq.Update_Weekly;
+                Settings.Default.Updates_LastCheck = DateTime.Now.AddDays(-6);
+                Assert.False(SoftwareUpdater.TimeToCheck());
+                // A start within the week leaves the date, so the week still runs from the last check.
+                Assert.True(DateTime.Now - Settings.Default.Updates_LastCheck > TimeSpan.FromDays(5));
+                Settings.Default.Updates_LastCheck = DateTime.Now.AddDays(-8);
+                Assert.True(SoftwareUpdater.TimeToCheck());
+                // The check moved the date on, so the next start within the week does not check.
+                Assert.False(SoftwareUpdater.TimeToCheck());
+            }
+            finally
+            {
+                Settings.Default.Application_Update = freq;
+                Settings.Default.Updates_LastCheck = last;
+            }
+        }
+
+        [Fact]
         public void FlashSimple_launcher_writes_its_settings_file_and_the_tool_ini_then_fails_on_the_missing_tool()
         {
             string windir = Path.Combine(Path.GetTempPath(), "tm-windir-" + Guid.NewGuid().ToString("N"));
