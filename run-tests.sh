@@ -1,18 +1,34 @@
 #!/bin/bash
-# Builds the solution and runs every test under Mono + Xvfb; prints "N passed, N failed".
+# Builds the solution and runs every test under Mono + Xvfb against the stand-ins in stubs/,
+# from the reader stand-in's folder (Mono opens COM7 as ./COM7), with a fresh HOME (settings,
+# database, Mono user registry); prints "N passed, N failed". Arguments go to xunit.console
+# (e.g. -class TagManager.Tests.ReaderJobTests).
 set -e
 cd "$(dirname "$0")"
+root=$PWD
 dotnet build TagManager.slnx -nologo -v q -clp:ErrorsOnly
-rm -f results.xml
+runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+run=$(mktemp -d /tmp/tagmanager-tests.XXXXXX)
+pids=()
+trap 'kill ${pids[*]} 2>/dev/null; wait; rm -rf "$run"' EXIT
+wait_for() { for _ in $(seq 100); do [ -e "$1" ] && return; sleep 0.1; done; echo "no $1"; exit 1; }
+
+# Stand-ins: start each in the background and wait until it is ready.
+python3 stubs/reader/reader_standin.py --dir "$run" --wifi off --quiet & pids+=($!); wait_for "$run/reader.env"
+
+. "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder
+export HOME=$run/home XDG_DATA_HOME=$run/home/.local/share XDG_CONFIG_HOME=$run/home/.config
+mkdir -p "$XDG_DATA_HOME" "$XDG_CONFIG_HOME"
+rm -f "$root/results.xml"
 status=0
-xvfb-run -a -s "-screen 0 1280x1024x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-  tests/TagManager.Tests/bin/Debug/net48/TagManager.Tests.dll -parallel none -noshadow -xml results.xml || status=$?
-if [ -f results.xml ]; then
+timeout -k 10 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$root/tests/TagManager.Tests/bin/Debug/net48/TagManager.Tests.dll" \
+  -parallel none -noshadow -xml "$root/results.xml" "$@" || status=$?
+if [ -f "$root/results.xml" ]; then
   python3 -c "
-import xml.etree.ElementTree as E
-a=[x for x in E.parse('results.xml').getroot().iter('assembly')]
+import sys, xml.etree.ElementTree as E
+a=[x for x in E.parse(sys.argv[1]).getroot().iter('assembly')]
 p=sum(int(x.get('passed',0)) for x in a); f=sum(int(x.get('failed',0))+int(x.get('errors',0)) for x in a); s=sum(int(x.get('skipped',0)) for x in a)
-print('%d passed, %d failed' % (p, f) + (', %d skipped' % s if s else ''))"
+print('%d passed, %d failed' % (p, f) + (', %d skipped' % s if s else ''))" "$root/results.xml"
 else
   echo "0 passed, 1 failed"; status=1
 fi

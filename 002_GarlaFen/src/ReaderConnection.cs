@@ -232,15 +232,17 @@ namespace GarlaFen
 
       /// <summary>
       /// A key that does not match the current holder is ignored, so a stale or repeated release
-      /// does nothing. On a match the mutex is released, the key is cleared and idle is reported.
+      /// does nothing. On a match the key is cleared, the mutex is released and idle is reported.
+      /// The key is cleared first: cleared after the release, it would wipe the key of a thread
+      /// that took the mutex in between, whose release would then be ignored.
       /// </summary>
       public void UnlockAccess( Guid key )
       {
          if( lock_id == key )
          {
             try {
-               port_lock.ReleaseMutex();
                lock_id = Guid.Empty;
+               port_lock.ReleaseMutex();
             } catch( Exception ) {
             }
             send_activity( false );

@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using GarlaFen;
+using TagManager.Entities;
+using Xunit;
+using TagRead = TagManager.Entities.TagRead;
+
+namespace TagManager.Tests
+{
+    /// <summary>
+    /// The reader stand-in (stubs/reader) that run-tests.sh starts: its folder holds COM7 (the
+    /// pty), the registry folder (MONO_REGISTRY_PATH) and the live-read fifo.
+    /// </summary>
+    internal static class StandIn
+    {
+        public static readonly string Dir = Path.GetDirectoryName(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH").TrimEnd('/'));
+
+        /// <summary>Mono opens COM7 as ./COM7; other tests move the working directory.</summary>
+        public static T InDir<T>(Func<T> step)
+        {
+            string old = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Dir);
+            try { return step(); }
+            finally { Directory.SetCurrentDirectory(old); }
+        }
+
+        /// <summary>The active reader, connected as the connect window does when none is.</summary>
+        public static ValbelioRS420Plus Reader(bool fresh = false)
+        {
+            ReaderManager rm = ReaderManager.Instance;
+            if (fresh || !(rm.ActiveDevice?.Connection?.Connected ?? false))
+            {
+                while (rm.DeviceCount > 0) rm.RemoveDevice();
+                Assert.True(InDir(() => rm.TestNewConnection(new ReaderCom("COM7", Properties.Settings.Default.COM_BitRate))));
+            }
+            return Assert.IsType<ValbelioRS420Plus>(rm.ActiveDevice);
+        }
+
+        /// <summary>The reader reads a tag (written to the stand-in's control fifo).</summary>
+        public static void Read(string tag)
+        {
+            using (var fifo = new FileStream(Path.Combine(Dir, "reader-control"), FileMode.Open, FileAccess.Write))
+            {
+                byte[] line = System.Text.Encoding.ASCII.GetBytes(tag + "\n");
+                fifo.Write(line, 0, line.Length);
+            }
+        }
+
+        /// <summary>Pumps messages until done() or the timeout.</summary>
+        public static bool Wait(Func<bool> done, int ms = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            return done();
+        }
+
+        /// <summary>A fresh reader memory holding the given sessions (name, field names, tags).</summary>
+        public static ReaderFile[] Sessions(ValbelioRS420Plus reader, params (string name, string[] fields, GarlaFen.TagRead[] tags)[] sessions)
+        {
+            Assert.True(reader.ClearMemory());
+            foreach (var s in sessions) Assert.NotNull(reader.UploadFile(s.name, s.fields, s.tags));
+            return reader.GetFileList();
+        }
+
+        public static GarlaFen.TagRead Tag(string rfid, DateTime when, params string[] fields)
+        {
+            return new GarlaFen.TagRead(RFIDTag.FromString(rfid), when, fields);
+        }
+
+        /// <summary>The workspace model with its busy box kept off the main window.</summary>
+        public static TagGridModel Workspace()
+        {
+            var model = new TagGridModel(null);
+            typeof(TagGridModel).GetField("msg_box", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, new QuietBusyBox());
+            return model;
+        }
+
+        private class QuietBusyBox : MsgBoxProgress
+        {
+            public QuietBusyBox() : base("Tag Workspace", "", true) { }
+            protected override void OnShown(EventArgs e) { }
+        }
+    }
+
+    public class ReaderJobTests
+    {
+        static readonly DateTime When = new DateTime(2026, 3, 4, 10, 20, 30);
+
+        [Fact]
+        public void Port_search_finds_the_reader_on_the_listed_port_and_remembers_it()
+        {
+            while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
+            Properties.Settings.Default.COM_Port = "";
+            var window = new FrmConnection();
+            Label status = window.Controls.OfType<Label>().Single();
+            Assert.True(StandIn.InDir(() =>
+            {
+                window.StartConnnectionSetup(true, true, false);
+                return StandIn.Wait(() => status.Text.StartsWith(Resource_Labels.Connected_to_Reader_));
+            }));
+            Assert.Equal("COM7", Properties.Settings.Default.COM_Port);
+            Assert.Equal("RS430-00042", ReaderManager.Instance.ActiveDevice.DeviceID);
+
+            // Disconnect, then the last connection is tried again.
+            ReaderManager.Instance.RemoveDevice();
+            Assert.Null(ReaderManager.Instance.ActiveDevice);
+            StandIn.InDir(() => { ReaderManager.Instance.ReconnectLastConnection(); return StandIn.Wait(() => ReaderManager.Instance.ActiveDevice != null); });
+            Assert.IsType<ValbelioRS420Plus>(ReaderManager.Instance.ActiveDevice);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Clock_is_set_on_connect_only_when_the_setting_asks(bool sync)
+        {
+            DateTime wrong = new DateTime(2021, 1, 2, 3, 4, 5);
+            Assert.True(StandIn.Reader().SetClock(wrong));
+            bool setting = Properties.Settings.Default.APP_sync_clock;
+            Properties.Settings.Default.APP_sync_clock = sync;
+            try
+            {
+                DateTime clock = DateTime.MinValue;
+                Assert.True(StandIn.Reader(fresh: true).GetClock(ref clock));
+                Assert.True(Math.Abs((clock - (sync ? DateTime.Now : wrong)).TotalMinutes) < 2, clock.ToString());
+            }
+            finally { Properties.Settings.Default.APP_sync_clock = setting; }
+        }
+
+        [Fact]
+        public void Sessions_are_listed_and_downloaded_into_the_workspace()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            ReaderFile[] files = StandIn.Sessions(reader,
+                ("Farm A", new[] { "Weight", "Lot" }, new[] { StandIn.Tag("982 000000000001", When, "450", "L1"), StandIn.Tag("982 000000000002", When, "470", "L2") }),
+                ("Market", new string[0], new[] { StandIn.Tag("982 000000000003", When) }));
+
+            Assert.Equal(new[] { "Farm A", "Market" }, files.Select(f => f.Name));
+            Assert.Equal(new int?[] { 2, 1 }, files.Select(f => f.Count));
+            Assert.Equal("Wei, Lot", TagGroup.FromReader(files[0], null).FieldNamesCSV());
+
+            // As the reader memory page downloads: each session as its own group of the workspace.
+            TagGridModel workspace = StandIn.Workspace();
+            foreach (ReaderFile file in files)
+                workspace.LoadTags(TagGroup.FromReader(file, reader.GetFile(file)), false);
+
+            Assert.Equal(3, workspace.TagCount(false));
+            TagGroup farm = workspace.GetTagGroups(false).Single(g => g.Name == "Farm A");
+            Assert.Equal(new[] { "Wei", "Lot" }, farm.FieldNames.Take(2));
+            Assert.Equal((long)RFIDTag.FromString("982 000000000002"), farm.Tags[1].RFID);
+            Assert.Equal(new[] { "470", "L2" }, farm.Tags[1].FieldData.Take(2));
+            Assert.Equal(When, farm.Tags[1].Timestamp);
+        }
+
+        [Fact]
+        public void Workspace_is_uploaded_as_a_session_with_the_chosen_columns_and_compare_alert()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader);
+            TagGridModel workspace = StandIn.Workspace();
+            workspace.AddTagsField("Weight");
+            workspace.AddTagsField("Note");
+            workspace.AddTagsField("Lot");
+            workspace.AddTag("Pen 1", new TagRead { RFID = RFIDTag.FromString("982 000123456789"), Timestamp = When, FieldData = new List<string> { "450", "x", "L1" } });
+            workspace.AddTag("Pen 1", new TagRead { RFID = RFIDTag.FromString("982 000123456790"), Timestamp = When, FieldData = new List<string> { "470", "y", "L2" } });
+
+            // As the page uploads what the upload dialog chose: columns Weight and Lot, alert "Found".
+            TagGroup chosen = workspace.GetTags(true, new[] { true, false, true }, false);
+            var reads = chosen.Tags.Select(t => new GarlaFen.TagRead((RFIDTag)t.RFID, t.Timestamp, t.FieldData.ToArray())).ToArray();
+            object session = reader.UploadFile("Pen 1", chosen.FieldNames.ToArray(), reads);
+            Assert.NotNull(session);
+            Assert.True(reader.CompareSession(session, CompareAction.Found));
+
+            Assert.Equal(session, reader.CurrentFileID());
+            Assert.True(reader.GetVariable(312, out string alert));
+            Assert.StartsWith(((int)CompareAction.Found + 1).ToString(), alert);
+            ReaderFile file = reader.GetFileList().Single();
+            Assert.Equal("Pen 1", file.Name);
+            GarlaFen.TagRead[] back = reader.GetFile(file);
+            Assert.Equal(reads.Select(r => r.Tag), back.Select(r => r.Tag));
+            Assert.Equal(new[] { "470", "L2" }, back[1].Fields.Take(2));
+            Assert.Equal(When, back[1].Timestamp);
+        }
+
+        [Fact]
+        public void Upload_of_a_too_long_field_list_fails_and_leaves_no_session()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader);
+            var five = new[] { "A", "B", "C", "D", "E" };
+            Assert.ThrowsAny<Exception>(() => reader.UploadFile("Too many", five, new[] { StandIn.Tag("982 000000000001", When, five) }));
+            Assert.Empty(reader.GetFileList());
+        }
+
+        [Fact]
+        public void Delete_removes_the_chosen_session_once_the_list_is_sorted()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader,
+                ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }),
+                ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
+                ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
+
+            // The reader memory page of the main window (which answers the question with Yes)
+            // lists the sessions of the reader that becomes active; the window's start-up port
+            // search is let pass first.
+            MainWindow.Start();
+            StandIn.Wait(() => false, 1500);
+            MainWindow.Click("Reader");
+            var page = Assert.IsType<CtrlReaderMemory>(MainWindow.Page());
+            DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
+            Func<bool> idle = () => grid.Enabled && !Application.OpenForms.OfType<MsgBoxProgress>().Any(f => f.Visible);
+            Assert.True(StandIn.Wait(idle));
+            StandIn.Reader(fresh: true);
+            Assert.True(StandIn.Wait(() => grid.Rows.Count == 3 && idle()), "listed " + grid.Rows.Count);
+
+            // Sorted by name, descending: the first row is Charlie, third in the reader's list.
+            grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
+            grid.ClearSelection();
+            grid.Rows[0].Selected = true;
+            MainWindow.Find<Button>(page, "buttonDel").PerformClick();
+            Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
+            Assert.Equal(new[] { "Alpha", "Bravo" }, StandIn.Reader().GetFileList().Select(f => f.Name));
+        }
+
+        [Fact]
+        public void Delete_all_empties_the_reader()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader, ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }));
+            Assert.True(reader.ClearMemory());
+            Assert.Empty(reader.GetFileList());
+        }
+
+        [Fact]
+        public void Live_reads_go_into_the_workspace_and_the_reader_session()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader);
+            var lines = new List<string>();
+            reader.LiveTag += lines.Add;
+            reader.StartLiveRecording();
+            try
+            {
+                StandIn.Read("982 000123456789");
+                StandIn.Read("982 000123456790");
+                Assert.True(StandIn.Wait(() => lines.Count == 2));
+            }
+            finally { reader.StopLiveRecording(); reader.LiveTag -= lines.Add; }
+            Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, lines.Select(l => l.Trim()));
+            Assert.Equal(2, reader.GetFileList().Single().Count);
+        }
+
+        [Fact]
+        public void Configuration_is_read_changed_and_saved_and_loaded_as_arconfig()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            Assert.True(reader.ApplyFormat(PredefinedConfigs.FactoryDefaults()));
+            IList<ConfigVariable> all = reader.GetVariables();
+            IList<ConfigVariable> basic = reader.GetBasicVariables();
+            Assert.NotEmpty(basic);
+            Assert.True(basic.Count < all.Count);
+
+            // Apply: the changed value is written and reads back.
+            ConfigVariable volume = all.Single(v => (int)v.ID == 329);
+            volume.Value = "1";
+            Assert.True(reader.SetVariable(volume));
+            Assert.True(reader.GetVariable(329, out string read));
+            Assert.Equal("1", read);
+
+            // Save as the page does (device ID, software version, one line per variable) ...
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".arconfig");
+            File.WriteAllLines(file, new[] { reader.DeviceID.TrimEnd(), reader.SoftwareVersion }.Concat(reader.GetVariables().Select(reader.Serialise)));
+            // ... and load it back: each line gives the variable its saved value.
+            string[] lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Equal(reader.SoftwareVersion.TrimEnd(), lines[1]);
+            List<ConfigVariable> loaded = lines.Skip(2).Select(reader.Deserialise).ToList();
+            Assert.Equal(all.Select(v => v.ID.ToString()), loaded.Select(v => v.ID.ToString()));
+            Assert.Equal("1", loaded.Single(v => (int)v.ID == 329).Value);
+            ConfigVariable language = loaded.Single(v => (int)v.ID == 300);
+            Assert.Equal(ConfigVariableType.Enumerate, language.Type);
+            Assert.Equal("French(fr)", language.Options[2]);
+        }
+
+        [Fact]
+        public void Preset_formats_are_offered_in_their_groups_and_one_is_applied()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            ConfigIdCodeFormat[] formats = reader.GetAvailableFormats();
+            Assert.Equal(new[] { 0, 1, 2, 3 }, formats.Select(f => f.group).Distinct().OrderBy(g => g));
+
+            Assert.True(reader.ApplyFormat(PredefinedConfigs._16digit()));
+            Assert.True(reader.GetVariable((int)ConfigVariableID.RS300_rdrep, out string value));
+            Assert.Equal("2 (Numeric)", value);
+        }
+
+        [Fact]
+        public void Profile_is_saved_loaded_and_deleted()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            foreach (string p in reader.GetProfileList() ?? new string[0]) reader.DeleteProfile(p.Split(',')[0]);
+            ConfigVariable volume = reader.GetVariables().Single(v => (int)v.ID == 329);
+            volume.Value = "2";
+            Assert.True(reader.SetVariable(volume));
+            Assert.True(reader.SaveProfile("Quiet"));
+            volume.Value = "5";
+            Assert.True(reader.SetVariable(volume));
+
+            string[] profiles = reader.GetProfileList();
+            Assert.Equal(new[] { "0,\"Quiet\"" }, profiles);
+            Assert.True(reader.LoadProfile(profiles[0].Split(',')[0]));
+            Assert.True(reader.GetVariable(329, out string value));
+            Assert.Equal("2", value);
+            Assert.True(reader.DeleteProfile("Quiet"));
+            Assert.Null(reader.GetProfileList());
+        }
+
+        [Fact]
+        public void Data_entry_lists_are_written_as_the_dialog_saves_them_and_read_back()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            // frmDataEntry's OK: clear, create each list, mark the ticked ones, switch data entry on.
+            Assert.True(reader.ClearDataEntryLists());
+            foreach (var (i, name, items) in new[] { (0, "Treatments", new[] { "Vaccine", "Wormer" }), (1, "Paddocks", new[] { "North" }) })
+            {
+                var list = new DataEntryList(i, name, name.Substring(0, 3).ToUpper());
+                list.DataEntries.AddRange(items);
+                Assert.True(reader.CreateDataEntryList(list));
+            }
+            Assert.True(reader.SetActiveDataEntryLists(new[] { 1 }));
+            reader.DataEntryEnabled = true;
+
+            List<DataEntryList> headers = reader.GetDataEntryListHeaders();
+            Assert.Equal(new[] { "Treatments", "Paddocks" }, headers.Select(h => h.Name));
+            Assert.Equal(new[] { false, true }, headers.Select(h => h.Active));
+            Assert.Equal(new[] { "Vaccine", "Wormer" }, reader.ReadDataEntryList(headers[0].Index));
+            Assert.True(reader.DataEntryEnabled);
+        }
+
+        [Fact]
+        public void Custom_session_names_are_replaced_and_read_back()
+        {
+            ValbelioRS420Plus reader = StandIn.Reader();
+            Assert.True(reader.ClearSessionNames());
+            Assert.True(reader.AddSessionName("Weaners"));
+            Assert.True(reader.AddSessionName("Heifers 2"));
+            Assert.Equal(new[] { "Weaners", "Heifers 2" }, reader.GetSessionNames());
+        }
+    }
+}
