@@ -109,6 +109,9 @@ namespace TagManager.Controls
             // Binding generates the header columns from the table, so the sort-mode loop below
             // must run after this line.
             dataGridViewHeader.DataSource = _tagGridModel.headerDataTable;
+            // Mono makes the columns again when the window shows; the names and visibilities are
+            // then set again.
+            dataGridViewHeader.DataBindingComplete += (s, e) => { updateUserNames(); updateColumnVisibilities(); };
 
             foreach (DataGridViewColumn c in dataGridViewHeader.Columns)
             {
@@ -209,6 +212,15 @@ namespace TagManager.Controls
         /// </summary>
         private void refreshGrids()
         {
+            // Mono adds no header column for a field added to the bound table; binding again makes
+            // it, and the widths recorded by name are put back.
+            if (dataGridViewHeader.ColumnCount != _tagGridModel.headerDataTable.Columns.Count)
+            {
+                dataGridViewHeader.DataSource = null;
+                dataGridViewHeader.DataSource = _tagGridModel.headerDataTable;
+                headerResetFixWidths();
+            }
+
             // Old grids are only dropped from the dictionary here; UpdateGroups removes them from
             // the layout.
             _groups.Clear();
@@ -269,18 +281,24 @@ namespace TagManager.Controls
                 RowHeadersVisible = false,
                 BorderStyle = BorderStyle.None,
                 ReadOnly = false,
+                // Tags are added with the Add tag button; a new-row line would leave rows of DBNull
+                // cells (and under Mono hides the rows added below it).
+                AllowUserToAddRows = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None
 
             };
 
             // Row height is fixed, and users cannot resize rows or columns in group grids; column
             // widths come only from the header.
-            group_table.Table.RowTemplate.Height = 18;
+            // 20, not 18: under Mono an 18-pixel first row is drawn without its text.
+            group_table.Table.RowTemplate.Height = 20;
 
             //Assign source. With a binding context of its own the grid makes its columns at once
             // (Mono waits for a handle), so the widths and visibilities below find them.
             group_table.Table.BindingContext = new BindingContext();
             group_table.Table.DataSource = tagsData;
+            // Mono makes the columns again when the grid shows; widths and visibilities then follow.
+            group_table.Table.DataBindingComplete += (s, e) => { updateColumnWidths(); updateColumnVisibilities(); };
 
             _groups.Add(groupName, group_table);
 
@@ -322,8 +340,8 @@ namespace TagManager.Controls
 
         /// <summary>
         /// Runs for every cell painted and reads the row's RFID cell by column name; rows whose
-        /// RFID the model reports as duplicated are drawn in red. Rows with a null RFID value are
-        /// skipped.
+        /// RFID the model reports as duplicated are drawn in red, the others in the default colour.
+        /// Rows with a null RFID value are skipped.
         /// </summary>
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
@@ -334,10 +352,9 @@ namespace TagManager.Controls
             {
                 var rfid = objc_value.ToString();
 
-                if (_tagGridModel.isTagDuplicate(rfid))
-                {
-                    grid.Rows[e.RowIndex].DefaultCellStyle.ForeColor = Color.Red;
-                }
+                // Other rows go back to the default colour: after a row is deleted the grid's rows
+                // hold other tags.
+                grid.Rows[e.RowIndex].DefaultCellStyle.ForeColor = _tagGridModel.isTagDuplicate(rfid) ? Color.Red : Color.Empty;
             }
         }
 
@@ -505,12 +522,10 @@ namespace TagManager.Controls
 
         /// <summary>
         /// Removes the clicked row through the model, by its position in the group's table (the
-        /// grid may be sorted). The new-row line holds no data row and is left alone.
+        /// grid may be sorted).
         /// </summary>
         private void deleteRow(DataGridView dgv, int row)
         {
-            if (dgv.Rows[row].IsNewRow)
-                return;
             DataRow r = ((DataRowView)dgv.Rows[row].DataBoundItem).Row;
             foreach (var kvp in _groups)
             {

@@ -134,16 +134,21 @@ namespace TagManager.ExternalDB
         {
             InstanceData = (Transaction)this;
             column_names = null;
+
+            // Property parameters offer the locations remembered in the registry settings.
+            foreach (Parameter p in Params)
+                if (p.Remember != ParameterRememberOption.None)
+                    p.LoadRememberedValues(Database.GetParameterStore());
         }
 
         /// <summary>
-        /// Continues a saved transaction; LoadData then fills the same record, keeping its column
-        /// names.
+        /// Continues a saved transaction; LoadData then fills the same record. The grid shows the
+        /// saved tags, so the parameters are bound to the saved column names.
         /// </summary>
         public void LoadInstance(Transaction saved)
         {
             InstanceData = saved;
-            column_names = null;
+            MatchColumnNames(new List<string>(saved.FieldNames).ToArray());
         }
 
         /// <summary>
