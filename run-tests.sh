@@ -20,16 +20,18 @@ python3 stubs/reader/reader_standin.py --dir "$run" --wifi off --quiet & pids+=(
 export HOME=$run/home XDG_DATA_HOME=$run/home/.local/share XDG_CONFIG_HOME=$run/home/.config
 mkdir -p "$XDG_DATA_HOME" "$XDG_CONFIG_HOME"
 rm -f "$root/results.xml"
-status=0
 timeout -k 10 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$root/tests/TagManager.Tests/bin/Debug/net48/TagManager.Tests.dll" \
-  -parallel none -noshadow -xml "$root/results.xml" "$@" || status=$?
-if [ -f "$root/results.xml" ]; then
-  python3 -c "
-import sys, xml.etree.ElementTree as E
-a=[x for x in E.parse(sys.argv[1]).getroot().iter('assembly')]
-p=sum(int(x.get('passed',0)) for x in a); f=sum(int(x.get('failed',0))+int(x.get('errors',0)) for x in a); s=sum(int(x.get('skipped',0)) for x in a)
-print('%d passed, %d failed' % (p, f) + (', %d skipped' % s if s else ''))" "$root/results.xml"
-else
-  echo "0 passed, 1 failed"; status=1
-fi
-exit $status
+  -parallel none -noshadow -verbose -xml "$root/results.xml" "$@" 2>&1 | tee "$run/xunit.log" | grep -v '\[STARTING\]\|\[FINISHED\]' || true
+# Counts from results.xml; if the process died after the last test (a finalizer while the test
+# domain unloads) and left none, from the runner's log.
+python3 -c "
+import os, re, sys, xml.etree.ElementTree as E
+if os.path.exists(sys.argv[1]):
+    a=list(E.parse(sys.argv[1]).getroot().iter('assembly'))
+    p,f=(sum(int(x.get(k,0)) for x in a for k in ks) for ks in (['passed'],['failed','errors']))
+else:
+    log=open(sys.argv[2],errors='replace').read()
+    f=len(re.findall(r'\[FAIL\]',log)); p=len(re.findall(r'\[FINISHED\]',log))-f
+    if 'Finished:' not in log: f+=1
+print('%d passed, %d failed' % (p, f))
+sys.exit(1 if f or not p else 0)" "$root/results.xml" "$run/xunit.log"

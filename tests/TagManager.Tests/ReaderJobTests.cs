@@ -58,6 +58,18 @@ namespace TagManager.Tests
             return done();
         }
 
+        /// <summary>
+        /// Answers modal dialogs with Yes; a timer of this thread, as the test threads differ and a
+        /// timer only ticks in the message loop of the thread that made it.
+        /// </summary>
+        public static IDisposable AnswerYes()
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.Yes; };
+            timer.Start();
+            return timer;
+        }
+
         /// <summary>A fresh reader memory holding the given sessions (name, field names, tags).</summary>
         public static ReaderFile[] Sessions(ValbelioRS420Plus reader, params (string name, string[] fields, GarlaFen.TagRead[] tags)[] sessions)
         {
@@ -204,8 +216,7 @@ namespace TagManager.Tests
                 ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
                 ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
 
-            // The reader memory page of the main window (which answers the question with Yes)
-            // lists the sessions of the reader that becomes active; the window's start-up port
+            // The reader memory page of the main window lists the sessions of the reader that becomes active; the window's start-up port
             // search is let pass first.
             MainWindow.Start();
             StandIn.Wait(() => false, 1500);
@@ -221,8 +232,11 @@ namespace TagManager.Tests
             grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
             grid.ClearSelection();
             grid.Rows[0].Selected = true;
-            MainWindow.Find<Button>(page, "buttonDel").PerformClick();
-            Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
+            using (StandIn.AnswerYes())
+            {
+                MainWindow.Find<Button>(page, "buttonDel").PerformClick();
+                Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
+            }
             Assert.Equal(new[] { "Alpha", "Bravo" }, StandIn.Reader().GetFileList().Select(f => f.Name));
         }
 
