@@ -59,6 +59,31 @@ namespace TagManager.Tests
         }
 
         /// <summary>
+        /// The reader memory page of the main window, holding the reader that became active after
+        /// it (the page takes its reader from that change), idle once it has listed the sessions.
+        /// A window started here skips the first-run dialog, port search and update check.
+        /// </summary>
+        public static CtrlReaderMemory ReaderPage(out Func<bool> idle)
+        {
+            if (!Application.OpenForms.OfType<FrmMain>().Any())
+            {
+                Properties.Settings.Default.IsDefaultSettings = false;
+                Properties.Settings.Default.First_Search = false;
+                Properties.Settings.Default.Updates_LastCheck = DateTime.Now;
+            }
+            MainWindow.Start();
+            Wait(() => false, 1500);
+            MainWindow.Click("Reader");
+            var page = Assert.IsType<CtrlReaderMemory>(MainWindow.Page());
+            DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
+            idle = () => grid.Enabled && !Application.OpenForms.OfType<MsgBoxProgress>().Any(f => f.Visible);
+            Assert.True(Wait(idle));
+            Reader(fresh: true);
+            Assert.True(Wait(idle));
+            return page;
+        }
+
+        /// <summary>
         /// Answers modal dialogs with Yes; a timer of this thread, as the test threads differ and a
         /// timer only ticks in the message loop of the thread that made it.
         /// </summary>
@@ -216,17 +241,9 @@ namespace TagManager.Tests
                 ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
                 ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
 
-            // The reader memory page of the main window lists the sessions of the reader that becomes active; the window's start-up port
-            // search is let pass first.
-            MainWindow.Start();
-            StandIn.Wait(() => false, 1500);
-            MainWindow.Click("Reader");
-            var page = Assert.IsType<CtrlReaderMemory>(MainWindow.Page());
+            CtrlReaderMemory page = StandIn.ReaderPage(out Func<bool> idle);
             DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
-            Func<bool> idle = () => grid.Enabled && !Application.OpenForms.OfType<MsgBoxProgress>().Any(f => f.Visible);
-            Assert.True(StandIn.Wait(idle));
-            StandIn.Reader(fresh: true);
-            Assert.True(StandIn.Wait(() => grid.Rows.Count == 3 && idle()), "listed " + grid.Rows.Count);
+            Assert.Equal(3, grid.Rows.Count);
 
             // Sorted by name, descending: the first row is Charlie, third in the reader's list.
             grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
@@ -252,20 +269,23 @@ namespace TagManager.Tests
         [Fact]
         public void Live_reads_go_into_the_workspace_and_the_reader_session()
         {
-            ValbelioRS420Plus reader = StandIn.Reader();
-            StandIn.Sessions(reader);
-            var lines = new List<string>();
-            reader.LiveTag += lines.Add;
-            reader.StartLiveRecording();
+            StandIn.Sessions(StandIn.Reader());
+            CtrlReaderMemory page = StandIn.ReaderPage(out Func<bool> idle);
+            FrmMain.Instance.TagGrid.ClearTagsGrid();
+            Button live = MainWindow.Find<Button>(page, "buttonStartLive");
+            Func<TagGroup> group = () => FrmMain.Instance.TagGrid.GetTagGroups(false).SingleOrDefault(g => g.Name == Resource_Labels.Live_Session);
+
+            live.PerformClick();
             try
             {
                 StandIn.Read("982 000123456789");
                 StandIn.Read("982 000123456790");
-                Assert.True(StandIn.Wait(() => lines.Count == 2));
+                Assert.True(StandIn.Wait(() => group()?.Tags.Count == 2));
             }
-            finally { reader.StopLiveRecording(); reader.LiveTag -= lines.Add; }
-            Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, lines.Select(l => l.Trim()));
-            Assert.Equal(2, reader.GetFileList().Single().Count);
+            finally { live.PerformClick(); }
+            Assert.False(StandIn.Reader().LiveRecording);
+            Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, group().Tags.Select(t => ((RFIDTag)t.RFID).ToString()));
+            Assert.Equal(2, StandIn.Reader().GetFileList().Single().Count);
         }
 
         [Fact]
