@@ -12,8 +12,10 @@ run=$(mktemp -d /tmp/tagmanager-tests.XXXXXX)
 pids=()
 trap 'kill ${pids[*]} 2>/dev/null; wait; rm -rf "$run"' EXIT
 wait_for() { for _ in $(seq 100); do [ -e "$1" ] && return; sleep 0.1; done; echo "no $1"; exit 1; }
+wait_port() { for _ in $(seq 100); do (: </dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.1; done; echo "no port $1"; exit 1; }
 
-# Stand-ins: start each in the background and wait until it is ready.
+# Stand-ins: start each in the background and wait until it is ready, e.g. a server:
+#   python3 stubs/x/x_standin.py --port 8081 & pids+=($!); wait_port 8081
 python3 stubs/reader/reader_standin.py --dir "$run" --wifi off --quiet & pids+=($!); wait_for "$run/reader.env"
 
 . "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder

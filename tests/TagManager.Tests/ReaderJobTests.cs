@@ -59,28 +59,42 @@ namespace TagManager.Tests
         }
 
         /// <summary>
-        /// The reader memory page of the main window, holding the reader that became active after
-        /// it (the page takes its reader from that change), idle once it has listed the sessions.
-        /// A window started here skips the first-run dialog, port search and update check.
+        /// The reader memory page, hosted as the main window hosts it but in a form of this thread
+        /// (the test threads differ; the page posts its results to its own thread): it takes the
+        /// reader that becomes active after it and lists the sessions when shown (Loaded). Idle
+        /// once listed. Dispose hides it (Unload), detaches it from ReaderManager (the main
+        /// window's page lives as long as the program) and closes the form.
         /// </summary>
-        public static CtrlReaderMemory ReaderPage(out Func<bool> idle)
+        public static IDisposable ReaderPage(out CtrlReaderMemory page, out Func<bool> idle)
         {
-            if (!Application.OpenForms.OfType<FrmMain>().Any())
-            {
-                Properties.Settings.Default.IsDefaultSettings = false;
-                Properties.Settings.Default.First_Search = false;
-                Properties.Settings.Default.Updates_LastCheck = DateTime.Now;
-            }
-            MainWindow.Start();
-            Wait(() => false, 1500);
-            MainWindow.Click("Reader");
-            var page = Assert.IsType<CtrlReaderMemory>(MainWindow.Page());
-            DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
+            Properties.Settings.Default.IsDefaultSettings = false; // no first-run dialog if the main window is made here
+            var host = new Form { Size = new System.Drawing.Size(900, 400) };
+            var shown = new CtrlReaderMemory { Dock = DockStyle.Fill };
+            host.Controls.Add(shown);
+            host.Show();
+            // The main window (slow to make) is made before connecting: a reader idle for 10 s is
+            // pinged, and the ping empties the receive buffer, so at the start of a live session
+            // it can drop the first reads (GarlaFen ReaderProtocol.ping_thread_routine).
+            Assert.NotNull(FrmMain.Instance.TagGrid);
+            Reader(fresh: true);
+            shown.Loaded();
+            DataGridView grid = (DataGridView)shown.Controls.Find("gridFileList", true).Single();
             idle = () => grid.Enabled && !Application.OpenForms.OfType<MsgBoxProgress>().Any(f => f.Visible);
             Assert.True(Wait(idle));
-            Reader(fresh: true);
-            Assert.True(Wait(idle));
-            return page;
+            page = shown;
+            return new Closer(() =>
+            {
+                shown.Unload();
+                ReaderManager.Instance.ActiveDeviceChange -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), shown, "Instance_ActiveDeviceChange");
+                host.Dispose();
+            });
+        }
+
+        private class Closer : IDisposable
+        {
+            private readonly Action close;
+            public Closer(Action close) { this.close = close; }
+            public void Dispose() { close(); }
         }
 
         /// <summary>
@@ -241,18 +255,20 @@ namespace TagManager.Tests
                 ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
                 ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
 
-            CtrlReaderMemory page = StandIn.ReaderPage(out Func<bool> idle);
-            DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
-            Assert.Equal(3, grid.Rows.Count);
-
-            // Sorted by name, descending: the first row is Charlie, third in the reader's list.
-            grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
-            grid.ClearSelection();
-            grid.Rows[0].Selected = true;
-            using (StandIn.AnswerYes())
+            using (StandIn.ReaderPage(out CtrlReaderMemory page, out Func<bool> idle))
             {
-                MainWindow.Find<Button>(page, "buttonDel").PerformClick();
-                Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
+                DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
+                Assert.Equal(3, grid.Rows.Count);
+
+                // Sorted by name, descending: the first row is Charlie, third in the reader's list.
+                grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
+                grid.ClearSelection();
+                grid.Rows[0].Selected = true;
+                using (StandIn.AnswerYes())
+                {
+                    MainWindow.Find<Button>(page, "buttonDel").PerformClick();
+                    Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
+                }
             }
             Assert.Equal(new[] { "Alpha", "Bravo" }, StandIn.Reader().GetFileList().Select(f => f.Name));
         }
@@ -269,20 +285,21 @@ namespace TagManager.Tests
         [Fact]
         public void Live_reads_go_into_the_workspace_and_the_reader_session()
         {
-            StandIn.Sessions(StandIn.Reader());
-            CtrlReaderMemory page = StandIn.ReaderPage(out Func<bool> idle);
-            FrmMain.Instance.TagGrid.ClearTagsGrid();
-            Button live = MainWindow.Find<Button>(page, "buttonStartLive");
             Func<TagGroup> group = () => FrmMain.Instance.TagGrid.GetTagGroups(false).SingleOrDefault(g => g.Name == Resource_Labels.Live_Session);
-
-            live.PerformClick();
-            try
+            StandIn.Sessions(StandIn.Reader());
+            using (StandIn.ReaderPage(out CtrlReaderMemory page, out Func<bool> idle))
             {
-                StandIn.Read("982 000123456789");
-                StandIn.Read("982 000123456790");
-                Assert.True(StandIn.Wait(() => group()?.Tags.Count == 2));
+                FrmMain.Instance.TagGrid.ClearTagsGrid();
+                Button live = MainWindow.Find<Button>(page, "buttonStartLive");
+                live.PerformClick();
+                try
+                {
+                    StandIn.Read("982 000123456789");
+                    StandIn.Read("982 000123456790");
+                    Assert.True(StandIn.Wait(() => group()?.Tags.Count == 2));
+                }
+                finally { live.PerformClick(); }
             }
-            finally { live.PerformClick(); }
             Assert.False(StandIn.Reader().LiveRecording);
             Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, group().Tags.Select(t => ((RFIDTag)t.RFID).ToString()));
             Assert.Equal(2, StandIn.Reader().GetFileList().Single().Count);
