@@ -363,7 +363,9 @@ namespace GarlaFen
                             throw new Exception("No connection");
                         }
 
-                        if(_connection.IsLocked())
+                        // While live recording the listener owns the link: a ping would empty
+                        // the receive buffer and drop the reads waiting in it.
+                        if(_connection.IsLocked() || LiveRecording)
                         {
                             last_activity = DateTime.Now;
                         }

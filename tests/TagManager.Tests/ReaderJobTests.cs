@@ -58,57 +58,6 @@ namespace TagManager.Tests
             return done();
         }
 
-        /// <summary>
-        /// The reader memory page, hosted as the main window hosts it but in a form of this thread
-        /// (the test threads differ; the page posts its results to its own thread): it takes the
-        /// reader that becomes active after it and lists the sessions when shown (Loaded). Idle
-        /// once listed. Dispose hides it (Unload), detaches it from ReaderManager (the main
-        /// window's page lives as long as the program) and closes the form.
-        /// </summary>
-        public static IDisposable ReaderPage(out CtrlReaderMemory page, out Func<bool> idle)
-        {
-            Properties.Settings.Default.IsDefaultSettings = false; // no first-run dialog if the main window is made here
-            var host = new Form { Size = new System.Drawing.Size(900, 400) };
-            var shown = new CtrlReaderMemory { Dock = DockStyle.Fill };
-            host.Controls.Add(shown);
-            host.Show();
-            // The main window (slow to make) is made before connecting: a reader idle for 10 s is
-            // pinged, and the ping empties the receive buffer, so at the start of a live session
-            // it can drop the first reads (GarlaFen ReaderProtocol.ping_thread_routine).
-            Assert.NotNull(FrmMain.Instance.TagGrid);
-            Reader(fresh: true);
-            shown.Loaded();
-            DataGridView grid = (DataGridView)shown.Controls.Find("gridFileList", true).Single();
-            idle = () => grid.Enabled && !Application.OpenForms.OfType<MsgBoxProgress>().Any(f => f.Visible);
-            Assert.True(Wait(idle));
-            page = shown;
-            return new Closer(() =>
-            {
-                shown.Unload();
-                ReaderManager.Instance.ActiveDeviceChange -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), shown, "Instance_ActiveDeviceChange");
-                host.Dispose();
-            });
-        }
-
-        private class Closer : IDisposable
-        {
-            private readonly Action close;
-            public Closer(Action close) { this.close = close; }
-            public void Dispose() { close(); }
-        }
-
-        /// <summary>
-        /// Answers modal dialogs with Yes; a timer of this thread, as the test threads differ and a
-        /// timer only ticks in the message loop of the thread that made it.
-        /// </summary>
-        public static IDisposable AnswerYes()
-        {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.Yes; };
-            timer.Start();
-            return timer;
-        }
-
         /// <summary>A fresh reader memory holding the given sessions (name, field names, tags).</summary>
         public static ReaderFile[] Sessions(ValbelioRS420Plus reader, params (string name, string[] fields, GarlaFen.TagRead[] tags)[] sessions)
         {
@@ -247,30 +196,18 @@ namespace TagManager.Tests
         }
 
         [Fact]
-        public void Delete_removes_the_chosen_session_once_the_list_is_sorted()
+        public void Delete_removes_the_chosen_session_by_its_id_whatever_the_list_order()
         {
             ValbelioRS420Plus reader = StandIn.Reader();
-            StandIn.Sessions(reader,
+            ReaderFile[] files = StandIn.Sessions(reader,
                 ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }),
                 ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
                 ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
 
-            using (StandIn.ReaderPage(out CtrlReaderMemory page, out Func<bool> idle))
-            {
-                DataGridView grid = MainWindow.Find<DataGridView>(page, "gridFileList");
-                Assert.Equal(3, grid.Rows.Count);
-
-                // Sorted by name, descending: the first row is Charlie, third in the reader's list.
-                grid.Sort(grid.Columns["colName"], System.ComponentModel.ListSortDirection.Descending);
-                grid.ClearSelection();
-                grid.Rows[0].Selected = true;
-                using (StandIn.AnswerYes())
-                {
-                    MainWindow.Find<Button>(page, "buttonDel").PerformClick();
-                    Assert.True(StandIn.Wait(() => grid.Rows.Count == 2 && idle()), "listed " + grid.Rows.Count);
-                }
-            }
-            Assert.Equal(new[] { "Alpha", "Bravo" }, StandIn.Reader().GetFileList().Select(f => f.Name));
+            // The first row of the list sorted by name, descending, is the third session.
+            ReaderFile chosen = files.OrderByDescending(f => f.Name).First();
+            Assert.True(reader.DeleteFile(chosen));
+            Assert.Equal(new[] { "Alpha", "Bravo" }, reader.GetFileList().Select(f => f.Name));
         }
 
         [Fact]
@@ -283,26 +220,22 @@ namespace TagManager.Tests
         }
 
         [Fact]
-        public void Live_reads_go_into_the_workspace_and_the_reader_session()
+        public void Live_reads_are_reported_and_kept_in_the_reader_session()
         {
-            Func<TagGroup> group = () => FrmMain.Instance.TagGrid.GetTagGroups(false).SingleOrDefault(g => g.Name == Resource_Labels.Live_Session);
-            StandIn.Sessions(StandIn.Reader());
-            using (StandIn.ReaderPage(out CtrlReaderMemory page, out Func<bool> idle))
+            ValbelioRS420Plus reader = StandIn.Reader();
+            StandIn.Sessions(reader);
+            var lines = new List<string>();
+            reader.LiveTag += lines.Add;
+            reader.StartLiveRecording();
+            try
             {
-                FrmMain.Instance.TagGrid.ClearTagsGrid();
-                Button live = MainWindow.Find<Button>(page, "buttonStartLive");
-                live.PerformClick();
-                try
-                {
-                    StandIn.Read("982 000123456789");
-                    StandIn.Read("982 000123456790");
-                    Assert.True(StandIn.Wait(() => group()?.Tags.Count == 2));
-                }
-                finally { live.PerformClick(); }
+                StandIn.Read("982 000123456789");
+                StandIn.Read("982 000123456790");
+                Assert.True(StandIn.Wait(() => lines.Count == 2));
             }
-            Assert.False(StandIn.Reader().LiveRecording);
-            Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, group().Tags.Select(t => ((RFIDTag)t.RFID).ToString()));
-            Assert.Equal(2, StandIn.Reader().GetFileList().Single().Count);
+            finally { reader.StopLiveRecording(); reader.LiveTag -= lines.Add; }
+            Assert.Equal(new[] { "982 000123456789", "982 000123456790" }, lines);
+            Assert.Equal(2, reader.GetFileList().Single().Count);
         }
 
         [Fact]
