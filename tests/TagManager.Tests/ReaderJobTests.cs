@@ -229,6 +229,7 @@ namespace TagManager.Tests
             reader.StartLiveRecording();
             try
             {
+                System.Threading.Thread.Sleep(500); // the listener empties the buffer when it starts
                 StandIn.Read("982 000123456789");
                 StandIn.Read("982 000123456790");
                 Assert.True(StandIn.Wait(() => lines.Count == 2));
