@@ -17,30 +17,33 @@ namespace TagManager.Tests
     internal static class MainWindow
     {
         public static string InputText = "";
-        private static Timer answer;
+        private static bool started;
+
+        private static void answer_tick(object sender, EventArgs e)
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                // A dialog whose OK is still disabled (the update check) is left to finish.
+                if (!f.Modal || f.Controls.Find("okButton", true).Any(b => !b.Enabled)) continue;
+                if (f is FrmInputBox input) input.Response = InputText;
+                if (f.AcceptButton != null) f.AcceptButton.PerformClick();
+                else f.DialogResult = DialogResult.Yes;
+            }
+        }
 
         public static FrmMain Start()
         {
-            if (answer == null)
+            if (!started)
             {
+                started = true;
                 string dir = Path.Combine(Path.GetTempPath(), "tm-mainui-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
 
-                answer = new Timer() { Interval = 200 };
-                answer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        // A dialog whose OK is still disabled (the update check) is left to finish.
-                        if (!f.Modal || f.Controls.Find("okButton", true).Any(b => !b.Enabled)) continue;
-                        if (f is FrmInputBox input) input.Response = InputText;
-                        if (f.AcceptButton != null) f.AcceptButton.PerformClick();
-                        else f.DialogResult = DialogResult.Yes;
-                    }
-                };
                 // The update check at first start asks this machine, not the internet.
                 TagManager.Properties.Settings.Default.Updates_Address = "http://127.0.0.1:9/";
+                // The reader tests connect on their own.
+                TagManager.Properties.Settings.Default.First_Search = false;
                 Answer(() =>
                 {
                     FrmMain.Instance.Show();
@@ -61,14 +64,19 @@ namespace TagManager.Tests
         /// </summary>
         public static void Answer(Action action)
         {
-            answer.Start();
-            try
+            // A timer ticks only on the thread that made it, and the tests run on several threads.
+            using (Timer answer = new Timer() { Interval = 200 })
             {
-                action();
-            }
-            finally
-            {
-                answer.Stop();
+                answer.Tick += answer_tick;
+                answer.Start();
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    answer.Stop();
+                }
             }
         }
 
@@ -98,6 +106,8 @@ namespace TagManager.Tests
     {
         public void Dispose()
         {
+            // The start's port search may have connected to the reader stand-in.
+            while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
             foreach (Form f in FrmMain.Instance.OwnedForms)
                 f.Dispose();
             FrmMain.Instance.Dispose();

@@ -86,9 +86,22 @@ namespace TagManager.Tests
         }
     }
 
-    public class ReaderJobTests
+    // The main window, as the program has it, gets the reader's events; it lives until the collection ends.
+    [Collection("Main window")]
+    public class ReaderJobTests : IDisposable
     {
         static readonly DateTime When = new DateTime(2026, 3, 4, 10, 20, 30);
+
+        public ReaderJobTests()
+        {
+            MainWindow.Start();
+        }
+
+        // No connection is left open: its ping thread would keep the test domain from unloading.
+        public void Dispose()
+        {
+            while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
+        }
 
         [Fact]
         public void Port_search_finds_the_reader_on_the_listed_port_and_remembers_it()

@@ -64,7 +64,7 @@ namespace TagManager.Tests
                 MainWindow.Click("History");
                 list = MainWindow.Find<ListView>(MainWindow.Page(), "listTransactions");
                 list.Items.Cast<ListViewItem>().Single(i => ((Transaction)i.Tag).Id == id).Selected = true;
-                Menu(list, "transaction_menu_delete");
+                MainWindow.Answer(() => Menu(list, "transaction_menu_delete"));
                 Assert.DoesNotContain(DatabaseManager.Instance.GetTransactionList(), t => t.Id == id);
                 Assert.Equal(rows - 1, list.Items.Count);
             }
