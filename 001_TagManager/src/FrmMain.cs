@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 using System.Threading;
 using System.Data;
@@ -913,7 +914,8 @@ namespace TagManager
             // work.
             if (s.UserValues == null)
                 s.UserValues = new List<string>();
-            else if (s.UserValues.Count > 0)
+            // Only a printer still installed is set: Mono throws on a name it doesn't know.
+            else if (s.UserValues.Count > 0 && PrinterSettings.InstalledPrinters.Cast<string>().Contains(s.UserValues[0]))
             {
                 printdialog.PrinterSettings.PrinterName = s.UserValues[0];
                 printdoc.PrinterSettings = printdialog.PrinterSettings;
