@@ -79,8 +79,8 @@ namespace TagManager
             FrmMain.Instance.DisplayTagWorkspace(true, false);
             enable_buttons(reader != null);
             // The session list is fetched automatically on showing only when the APP_headers
-            // setting is on; otherwise the user presses the list button.
-            if ((reader != null) && (Properties.Settings.Default.APP_headers))
+            // setting is on and no listing or transfer is running; otherwise the user presses the list button.
+            if ((reader != null) && (Properties.Settings.Default.APP_headers) && !isBusyState)
             {
                 list_files();
             }
