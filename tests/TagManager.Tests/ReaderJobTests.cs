@@ -108,6 +108,8 @@ namespace TagManager.Tests
         {
             while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
             Properties.Settings.Default.COM_Port = "";
+            // The connection threads end at once (no clock step still running when the test disconnects).
+            Properties.Settings.Default.APP_sync_clock = false;
             var window = new FrmConnection();
             Label status = window.Controls.OfType<Label>().Single();
             Assert.True(StandIn.InDir(() =>
