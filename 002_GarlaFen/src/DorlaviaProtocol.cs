@@ -79,27 +79,6 @@ namespace GarlaFen
 
         protected abstract string write_session_header(string SessionName, string[] Fields);
 
-        /// <summary>
-        /// Converts the calculate the cksum for the write_tag command 
-        /// </summary>
-        /// <param name="command">Command to checksum</param>
-        /// <returns>four digit hex</returns>
-        private string CheckSum(string Command)
-        {
-            // This removes the "write_tag " leaving everything after the space
-            string command = Command.Replace("write_tag ", "");
-            // Sums the character codes of everything after the removed "write_tag " prefix,
-            // including the trailing comma, and formats the sum as at least four uppercase hex
-            // digits: "A,B," sums 65+44+66+44 = 219, giving "00DB".
-            int chksum = 0;
-            for (int i = 0; i < command.Length; i++)
-            {
-                chksum += ((char)command.Substring(i, 1).ToCharArray()[0]);
-            }
-            string sCkSm = String.Format("{0:X4}", chksum);
-            return sCkSm;
-        }
-
         private string ConvertDec_Hex(string Number)
         {
             ulong hexNumber;

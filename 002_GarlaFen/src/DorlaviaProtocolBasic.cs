@@ -298,6 +298,27 @@ namespace GarlaFen
         }
 
         /// <summary>
+        /// Converts the calculate the cksum for the write_tag command 
+        /// </summary>
+        /// <param name="command">Command to checksum</param>
+        /// <returns>four digit hex</returns>
+        protected static string CheckSum(string Command)
+        {
+            // This removes the "write_tag " leaving everything after the space
+            string command = Command.Replace("write_tag ", "");
+            // Sums the character codes of everything after the removed "write_tag " prefix,
+            // including the trailing comma, and formats the sum as at least four uppercase hex
+            // digits: "A,B," sums 65+44+66+44 = 219, giving "00DB".
+            int chksum = 0;
+            for (int i = 0; i < command.Length; i++)
+            {
+                chksum += ((char)command.Substring(i, 1).ToCharArray()[0]);
+            }
+            string sCkSm = String.Format("{0:X4}", chksum);
+            return sCkSm;
+        }
+
+        /// <summary>
         /// One tag line of "read_session" (the write_tag payload). field_count -1 takes every field
         /// slot the line has. Throws when the checksum does not match.
         /// </summary>
@@ -306,9 +327,7 @@ namespace GarlaFen
             int last_comma = line.LastIndexOf(',');
             if (last_comma < 0) throw new Exception("read_session line error");
             string body = line.Substring(0, last_comma + 1);
-            int sum = 0;
-            foreach (char c in body) sum += c;
-            if (!string.Equals(String.Format("{0:X4}", sum), line.Substring(last_comma + 1).Trim(), StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(CheckSum(body), line.Substring(last_comma + 1).Trim(), StringComparison.OrdinalIgnoreCase))
                 throw new Exception("read_session checksum error");
 
             // id, HEX, timestamp, field slots..., and the empty column after the closing comma
