@@ -2,11 +2,16 @@
 # Builds the solution and runs every test under Mono + Xvfb against the stand-ins in stubs/,
 # from the reader stand-in's folder (Mono opens COM7 as ./COM7), with a fresh HOME (settings,
 # database, Mono user registry); prints "N passed, N failed". Arguments go to xunit.console
-# (e.g. -class TagManager.Tests.ReaderJobTests).
+# (e.g. -class TagManager.Tests.ReaderJobTests). After the build, the tests run in their own network
+# namespace (loopback only), so the WiFi discovery broadcast stays on this machine.
 set -e
 cd "$(dirname "$0")"
 root=$PWD
-dotnet build TagManager.slnx -nologo -v q -clp:ErrorsOnly
+if [ -z "$TM_NETNS" ]; then
+  dotnet build TagManager.slnx -nologo -v q -clp:ErrorsOnly
+  exec unshare -n env TM_NETNS=1 bash "$0" "$@"
+fi
+ip link set lo up
 runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 run=$(mktemp -d /tmp/tagmanager-tests.XXXXXX)
 pids=()
@@ -16,7 +21,7 @@ wait_port() { for _ in $(seq 100); do (: </dev/tcp/127.0.0.1/$1) 2>/dev/null && 
 
 # Stand-ins: start each in the background and wait until it is ready, e.g. a server:
 #   python3 stubs/x/x_standin.py --port 8081 & pids+=($!); wait_port 8081
-python3 stubs/reader/reader_standin.py --dir "$run" --wifi off --quiet & pids+=($!); wait_for "$run/reader.env"
+python3 stubs/reader/reader_standin.py --dir "$run" --quiet & pids+=($!); wait_for "$run/reader.env"
 
 . "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder
 export HOME=$run/home XDG_DATA_HOME=$run/home/.local/share XDG_CONFIG_HOME=$run/home/.config

@@ -127,6 +127,23 @@ namespace TagManager.Tests
             Assert.IsType<ValbelioRS420Plus>(ReaderManager.Instance.ActiveDevice);
         }
 
+        [Fact]
+        public void Wifi_dialog_finds_the_reader_by_its_broadcast_and_connects_it()
+        {
+            while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
+            using (var dialog = new FrmDeviceWifi())
+            {
+                dialog.Show();
+                ListBox found = dialog.Controls.OfType<ListBox>().Single();
+                Assert.True(StandIn.Wait(() => found.Items.Count > 0, 20000));
+                Assert.Equal("RS430 WiFi 00042", found.Items[0].ToString());
+                dialog.Controls.OfType<Button>().Single(b => b.Text == Resource_Labels.m_buttConnect_Text_Connect).PerformClick();
+                Assert.True(StandIn.Wait(() => dialog.DialogResult == DialogResult.OK));
+            }
+            Assert.IsType<ReaderWifi>(ReaderManager.Instance.ActiveDevice.Connection);
+            Assert.Equal("RS430-00042", ReaderManager.Instance.ActiveDevice.DeviceID);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
