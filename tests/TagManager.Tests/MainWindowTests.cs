@@ -196,5 +196,28 @@ namespace TagManager.Tests
             MainWindow.Answer(MainWindow.Find<Button>(MainWindow.Page(), "btnDelete").PerformClick);
             Assert.DoesNotContain(DatabaseManager.Instance.ListTagGroups(), g => g.Name == name);
         }
+
+        [Fact]
+        public void WorkspaceStillPaintsAfterAnEmptyFieldIsRemoved()
+        {
+            FrmMain main = MainWindow.Start();
+            main.TagGrid.ClearTagsGrid(true, true);
+            main.TagGrid.AddTagsField("WGT");
+            main.TagGrid.AddTagsField("LOT");
+            main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456781, Timestamp = DateTime.Now, FieldData = new[] { "450", "" } });
+            Application.DoEvents();
+            Exception painted = null;
+            System.Threading.ThreadExceptionEventHandler caught = (s, e) => painted = e.Exception;
+            Application.ThreadException += caught;
+
+            // As the Files page does before a save.
+            main.TagGrid.RemoveEmptyColumns(true);
+            main.Refresh();
+            Application.DoEvents();
+            Application.ThreadException -= caught;
+
+            Assert.Null(painted);
+            Assert.Equal(new[] { "WGT" }, main.TagGrid.GetColumnNames(true));
+        }
     }
 }

@@ -221,8 +221,11 @@ namespace TagManager.Controls
                 headerResetFixWidths();
             }
 
-            // Old grids are only dropped from the dictionary here; UpdateGroups removes them from
-            // the layout.
+            // Old grids are unbound and dropped from the dictionary here; UpdateGroups removes them
+            // from the layout. Under Mono a removed grid still paints, and one still bound to a
+            // table that lost a column throws.
+            foreach (var old in _groups.Values)
+                old.Table.DataSource = null;
             _groups.Clear();
 
             foreach (var kvp in _tagGridModel._gridTableData)  // refresh grid.
