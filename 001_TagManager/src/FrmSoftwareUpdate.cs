@@ -1,5 +1,5 @@
 /*
- * A dialog that checks for a newer version on a background thread as soon as it is constructed,
+ * A dialog that checks for a newer version on a background thread as soon as it is loaded,
  * then offers to download it. The check runs SoftwareUpdater.FindUpdate on work_thread and passes
  * the outcome to find_updates_complete. The install button starts the download, which reports back
  * through the updater's Progress and DownloadComplete events. All three callbacks can arrive off
@@ -48,9 +48,15 @@ namespace TagManager
             // reports back to this dialog.
             updater.Progress += new DownloadProgressChangedEventHandler(updater_Progress);
             updater.DownloadComplete += new EventHandler<DownloadCompleteEventArgs>(updater_DownloadComplete);
-
-            start_update_check();
 		}
+
+        // The check starts once the window has its handle: before that InvokeRequired is false on
+        // the worker thread too, and find_updates_complete would fill the controls from there.
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            start_update_check();
+        }
 
 		private void start_update_check()
 		{
