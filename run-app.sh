@@ -1,9 +1,9 @@
 #!/bin/bash
 # Builds and starts TagManager under Xvfb with the stand-ins from stubs/: the reader (two demo
-# sessions) on COM7, the update server on 127.0.0.1:8000 and, where they exist, the NLIS (8081) and
-# NAIT (8082) registries. All of it runs in its own network namespace (loopback only), so the WiFi
-# discovery broadcast stays on this machine. The program runs from the reader stand-in's folder
-# with a fresh HOME (settings, database) unless TM_HOME names one to keep.
+# sessions) on COM7, the update server on 127.0.0.1:8000 and the NLIS (8081) and NAIT (8082)
+# registries. All of it runs in its own network namespace (loopback only), so the WiFi discovery
+# broadcast stays on this machine. The program runs from the reader stand-in's folder (the database
+# goes to Data/ there) with a fresh HOME (settings) unless TM_HOME names one to keep.
 # Ctrl-C (or closing the program) stops everything. Screenshot: see the line printed at start.
 set -e
 cd "$(dirname "$0")"
@@ -24,8 +24,8 @@ export DISPLAY=:$n
 # Stand-ins
 start python3 stubs/reader/reader_standin.py --dir "$run" --demo; wait_for "$run/reader.env"
 start python3 -m http.server --bind 127.0.0.1 --directory stubs/update-server/www 8000
-[ -f stubs/nlis/nlis_standin.py ] && start python3 stubs/nlis/nlis_standin.py --port 8081
-[ -f stubs/nait/nait_standin.py ] && start python3 stubs/nait/nait_standin.py --port 8082
+start python3 stubs/nlis/nlis_standin.py --port 8081
+start python3 stubs/nait/nait_standin.py --port 8082
 
 echo "TagManager on DISPLAY=:$n; stand-ins log: $run/stand-ins.log"
 echo "Screenshot:  DISPLAY=:$n import -window root /tmp/shot.png"

@@ -1,9 +1,9 @@
 #!/bin/bash
 # Builds the solution and runs every test under Mono + Xvfb against the stand-ins in stubs/,
-# from the reader stand-in's folder (Mono opens COM7 as ./COM7), with a fresh HOME (settings,
-# database, Mono user registry); prints "N passed, N failed". Arguments go to xunit.console
-# (e.g. -class TagManager.Tests.ReaderJobTests). After the build, the tests run in their own network
-# namespace (loopback only), so the WiFi discovery broadcast stays on this machine.
+# from the reader stand-in's folder (Mono opens COM7 as ./COM7; the database goes to Data/ there),
+# with a fresh HOME (settings, Mono user registry); prints "N passed, N failed". Arguments go to
+# xunit.console (e.g. -class TagManager.Tests.ReaderJobTests). After the build, the tests run in their
+# own network namespace (loopback only), so the WiFi discovery broadcast stays on this machine.
 set -e
 cd "$(dirname "$0")"
 root=$PWD
@@ -17,10 +17,8 @@ run=$(mktemp -d /tmp/tagmanager-tests.XXXXXX)
 pids=()
 trap 'kill ${pids[*]} 2>/dev/null; wait; rm -rf "$run"' EXIT
 wait_for() { for _ in $(seq 100); do [ -e "$1" ] && return; sleep 0.1; done; echo "no $1"; exit 1; }
-wait_port() { for _ in $(seq 100); do (: </dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.1; done; echo "no port $1"; exit 1; }
 
-# Stand-ins: start each in the background and wait until it is ready, e.g. a server:
-#   python3 stubs/x/x_standin.py --port 8081 & pids+=($!); wait_port 8081
+# Stand-ins: start each in the background and wait until it is ready
 python3 stubs/reader/reader_standin.py --dir "$run" --quiet & pids+=($!); wait_for "$run/reader.env"
 
 . "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder

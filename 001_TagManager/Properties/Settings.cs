@@ -14,7 +14,7 @@ namespace TagManager.Properties {
             // empty value, which reads back as an empty string (an empty Updates_Address or
             // COM_Databits). Such a setting is saved as its default text instead.
             foreach (global::System.Configuration.SettingsPropertyValue value in this.PropertyValues) {
-                object current = value.PropertyValue;
+                _ = value.PropertyValue; // gives a never-read setting its default
                 if (value.UsingDefaultValue) {
                     value.SerializedValue = value.Property.DefaultValue;
                 }

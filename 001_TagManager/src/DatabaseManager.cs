@@ -39,8 +39,7 @@ namespace TagManager
         /// </summary>
         static readonly DatabaseManager instance = new DatabaseManager();
         /// <summary>
-        /// The database file sits in a Data folder under the program's folder in the user's
-        /// application data.
+        /// The path is relative, so the database is placed under the process working directory.
         /// </summary>
         private string db_file;
         /// <summary>
@@ -59,7 +58,7 @@ namespace TagManager
 
         private DatabaseManager()
         {
-            db_file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TagManager", "Data", "etm.db");
+            db_file = Path.Combine("Data", "etm.db");
 
             // ExposeConfiguration passes the finished configuration to BuildSchema before
             // BuildSessionFactory runs, so the schema is ready before any session can open.
@@ -87,9 +86,9 @@ namespace TagManager
             }
             else
             {
-                if (!Directory.Exists(Path.GetDirectoryName(db_file)))
+                if (!Directory.Exists("Data"))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(db_file));
+                    Directory.CreateDirectory("Data");
                 }
                 var export = new SchemaExport(config);
                 export.Create(true, true); //script = true to print to console

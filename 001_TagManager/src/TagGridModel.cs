@@ -172,8 +172,6 @@ namespace TagManager
                 headerDataTable.Columns.Add(c.Name, c.Type).Caption = c.DisplayName;
 
             }
-            // A row typed into a grid's new-row line starts ticked, like every added tag.
-            headerDataTable.Columns[Select].DefaultValue = true;
             
             if(HeaderReset != null)
             {

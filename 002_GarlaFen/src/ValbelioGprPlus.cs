@@ -2,7 +2,8 @@
  * Adapts the shared reader protocol to one scanner model. It reports memory use and Bluetooth
  * state, returns configuration variables translated and grouped, and offers a firmware update only
  * over USB. MemoryLevel and GetBasicVariables use the variable cache held by the base protocol and
- * load it on first use. Its updater, ValbelioGprPlusSWUpdate, is in ValbelioGprPlusSWUpdate.cs.
+ * load it on first use. The second class ties the shared update logic to this model's bootloader
+ * by fixing the USB vendor and product IDs it searches for.
  */
 using System;
 using System.Collections.Generic;
@@ -174,5 +175,50 @@ namespace GarlaFen
                 return new IReaderReprogram[0];
             }
         }
+    }
+
+    public class ValbelioGprPlusSWUpdate : ValbelioSWUpdate
+    {
+        #region Constants
+        private const int m_vid = 0x25E5;
+        private const int m_pid = 0x0001;
+        #endregion
+
+        #region Properties
+        public override string FolderName { get { return "GprPlus"; } }
+        internal override uint VID { get { return m_vid; } }
+        internal override uint PID { get { return m_pid; } }
+        #endregion
+
+        #region Constructors
+        public ValbelioGprPlusSWUpdate(ValbelioGprPlus unit) : base(unit) { }
+        #endregion
+
+        #region Static methods
+        /// <summary>
+        /// Start re-programming in bootloader mode
+        /// </summary>
+        /// <param name="filename">The filename</param>
+        /// <returns>true on success</returns>
+        public static bool ForceReprogram(string filename)
+        {
+            // Static, so it runs without a reader instance. The dialog is modal and only
+            // DialogResult.OK counts as success.
+            HIDBootLoader.Form1 reprog = new HIDBootLoader.Form1(m_vid, m_pid, true);
+            reprog.filename = filename;
+            return (reprog.ShowDialog() == DialogResult.OK);
+        }
+
+        /// <summary>
+        /// Check whether the reader is ready to reprogram
+        /// </summary>
+        /// <returns>true when the reader reports it is ready to reprogram</returns>
+        public static bool ReadyToReprogram()
+        {
+            // Matches only a HID-class USB device with these vendor and product IDs.
+            USB.USBClass.DeviceProperties prop = new USB.USBClass.DeviceProperties();
+            return USB.USBClass.GetUSBDevice(m_vid, m_pid, ref prop, false, "HIDClass");
+        }
+        #endregion
     }
 }

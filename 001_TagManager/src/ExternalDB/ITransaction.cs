@@ -112,23 +112,9 @@ namespace TagManager.ExternalDB
         protected abstract bool load_instance();
 
         /// <summary>
-        /// Sends the request built by load_instance. An exception while the reply is read is
-        /// reported in SummaryText like a failed send, since Submit runs on a worker thread.
+        /// Sends the request built by load_instance.
         /// </summary>
-        public bool Submit()
-        {
-            try
-            {
-                return submit();
-            }
-            catch (Exception e)
-            {
-                SummaryText = "Error:\r\n" + e.Message;
-                return false;
-            }
-        }
-
-        protected abstract bool submit();
+        public abstract bool Submit();
 
         public void NewInstance()
         {

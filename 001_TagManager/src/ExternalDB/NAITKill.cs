@@ -132,7 +132,7 @@ namespace TagManager.ExternalDB
             return true;    
         }
 
-        protected override bool submit()
+        public override bool Submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -153,9 +153,6 @@ namespace TagManager.ExternalDB
             // One Result column is appended per submit, so tag FieldData rows must line up with
             // FieldNames.
             InstanceData.FieldNames.Add("Result");
-            // A list the reply leaves out has no records.
-            if (response.ErrorKillRecords == null) response.ErrorKillRecords = new NAITSchema.KillUploadResponse.ErrorKillRecordsType();
-            if (response.SuccessKillRecords == null) response.SuccessKillRecords = new NAITSchema.KillUploadResponse.SuccessKillRecordsType();
             foreach (var e in response.ErrorKillRecords)
             {
                 // Sequence numbers returned by the server are 1-based positions in the submitted

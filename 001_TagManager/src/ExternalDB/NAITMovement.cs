@@ -119,7 +119,7 @@ namespace TagManager.ExternalDB
             return true;               
         }
 
-        protected override bool submit()
+        public override bool Submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -138,9 +138,6 @@ namespace TagManager.ExternalDB
             send_message("Processing response...");
             send_progress(1, 1);
             InstanceData.FieldNames.Add("Result");
-            // A list the reply leaves out has no records.
-            if (response.ErrorMovementUpload == null) response.ErrorMovementUpload = new NAITSchema.MovementUploadResponse.ErrorMovementUploadType();
-            if (response.SuccessMovementUpload == null) response.SuccessMovementUpload = new NAITSchema.MovementUploadResponse.SuccessMovementUploadType();
             // Errors and successes each write one Result cell, indexed by the 1-based submitted
             // sequence number.
             foreach (var e in response.ErrorMovementUpload)

@@ -112,7 +112,7 @@ namespace TagManager.ExternalDB
         /// Sends all replacements in one SOAP call; per-tag results are appended as a new "Result"
         /// column.
         /// </summary>
-        protected override bool submit()
+        public override bool Submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);

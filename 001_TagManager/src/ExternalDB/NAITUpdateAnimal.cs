@@ -204,7 +204,7 @@ namespace TagManager.ExternalDB
         /// Sends all updates in one SOAP call and records a per-tag "Result" column from the
         /// 1-based sequence numbers.
         /// </summary>
-        protected override bool submit()
+        public override bool Submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);
@@ -227,9 +227,8 @@ namespace TagManager.ExternalDB
 
             InstanceData.FieldNames.Add("Result");
 
-            // A list the reply leaves out has no records.
-            if (response.ErrorUpdateAnimals == null) response.ErrorUpdateAnimals = new NAITSchema.UpdateAnimalsResponse.ErrorUpdateAnimalsType();
-            if (response.UpdatedAnimals == null) response.UpdatedAnimals = new NAITSchema.UpdateAnimalsResponse.UpdatedAnimalsType();
+            // Both result lists are iterated without null checks, unlike the tag-replacement
+            // response handling.
             foreach (NAITSchema.ErrorUpdateAnimalRecord err in response.ErrorUpdateAnimals)
             {
                 InstanceData.Tags[err.SubmittedRecordSequenceNumber - 1].FieldData.Add(err.ErrorDesc);

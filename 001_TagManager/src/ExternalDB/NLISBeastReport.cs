@@ -80,7 +80,7 @@ namespace TagManager.ExternalDB
             return true;
         }
 
-        protected override bool submit()
+        public override bool Submit()
         {
             send_message("Uploading...");
             send_progress(0, -1);

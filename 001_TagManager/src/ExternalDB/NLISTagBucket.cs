@@ -160,7 +160,7 @@ namespace TagManager.ExternalDB
             return user_type == NLIS.NLISUserType.Producer || user_type == NLIS.NLISUserType.Processor;
         }
 
-        protected override bool submit()
+        public override bool Submit()
         {
             this.send_message("Uploading...");
             this.send_progress(0, -1);

@@ -401,7 +401,7 @@ namespace TagManager.ExternalDB
             return tags;
         }
 
-        protected override bool submit()
+        public override bool Submit()
         {
             this.send_message("Uploading...");
             this.send_progress(0, -1);

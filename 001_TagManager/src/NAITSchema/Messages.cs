@@ -59,7 +59,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public ErrorKillRecordsType ErrorKillRecords {
             get {
-                return this.ErrorKillRecordsField;
+                return this.ErrorKillRecordsField ?? (this.ErrorKillRecordsField = new ErrorKillRecordsType());
             }
             set {
                 this.ErrorKillRecordsField = value;
@@ -69,7 +69,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public SuccessKillRecordsType SuccessKillRecords {
             get {
-                return this.SuccessKillRecordsField;
+                return this.SuccessKillRecordsField ?? (this.SuccessKillRecordsField = new SuccessKillRecordsType());
             }
             set {
                 this.SuccessKillRecordsField = value;
@@ -147,7 +147,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public ErrorMovementUploadType ErrorMovementUpload {
             get {
-                return this.ErrorMovementUploadField;
+                return this.ErrorMovementUploadField ?? (this.ErrorMovementUploadField = new ErrorMovementUploadType());
             }
             set {
                 this.ErrorMovementUploadField = value;
@@ -157,7 +157,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public SuccessMovementUploadType SuccessMovementUpload {
             get {
-                return this.SuccessMovementUploadField;
+                return this.SuccessMovementUploadField ?? (this.SuccessMovementUploadField = new SuccessMovementUploadType());
             }
             set {
                 this.SuccessMovementUploadField = value;
@@ -453,7 +453,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public ErrorUpdateAnimalsType ErrorUpdateAnimals {
             get {
-                return this.ErrorUpdateAnimalsField;
+                return this.ErrorUpdateAnimalsField ?? (this.ErrorUpdateAnimalsField = new ErrorUpdateAnimalsType());
             }
             set {
                 this.ErrorUpdateAnimalsField = value;
@@ -463,7 +463,7 @@ namespace NAITSchema {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false)]
         public UpdatedAnimalsType UpdatedAnimals {
             get {
-                return this.UpdatedAnimalsField;
+                return this.UpdatedAnimalsField ?? (this.UpdatedAnimalsField = new UpdatedAnimalsType());
             }
             set {
                 this.UpdatedAnimalsField = value;
