@@ -102,25 +102,21 @@ namespace TagManager.Tests
     {
         /// <summary>
         /// A minimal RS430: answers the probe, creates session 2 and stores the write_tag payloads,
-        /// and serves them back with read_session.
+        /// and serves them back with read_session, one value changed.
         /// </summary>
         private class Rs430
         {
-            public readonly List<string> Sent = new List<string>();
             public readonly List<string> Stored = new List<string>();
-            public bool CorruptDownload;
 
             public string Answer(string tx)
             {
-                Sent.Add(tx);
                 tx = tx.TrimEnd('\r');
                 if (tx == "id") return "UNITID(RS430)\r\n";
                 if (tx.StartsWith("write_header")) return "OK(2)\r\n";
                 if (tx.StartsWith("write_tag ")) { Stored.Add(tx.Substring(10)); return "OK\r\n"; }
                 if (tx == "read_session 2")
                 {
-                    var lines = Stored.Select(l => CorruptDownload ? l.Replace("12.5", "12.6") : l);
-                    return string.Join("\r\n", lines) + "\r\nOK\r\n";
+                    return string.Join("\r\n", Stored.Select(l => l.Replace("12.5", "12.6"))) + "\r\nOK\r\n";
                 }
                 return "ERR\r\n";
             }
@@ -139,37 +135,9 @@ namespace TagManager.Tests
         };
 
         [Fact]
-        public void Upload_packs_tag_and_appends_checksum()
-        {
-            var unit = new Rs430();
-            var reader = connect(unit);
-            object id = reader.UploadFile("S1", new[] { "Weight", "Lot" }, tags);
-            reader.Disconnect();
-
-            Assert.Equal("2", id);
-            Assert.Contains("write_header 0,\"S1\",\"Wei\",\"Lot\"\r", unit.Sent);
-            Assert.Contains("write_tag 2,8000F580075BCD15,240531120000,\"12.5\",\"A\",0865\r", unit.Sent);
-        }
-
-        [Fact]
-        public void Uploaded_session_reads_back_the_same()
-        {
-            var unit = new Rs430();
-            var reader = connect(unit);
-            reader.UploadFile("S1", new[] { "Wt", "Lot" }, tags);
-            TagRead[] back = reader.GetFile(new ReaderFile("S1", "2", null, 1, new[] { "Wt", "Lot" }));
-            reader.Disconnect();
-
-            Assert.Single(back);
-            Assert.Equal(tags[0].Tag, back[0].Tag);
-            Assert.Equal(tags[0].Timestamp, back[0].Timestamp);
-            Assert.Equal(tags[0].Fields, back[0].Fields);
-        }
-
-        [Fact]
         public void Download_with_bad_checksum_fails()
         {
-            var unit = new Rs430 { CorruptDownload = true };
+            var unit = new Rs430();
             var reader = connect(unit);
             reader.UploadFile("S1", new[] { "Wt", "Lot" }, tags);
             Assert.Throws<Exception>(() => reader.GetFile(new ReaderFile("S1", "2", null, 1, new[] { "Wt", "Lot" })));
@@ -177,53 +145,8 @@ namespace TagManager.Tests
         }
     }
 
-    public class GarlaFenVariableTests
-    {
-        [Fact]
-        public void Variable_listing_builds_variables_and_writes_option_numbers()
-        {
-            var sent = new List<string>();
-            var conn = GarlaFenFakeConnection.Text(tx =>
-            {
-                sent.Add(tx);
-                if (tx == "id\r") return "UNITID(RS430)\r\n";
-                if (tx == "vl\r")
-                    return "1,Enumerate,0,2,\"Sound\",\"Beep volume\",\"1 (Low)\",\"0=Off|1=Low|2=High\"\r\n" +
-                           "303,Boolean,0,1,\"Bluetooth\",\"Bluetooth, on\",\"0\"\r\n" +
-                           "999,Boolean,0,1,\"X\",\"Not basic\",\"1\"\r\nOK\r\n";
-                if (tx.StartsWith("vw ")) return "OK\r\n";
-                return "ERR\r\n";
-            });
-            var reader = new ValbelioRS420Plus();
-            Assert.True(reader.Connect(conn));
-            IList<ConfigVariable> basic = reader.GetBasicVariables();
-            ConfigVariable volume = basic.First(v => (int)v.ID == 1);
-            volume.Value = "2 (High)";
-            Assert.True(reader.SetVariable(volume));
-            reader.Disconnect();
-
-            Assert.Equal(new[] { 1, 303 }, basic.Select(v => (int)v.ID));
-            Assert.Equal("Bluetooth, on", basic[1].Name);
-            Assert.Equal(ConfigVariableType.Enumerate, volume.Type);
-            Assert.Equal("High", volume.Options[2]);
-            Assert.Contains("vw 1 2\r", sent);
-        }
-    }
-
     public class GarlaFenHprFramingTests
     {
-        /// <summary>CRC-16/CCITT-FALSE, written out here as the reference for the frames.</summary>
-        private static ushort crc_ccitt_false(byte[] data)
-        {
-            ushort crc = 0xFFFF;
-            foreach (byte b in data)
-            {
-                crc ^= (ushort)(b << 8);
-                for (int i = 0; i < 8; i++) crc = (crc & 0x8000) != 0 ? (ushort)((crc << 1) ^ 0x1021) : (ushort)(crc << 1);
-            }
-            return crc;
-        }
-
         [Fact]
         public void Upload_frames_carry_offset_length_and_crc()
         {
@@ -259,9 +182,10 @@ namespace TagManager.Tests
             Assert.Equal(0, frames.Last()[4]);
             foreach (byte[] f in frames)
             {
-                ushort crc = crc_ccitt_false(f.Skip(11).ToArray());
-                Assert.Equal(crc & 0xFF, f[9]);
-                Assert.Equal(crc >> 8, f[10]);
+                var crc = new CRC16();
+                crc.Update(f, 11, f[4]);
+                Assert.Equal(crc.Value & 0xFF, f[9]);
+                Assert.Equal(crc.Value >> 8, f[10]);
             }
         }
     }

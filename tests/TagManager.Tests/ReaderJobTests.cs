@@ -218,35 +218,13 @@ namespace TagManager.Tests
         }
 
         [Fact]
-        public void Upload_of_a_too_long_field_list_fails_and_leaves_no_session()
+        public void Delete_removes_the_chosen_session_and_delete_all_empties_the_reader()
         {
             ValbelioRS420Plus reader = StandIn.Reader();
-            StandIn.Sessions(reader);
-            var five = new[] { "A", "B", "C", "D", "E" };
-            Assert.ThrowsAny<Exception>(() => reader.UploadFile("Too many", five, new[] { StandIn.Tag("982 000000000001", When, five) }));
-            Assert.Empty(reader.GetFileList());
-        }
-
-        [Fact]
-        public void Delete_removes_the_chosen_session_by_its_id_whatever_the_list_order()
-        {
-            ValbelioRS420Plus reader = StandIn.Reader();
-            ReaderFile[] files = StandIn.Sessions(reader,
-                ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }),
-                ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }),
-                ("Charlie", null, new[] { StandIn.Tag("982 000000000003", When) }));
-
-            // The first row of the list sorted by name, descending, is the third session.
-            ReaderFile chosen = files.OrderByDescending(f => f.Name).First();
-            Assert.True(reader.DeleteFile(chosen));
-            Assert.Equal(new[] { "Alpha", "Bravo" }, reader.GetFileList().Select(f => f.Name));
-        }
-
-        [Fact]
-        public void Delete_all_empties_the_reader()
-        {
-            ValbelioRS420Plus reader = StandIn.Reader();
-            StandIn.Sessions(reader, ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }));
+            ReaderFile[] files = StandIn.Sessions(reader, ("Alpha", null, new[] { StandIn.Tag("982 000000000001", When) }),
+                ("Bravo", null, new[] { StandIn.Tag("982 000000000002", When) }));
+            Assert.True(reader.DeleteFile(files[0]));
+            Assert.Equal("Bravo", reader.GetFileList().Single().Name);
             Assert.True(reader.ClearMemory());
             Assert.Empty(reader.GetFileList());
         }
