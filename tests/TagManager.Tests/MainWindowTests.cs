@@ -1,6 +1,9 @@
 using System;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using TagManager.Controls;
 using TagManager.Entities;
@@ -195,6 +198,42 @@ namespace TagManager.Tests
 
             MainWindow.Answer(MainWindow.Find<Button>(MainWindow.Page(), "btnDelete").PerformClick);
             Assert.DoesNotContain(DatabaseManager.Instance.ListTagGroups(), g => g.Name == name);
+        }
+
+        [Fact]
+        public void WorkspacePrintsTheReportTitleAndOnlyTheTickedRows()
+        {
+            FrmMain main = MainWindow.Start();
+            main.TagGrid.ClearTagsGrid(true, true);
+            for (int i = 1; i <= 3; i++)
+                main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456780 + i, Timestamp = DateTime.Now, FieldData = new string[0] });
+            ((TagGridModel)main.TagGrid)._gridTableData["Pen 1"].Rows[1][TagGridModel.Select] = false;
+
+            // The print options: ticked tags only, then Print. The preview controller keeps a printer's
+            // pages off paper; with none installed (here) Print says so, and the document's pages are
+            // drawn on a bitmap as a print controller would.
+            PrintDocument doc = (PrintDocument)typeof(FrmMain).GetField("printdoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            doc.PrintController = new PreviewPrintController();
+            using (Timer tick = new Timer() { Interval = 50 })
+            {
+                tick.Tick += (s, e) => Application.OpenForms.OfType<frmPrintOptions>().ToList().ForEach(f => f.Controls.OfType<CheckBox>().Single().Checked = true);
+                tick.Start();
+                MainWindow.Answer(() => main.PrintWorkspace());
+            }
+            Action<string, EventArgs> raise = (name, args) => typeof(PrintDocument).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(doc, new object[] { args });
+            Bitmap page = new Bitmap(850, 1100);
+            var print = new PrintPageEventArgs(Graphics.FromImage(page), new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+            print.Graphics.Clear(Color.White);
+            raise("OnBeginPrint", new PrintEventArgs());
+            raise("OnPrintPage", print);
+            print.Graphics.Dispose();
+
+            // Grid lines: above the headings, above each row, and below the last.
+            int[] lines = Enumerable.Range(0, 1100).Where(y => Enumerable.Range(101, 20).All(x => page.GetPixel(x, y) == page.GetPixel(101, y)) && page.GetPixel(101, y).R < 200).ToArray();
+            Assert.False(print.HasMorePages);
+            Assert.Equal(4, lines.Length);
+            // The title and date lines above the headings.
+            Assert.Contains(Enumerable.Range(100, lines[0] - 100), y => Enumerable.Range(100, 650).Any(x => page.GetPixel(x, y).R < 128));
         }
 
         [Fact]

@@ -188,6 +188,30 @@ namespace TagManager.Tests
         }
 
         [Fact]
+        public void Sort_mode_lists_the_sessions_and_a_double_click_loads_one_into_the_workspace()
+        {
+            StandIn.Sessions(StandIn.Reader(),
+                ("Farm A", null, new[] { StandIn.Tag("982 000000000001", When) }),
+                ("Market", null, new[] { StandIn.Tag("982 000000000002", When), StandIn.Tag("982 000000000003", When) }));
+            FrmMain.Instance.TagGrid.ClearTagsGrid(true, true);
+
+            MainWindow.Click("Sort");
+            DataGridView sessions = MainWindow.Page().Controls.OfType<DataGridView>().Single();
+            Assert.True(StandIn.Wait(() => sessions.Rows.Count == 2));
+            Assert.Equal("Market", sessions.Rows[1].Cells[0].Value);
+            Assert.Equal(2, sessions.Rows[1].Cells[1].Value);
+
+            MainWindow.Answer(() =>
+            {
+                typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sessions, new object[] { new DataGridViewCellEventArgs(0, 1) });
+                Assert.True(StandIn.Wait(() => FrmMain.Instance.TagGrid.TagCount(false) == 2));
+            });
+            TagGroup market = FrmMain.Instance.TagGrid.GetTagGroups(false).Single();
+            Assert.Equal("Market", market.Name);
+            Assert.Equal((long)RFIDTag.FromString("982 000000000003"), market.Tags[1].RFID);
+        }
+
+        [Fact]
         public void Workspace_is_uploaded_as_a_session_with_the_chosen_columns_and_compare_alert()
         {
             ValbelioRS420Plus reader = StandIn.Reader();
