@@ -218,7 +218,7 @@ namespace GarlaFen
 
         public ConfigVariable Deserialise(string txt)
         {
-            return parse_variable(txt);
+            return parse_variable(txt) ?? throw new FormatException(txt);
         }
 
         /// <summary>
