@@ -188,6 +188,7 @@ namespace TagManager
 
         private void download_headers_thread()
         {
+            ReaderProtocol reader = this.reader;
             bool success = false;
             string error_msg = null;
 
