@@ -1333,7 +1333,7 @@ namespace TagManager
             transactions.ResumeTransaction(transaction);
             display_control(transactions);
             // Unlike open_menu, this does not update MenuLastOpen.
-            ctrlMenuBar1.SetSelectedMenuItem(CtrlMenuBar.MenuItem.NlisTransaction);
+            ctrlMenuBar1.SetSelectedMenuItem(iTransaction.Database is NAIT ? CtrlMenuBar.MenuItem.NaitTransactions : CtrlMenuBar.MenuItem.NlisTransaction);
         }
 
         //button event handler
