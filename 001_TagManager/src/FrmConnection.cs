@@ -29,7 +29,7 @@ namespace TagManager
         private bool searching = false;
         /// <summary>
         /// Set while StartConnection waits for ConnectionResult; results of tests started
-        /// elsewhere (ReconnectLastConnection) are not taken as its answer.
+        /// elsewhere (ReconnectLastConnection) are shown only while no test of its own runs.
         /// </summary>
         private bool waiting_result = false;
 
@@ -38,6 +38,7 @@ namespace TagManager
             InitializeComponent();
             ReaderManager.Instance.ConnectionMessage += Instance_ConnectionMessage;
             ReaderManager.Instance.ConnectionResult += Instance_ConnectionResult;
+            ReaderManager.Instance.ConnectionError += (s, e) => { if (IsHandleCreated) end_test(false); };
         }
 
         /// <summary>
@@ -174,7 +175,7 @@ namespace TagManager
             if (!IsHandleCreated) return;
             BeginInvoke(new Action(() =>
             {
-                if (!waiting_result) return;
+                if (!waiting_result && searching) return;
                 waiting_result = false;
                 end_test(e.Successful);
             }));

@@ -4,7 +4,8 @@
  * from a local file, and the chosen updater is kept in a field so the download callback can start
  * reprogramming. Action and information tasks run on worker threads; their messages and results
  * are marshalled to the UI thread, where a lazily created progress box shows progress until the
- * task finishes. The window closes itself when the reader connection closes.
+ * task finishes. The window closes itself when the reader connection closes (after its update
+ * dialog, if one is open).
  */
 #region Using Statements
 
@@ -35,11 +36,13 @@ namespace TagManager
 				// BeginInvoke in that case.
 				reader.ConnectionClose += (s, e) =>
 				{
+					// Not while the update dialog is open (the window is disabled then):
+					// f_FormClosed closes it once that dialog is gone.
 					if(InvokeRequired)
 					{
-						BeginInvoke(new Action(() => { Close(); }));
+						BeginInvoke(new Action(() => { if(Enabled) Close(); }));
 					}
-					else
+					else if(Enabled)
 					{
 						Close();
 					}
@@ -187,6 +190,7 @@ namespace TagManager
 		{
 			if(ReaderManager.Instance.ActiveDevice == null)
 			{
+				BeginInvoke(new Action(Close));
 				ReaderManager.Instance.ReconnectLastConnection();
 			}
 		}
