@@ -137,6 +137,7 @@ class Reader:
         self.serial_no = args.serial_no
         self.fw, self.rf, self.bt_fw, self.bt_hw = args.fw, args.rf, '7.1.12-b3', 'BT-4.2'
         self.device_name = args.name
+        self.dir = args.dir
         self.clock_offset = datetime.timedelta(0)
         self.vars = default_variables()
         self.extra_vars = {}  # any other `vw <n> <v>` (preset variables) is kept here
@@ -409,7 +410,9 @@ class Reader:
         return 'Formatting file system...\r\nOK'
 
     def cmd_boot(self, rest):
-        log('  (boot requested: a real reader restarts into its bootloader; ignored here)')
+        log('  (boot requested: a real reader restarts into its bootloader; recorded only)')
+        with open(os.path.join(self.dir, 'boot-command'), 'w') as f:
+            f.write('boot %s\n' % rest)
         return None
 
 

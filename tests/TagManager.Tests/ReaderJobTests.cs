@@ -293,7 +293,6 @@ namespace TagManager.Tests
             File.WriteAllLines(file, new[] { reader.DeviceID.TrimEnd(), reader.SoftwareVersion }.Concat(reader.GetVariables().Select(reader.Serialise)));
             // ... and load it back: each line gives the variable its saved value.
             string[] lines = File.ReadAllLines(file);
-            File.Delete(file);
             Assert.Equal(reader.SoftwareVersion.TrimEnd(), lines[1]);
             List<ConfigVariable> loaded = lines.Skip(2).Select(reader.Deserialise).ToList();
             Assert.Equal(all.Select(v => v.ID.ToString()), loaded.Select(v => v.ID.ToString()));
@@ -301,6 +300,70 @@ namespace TagManager.Tests
             ConfigVariable language = loaded.Single(v => (int)v.ID == 300);
             Assert.Equal(ConfigVariableType.Enumerate, language.Type);
             Assert.Equal("French(fr)", language.Options[2]);
+
+            // The page's Load: a line that does not parse asks whether to go on (Yes), and the
+            // line after it is still loaded.
+            File.WriteAllLines(file, new[] { lines[0], lines[1], "not a variable", lines.Single(l => l.StartsWith("329,")) });
+            volume.Value = "4";
+            Assert.True(reader.SetVariable(volume));
+            MainWindow.Click("ReaderConfig");
+            Control page = MainWindow.Page();
+            Assert.True(StandIn.Wait(() => page.Controls.Find("329", true).Length == 1));
+            using (var name = new Timer { Interval = 50 })
+            {
+                // The file dialog's name box.
+                name.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal)) foreach (ComboBox c in f.Controls.OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown)) c.Text = file; };
+                name.Start();
+                MainWindow.Answer(MainWindow.Find<Button>(page, "btnLoad").PerformClick);
+            }
+            File.Delete(file);
+            Assert.Equal("1", ((IVariableControl)page.Controls.Find("329", true).Single()).Value);
+        }
+
+        [Fact]
+        public void Firmware_update_from_the_maintenance_window_downloads_and_sends_the_reader_to_its_bootloader()
+        {
+            StandIn.Reader();
+            string boot = Path.Combine(StandIn.Dir, "boot-command");
+            File.Delete(boot);
+            MainWindow.Click("ReaderConfig");
+            Control page = MainWindow.Page();
+            Assert.True(StandIn.Wait(() => page.Controls.Find("btnMaintenance", true).Length == 1));
+            string address = Properties.Settings.Default.Updates_Address;
+            using (var server = new UpdateServer())
+            using (var answer = new Timer { Interval = 200 })
+            {
+                server.Offer("ValbelioRS430RfBoard", "1.0.4", "rf_1.0.4.bin", "RF board");
+                Properties.Settings.Default.Updates_Address = server.Address;
+                // Update in the maintenance window (once), then Install, then OK once the reprogram
+                // attempt has closed the connection.
+                bool updating = false;
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Enabled).ToList())
+                    {
+                        Button next = null;
+                        if (f is frmReaderMaintenance && !updating)
+                            next = f.Controls.Find("panel", true).Single().Controls[0].Controls.OfType<Button>().Single();
+                        else if (f is FrmSoftwareUpdate)
+                        {
+                            Button install = MainWindow.Find<Button>(f, "mU_buttInstall");
+                            next = install.Visible && install.Enabled ? install : ReaderManager.Instance.ActiveDevice == null ? MainWindow.Find<Button>(f, "okButton") : null;
+                        }
+                        updating |= f is frmReaderMaintenance;
+                        if (next != null && next.Enabled) f.BeginInvoke(new Action(next.PerformClick));
+                    }
+                };
+                answer.Start();
+                Assert.True(StandIn.InDir(() =>
+                {
+                    MainWindow.Find<Button>(page, "btnMaintenance").PerformClick();
+                    return StandIn.Wait(() => ReaderManager.Instance.ActiveDevice != null);
+                }));
+                Properties.Settings.Default.Updates_Address = address;
+            }
+            Assert.Equal("boot rf -comm\n", File.ReadAllText(boot));
+            Assert.True(FrmMain.Instance.Enabled);
         }
 
         [Fact]
