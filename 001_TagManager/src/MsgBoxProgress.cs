@@ -103,10 +103,10 @@ namespace TagManager
         public void SetCloseTimer(int length)
         {
             // Callers on worker threads (the end of a lookup fill) need the timer started on the UI
-            // thread, where it ticks.
+            // thread, where it ticks. The main window posts it: this box may be closed by then.
             if (InvokeRequired)
             {
-                this.BeginInvoke(new Action(() => SetCloseTimer(length)));
+                FrmMain.Instance.BeginInvoke(new Action(() => { if (!IsDisposed) SetCloseTimer(length); }));
                 return;
             }
 

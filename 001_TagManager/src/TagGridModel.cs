@@ -383,6 +383,8 @@ namespace TagManager
             foreach(KeyValuePair<string,DataTable> entry in _gridTableData)
             {
                 DataTable group = entry.Value;
+                // A sort left on the removed column still compares it when a row changes.
+                group.DefaultView.Sort = "";
                 group.Columns.RemoveAt(index);
             }              
             _userFields.RemoveAt(index - constantColumns.Count);
@@ -475,6 +477,8 @@ namespace TagManager
         {
             if (e.PropertyName == "Display_AnimalKey_Column" || e.PropertyName == "Application_Region")
             {
+                // The registry of the region now set, not the last one, gives the lookup field.
+                ExternalDatabaseManager.Instance.ReselectDatabase();
                 update_NLIS_column();
             }
         }

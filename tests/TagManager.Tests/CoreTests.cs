@@ -191,8 +191,10 @@ namespace TagManager.Tests
             model.AddTag("Pen", Tag("982 000000000002", "470", "M", ""));
             model.AddTag("Pen", Tag("982 000000000003", "480", "F", ""));
 
-            model.delete_rows("Pen", new[] { 0, 2 });
+            // sorted on the field removed, as a grid sorted on its header is
+            model._gridTableData["Pen"].DefaultView.Sort = "Sex";
             model.RemoveUserField(7);
+            model.delete_rows("Pen", new[] { 0, 2 });
             model.RemoveEmptyColumns(true);
 
             TagRead t = model.GetTags(false, null, false).Tags.Single();

@@ -166,6 +166,14 @@ namespace TagManager.Tests
             Assert.True(nlis.Visible);
             Assert.Equal(ExternalDatabaseManager.Instance.CurrentDatabase.Name, nlis.Text);
 
+            // A lookup the user set stays when the new registry has no animal key of its own.
+            FrmMain.Instance.TagGrid.ClearTagsGrid();
+            FrmMain.Instance.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456781, Timestamp = DateTime.Now, FieldData = new string[0] });
+            ((TagGridModel)FrmMain.Instance.TagGrid).SetLookupField("WGT");
+            region.SelectedIndex = (int)Region_code.NewZealand;
+            Application.DoEvents();
+            Assert.Equal("WGT", FrmMain.Instance.TagGrid.GetTags(true, null, true).FieldNames[0]);
+
             region.SelectedIndex = (int)Region_code.Global;
             Application.DoEvents();
             Assert.Null(ExternalDatabaseManager.Instance.CurrentDatabase);
@@ -198,6 +206,24 @@ namespace TagManager.Tests
         }
 
         [Fact]
+        public void ClosedBusyBoxTakesALateCloseTimer()
+        {
+            MainWindow.Start();
+            var box = new MsgBoxProgress("Tag Workspace");
+            box.Show();
+            box.Close();
+            Exception thrown = null;
+
+            // As a lookup fill ends, on its own thread, after the box was closed.
+            var fill = new System.Threading.Thread(() => { try { box.SetCloseTimer(1); } catch (Exception e) { thrown = e; } });
+            fill.Start();
+            fill.Join();
+            Application.DoEvents();
+
+            Assert.Null(thrown);
+        }
+
+        [Fact]
         public void WorkspaceStillPaintsAfterAnEmptyFieldIsRemoved()
         {
             FrmMain main = MainWindow.Start();
@@ -206,11 +232,18 @@ namespace TagManager.Tests
             main.TagGrid.AddTagsField("LOT");
             main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456781, Timestamp = DateTime.Now, FieldData = new[] { "450", "" } });
             Application.DoEvents();
+            // A wide column, and the group grid scrolled sideways to its last cell.
+            UserControl1 workspace = MainWindow.Find<UserControl1>(main, "userControl11");
+            workspace.Controls.OfType<DataGridView>().Single().Columns[2].Width = 1500;
+            DataGridView pen = workspace.Controls.OfType<TableLayoutPanel>().Single().Controls.OfType<DataGridView>().Single();
+            pen.CurrentCell = pen.Rows[0].Cells[pen.ColumnCount - 1];
+            Application.DoEvents();
             Exception painted = null;
             System.Threading.ThreadExceptionEventHandler caught = (s, e) => painted = e.Exception;
             Application.ThreadException += caught;
 
-            // As the Files page does before a save.
+            // As a second download does, and the Files page before a save.
+            main.TagGrid.AddTag("Pen 2", new TagRead { RFID = 982000123456782, Timestamp = DateTime.Now, FieldData = new[] { "460", "" } });
             main.TagGrid.RemoveEmptyColumns(true);
             main.Refresh();
             Application.DoEvents();

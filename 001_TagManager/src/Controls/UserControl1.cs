@@ -184,6 +184,8 @@ namespace TagManager.Controls
             {
                 dataGridViewHeader.Columns[i].HeaderText = names[i];
             }
+            // Mono does not repaint a header whose text is set.
+            dataGridViewHeader.Invalidate();
         }
 
         /// <summary>
@@ -221,11 +223,14 @@ namespace TagManager.Controls
                 headerResetFixWidths();
             }
 
-            // Old grids are unbound and dropped from the dictionary here; UpdateGroups removes them
-            // from the layout. Under Mono a removed grid still paints, and one still bound to a
-            // table that lost a column throws.
+            // Old grids are unbound, disposed and dropped from the dictionary here; UpdateGroups
+            // removes them from the layout. Under Mono a removed grid still paints: one still bound
+            // to a table that lost a column throws, and so does an unbound one scrolled sideways.
             foreach (var old in _groups.Values)
+            {
                 old.Table.DataSource = null;
+                old.Table.Dispose();
+            }
             _groups.Clear();
 
             foreach (var kvp in _tagGridModel._gridTableData)  // refresh grid.
