@@ -232,8 +232,8 @@ namespace TagManager.Tests
             Bitmap page = new Bitmap(850, 1100);
             var print = new PrintPageEventArgs(Graphics.FromImage(page), new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
             print.Graphics.Clear(Color.White);
-            raise("OnBeginPrint", new PrintEventArgs());
-            raise("OnPrintPage", print);
+            // Columns widened by another test ask whether to print them shrunk (Yes).
+            MainWindow.Answer(() => { raise("OnBeginPrint", new PrintEventArgs()); raise("OnPrintPage", print); });
             print.Graphics.Dispose();
 
             // Grid lines: above the headings, above each row, and below the last.
