@@ -3,7 +3,8 @@
 # sessions) on COM7, the update server on 127.0.0.1:8000 and the NLIS (8081) and NAIT (8082)
 # registries. All of it runs in its own network namespace (loopback only), so the WiFi discovery
 # broadcast stays on this machine. The program runs from the reader stand-in's folder (the database
-# goes to Data/ there) with a fresh HOME (settings) unless TM_HOME names one to keep.
+# goes to Data/ there) with a fresh HOME (settings) unless TM_HOME names one to keep; then the
+# run folder's Data/ links to TM_HOME/Data, so the database is kept too.
 # Ctrl-C (or closing the program) stops everything. Screenshot: see the line printed at start.
 set -e
 cd "$(dirname "$0")"
@@ -32,4 +33,5 @@ echo "Screenshot:  DISPLAY=:$n import -window root /tmp/shot.png"
 echo "Live tag:    echo \"982 000123456789\" > $run/reader-control"
 export HOME=${TM_HOME:-$run/home}; unset XDG_DATA_HOME XDG_CONFIG_HOME; mkdir -p "$HOME"
 . "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder
+if [ -n "$TM_HOME" ]; then mkdir -p "$TM_HOME/Data"; ln -s "$TM_HOME/Data" Data; fi
 mono "$root/001_TagManager/bin/Debug/net48/TagManager.exe"

@@ -219,6 +219,7 @@ namespace TagManager
                 FieldData = new List<string>()
             };
             addTag(group, tag);
+            send_tags_changed();
         }
         
         /// <summary>

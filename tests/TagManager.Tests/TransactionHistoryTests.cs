@@ -25,6 +25,22 @@ namespace TagManager.Tests
             Application.DoEvents();
             try
             {
+                // A tag added by hand to an empty workspace on the Select Tags step brings Next.
+                MainWindow.Click("NlisTransaction");
+                Control wizard = MainWindow.Page();
+                Assert.IsType<CtrlTransactions>(wizard);
+                ListView transactions = MainWindow.Find<ListView>(wizard, "listTransactions");
+                transactions.Items.Cast<ListViewItem>().First(i => ((ITransaction)i.Tag).Name == "Producer Transfer").Selected = true;
+                Button next = MainWindow.Find<Button>(wizard, "btnNext");
+                next.PerformClick();
+                MainWindow.Answer(() => MainWindow.Find<Button>(main, "btnClearAll").PerformClick());
+                Assert.False(next.Visible);
+                MainWindow.Find<Button>(main, "btnAddTag").PerformClick();
+                Assert.True(next.Visible);
+                next.PerformClick();
+                Assert.Equal(Resource_Labels.ctrlNLIS_enter_step_Enter_Details, MainWindow.Find<Label>(wizard, "lblTitle").Text);
+                MainWindow.Find<Button>(wizard, "btnCancel").PerformClick();
+
                 IExternalDatabase nlis = ExternalDatabaseManager.Instance.CurrentDatabase;
                 // Remembered credentials fill the wizard's fields again when it resumes.
                 foreach (var p in new[] { "Username", "Password", "Email" })
@@ -45,10 +61,8 @@ namespace TagManager.Tests
                 Menu(list, "transaction_menu_resume");
 
                 // The wizard is on its confirm step; saving for later again updates the same row.
-                Control wizard = MainWindow.Page();
-                Assert.IsType<CtrlTransactions>(wizard);
+                Assert.Same(wizard, MainWindow.Page());
                 MainWindow.Find<CheckBox>(wizard, "chkSave").Checked = true;
-                Button next = MainWindow.Find<Button>(wizard, "btnNext");
                 Assert.Equal(Resource_Labels.Save, next.Text);
                 next.PerformClick();
                 for (int i = 0; i < 100 && next.Text != Resource_Labels.ctrlNLIS_change_step_Finished; i++)
