@@ -241,7 +241,7 @@ namespace TagManager
             new CountryCode("SSD", 728),
             new CountryCode("ESP", 724),
             new CountryCode("LKA", 144),
-            new CountryCode("SDN", 736),
+            new CountryCode("SDN", 729),
             new CountryCode("SUR", 740),
             new CountryCode("SJM", 744),
             new CountryCode("SWZ", 748),
@@ -290,9 +290,9 @@ namespace TagManager
         public static int getCountryCode(string alphaCode)
         {
             alphaCode = alphaCode.Trim();
-            // ToUpper uses the current culture. The codes in the table are plain A-Z letters, so
+            // ToUpperInvariant ignores the current culture. The codes in the table are plain A-Z letters, so
             // ordinary input compares as expected.
-            alphaCode = alphaCode.ToUpper();
+            alphaCode = alphaCode.ToUpperInvariant();
             foreach (CountryCode code in CountryCodes.codes)
             {
                 // Ordinal string equality, so an input that still differs in case or length after
