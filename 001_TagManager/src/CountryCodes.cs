@@ -31,7 +31,7 @@ namespace TagManager
             alphaCode = alphaCode.Trim();
             // Every key in the table is upper case, so lower- or mixed-case input must be raised
             // before the equality test or it would never match.
-            alphaCode = alphaCode.ToUpper();
+            alphaCode = alphaCode.ToUpperInvariant();
 
             // Linear scan over a few hundred entries; list order would only matter if the same
             // letters appeared twice, in which case the earlier entry would win.
@@ -265,7 +265,7 @@ namespace TagManager
             new CountryCode("SSD", 728),
             new CountryCode("ESP", 724),
             new CountryCode("LKA", 144),
-            new CountryCode("SDN", 736),
+            new CountryCode("SDN", 729),
             new CountryCode("SUR", 740),
             new CountryCode("SJM", 744),
             new CountryCode("SWZ", 748),
