@@ -368,6 +368,9 @@ namespace TagManager
             this.grpConfigControls.Controls.Clear();
             this.display_buttons(false);
 
+            if (reader != null)
+                reader.ConnectionClose -= reader_ConnectionClose;
+
             // Save our reader
             reader = ReaderManager.Instance.ActiveDevice;
 
@@ -376,10 +379,7 @@ namespace TagManager
                 return;
 
             // Track when connection is lost
-            reader.ConnectionClose += delegate(object s, ReaderConnectionChangeEventArgs e)
-            {
-                this.ClearControls();
-            };
+            reader.ConnectionClose += reader_ConnectionClose;
 
             // Check for clock support
             if (reader is IReaderClock)
@@ -436,6 +436,11 @@ namespace TagManager
             {
                 ClearControls();
             }
+        }
+
+        private void reader_ConnectionClose(object s, ReaderConnectionChangeEventArgs e)
+        {
+            this.ClearControls();
         }
 
         public bool Unload()
@@ -500,7 +505,7 @@ namespace TagManager
             string error_message = null;
 
             success = false;
-            config_list.Clear();
+            config_list = new List<GarlaFen.ConfigVariable>();
 
             try
             {
@@ -710,8 +715,9 @@ namespace TagManager
             string last_group = "";
             bool ignore_configs = false;
 
-            // FilterList variables have no input control and are left out.
-            IEnumerable<ConfigVariable> filtered = config_list.Where(config_item => config_item.Type != ConfigVariableType.FilterList);
+            // FilterList, Unknown and GsmPlan variables have no input control and are left out.
+            IEnumerable<ConfigVariable> filtered = config_list.Where(config_item => config_item.Type != ConfigVariableType.FilterList
+                && config_item.Type != ConfigVariableType.Unknown && config_item.Type != ConfigVariableType.GsmPlan);
             foreach (ConfigVariable config_item in filtered)
             {
                 this.translate_config_variable(config_item);
@@ -746,6 +752,7 @@ namespace TagManager
                             ClearControls();
                             return;
                         }
+                        groupName = config_item.Group;
                     }
                     string translation = LangManager.GetLabel(name_to_localization_id(groupName));
                     if (translation != null)
@@ -877,12 +884,15 @@ namespace TagManager
             {
                     // The new value is stored on the variable before sending, so SetVariable
                     // receives it.
+                    string previous = pair.Key.Variable.Value;
                     pair.Key.Variable.Value = pair.Value;
                     if (((IReaderConfig)reader).SetVariable(pair.Key.Variable))
                     {
                         pair.Key.ResetModified();
                         modified_count++;
                     }
+                    else
+                        pair.Key.Variable.Value = previous;
             }
             // The success message appears and Apply is disabled only if at least one write
             // succeeded. ResetModified raises no event, so this is the only place Apply is cleared
@@ -898,8 +908,8 @@ namespace TagManager
         {
             try
             {
-                frmClockRS420 fClock = new frmClockRS420((IReaderClock)reader);
-                fClock.ShowDialog();
+                using (frmClockRS420 fClock = new frmClockRS420((IReaderClock)reader))
+                    fClock.ShowDialog();
             }
             catch
             {
@@ -911,8 +921,8 @@ namespace TagManager
         {
             if (reader is IReaderProfiles)
             {
-                frmProfiles fProfile = new frmProfiles((IReaderProfiles)reader);
-                fProfile.ShowDialog();
+                using (frmProfiles fProfile = new frmProfiles((IReaderProfiles)reader))
+                    fProfile.ShowDialog();
             }
         }
 
@@ -1005,7 +1015,7 @@ namespace TagManager
                             string versionID = sr.ReadLine();
 
                             // A version mismatch only warns, and loading continues.
-                            if (versionID != reader.SoftwareVersion.TrimEnd())
+                            if (versionID.TrimEnd() != reader.SoftwareVersion.TrimEnd())
                             {
                                 string mesg = string.Format(Resource_Labels.ctrlConfigureReader_btnLoad_WarningMsgP1
                                 + "\n\n"
