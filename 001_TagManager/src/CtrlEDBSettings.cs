@@ -182,7 +182,8 @@ namespace TagManager
                 return;
 
             foreach (DataGridViewRow dgvr in gridSettings.SelectedRows)
-                gridSettings.Rows.Remove(dgvr);
+                if (!dgvr.IsNewRow)
+                    gridSettings.Rows.Remove(dgvr);
         }
 
         private void menuPropertyDeleteAll_Click(object sender, EventArgs e)
