@@ -50,6 +50,8 @@ namespace TagManager
         {
             // Without a configurable reader, no group boxes are built and configFormats stays
             // null.
+            while (this.m_PanelPredefined.Controls.Count > 0)
+                this.m_PanelPredefined.Controls[0].Dispose();
             if (reader == null) return;
             configFormats = reader.GetAvailableFormats();
             DisplayPredefinedTypes();
