@@ -180,7 +180,7 @@ namespace TagManager
 			GroupBox buttonParentGroupBox = (GroupBox)((Button)sender).Parent;
 			ListBox lb = (ListBox)buttonParentGroupBox.Controls[buttonParentGroupBox.Name];
 
-			if(lb.SelectedIndex != -1) //Check first if format is selected
+			if(!isBusyState && lb.SelectedIndex != -1) //Check first if format is selected
 			{	
 				foreach(ConfigIdCodeFormat format in configFormats)
 				{
