@@ -79,6 +79,8 @@ namespace TagManager
                 return;
             }
 
+            if (reader != null && reader != ReaderManager.Instance.ActiveDevice && reader.LiveRecording)
+                stop_Live_recording();
             if (ReaderManager.Instance.ActiveDevice != null)
                  reader = ReaderManager.Instance.ActiveDevice;
             else reader = null;
@@ -469,13 +471,12 @@ namespace TagManager
             List<int> del_list = new List<int>();
             string message_1;
 
-            // Row positions are used as indexes into files. download_headers_complete adds rows in
-            // the same order as files.
+            // The colID cell of each selected row gives its index into files, as for download.
             for (int i = 0; i < gridFileList.RowCount;i++)
             {
                 if (gridFileList.Rows[i].Selected)
                 {
-                    del_list.Add(i);
+                    del_list.Add(Convert.ToInt32(gridFileList.Rows[i].Cells["colID"].Value));
                 }
             }
 
@@ -789,7 +790,7 @@ namespace TagManager
 				out_str1 = temp1;
 			}
 			else
-				if (tag_str[0] =='1')
+				if (tag_str[0] =='1' && tag_str.Length >= 22)
 			{
 				string temp2 = tag_str.Substring(7, 3);
 				temp2 = temp2 + " ";
