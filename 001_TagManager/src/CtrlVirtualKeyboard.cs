@@ -86,6 +86,9 @@ namespace TagManager
                 return;
             }
 
+            if (reader != ReaderManager.Instance.ActiveDevice)
+                StopReadMode();
+
             if (ReaderManager.Instance.ActiveDevice != null)
                 reader = ReaderManager.Instance.ActiveDevice;
             else
@@ -408,7 +411,7 @@ namespace TagManager
 
             // Keys are sent only while this tool does not have focus, so reads go to the target
             // window and are not typed into this tool.
-            if (!(this.ParentForm.Focused || this.Focused || btnStartStop.Focused))
+            if (!(this.ParentForm.ContainsFocus || this.Focused || btnStartStop.Focused))
             {
                 // Commas in the read become the chosen separator; with the tab choice "A,B"
                 // becomes "A\tB". The shown text omits the line ending added next.
