@@ -6,7 +6,8 @@ public class TagReadMap : ClassMap<TagRead> {
     public TagReadMap() {
 
         Id(x => x.Id);
-        // TagType is not mapped, so it is lost when a read is saved and loaded again.
+        // TagType is mapped, so it is kept when a read is saved and loaded again.
+        Map(x => x.TagType);
         Map(x => x.RFID);
         Map(x => x.Timestamp);
 
