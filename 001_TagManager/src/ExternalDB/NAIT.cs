@@ -59,12 +59,13 @@ namespace TagManager.ExternalDB
                 response = client.Operation(call);
                 client.Close();
             }
-            catch (System.Net.WebException we)
+            catch (CommunicationException ce)
             {
-                // Only an HTTP 407 is reworded to point the user at proxy settings; any other web
-                // error, and every exception that is not a WebException, reaches the caller
+                // Only an HTTP 407, which arrives wrapped in a communication exception, is reworded
+                // to point the user at proxy settings; every other exception reaches the caller
                 // unchanged.
-                if (we.Response is System.Net.HttpWebResponse &&
+                System.Net.WebException we = ce.InnerException as System.Net.WebException;
+                if (we != null && we.Response is System.Net.HttpWebResponse &&
                     ((System.Net.HttpWebResponse)we.Response).StatusCode == System.Net.HttpStatusCode.ProxyAuthenticationRequired)
                 {
                     throw new Exception("A proxy authentication error has occured, enter proxy settings in the Options screen.", we);
@@ -73,6 +74,10 @@ namespace TagManager.ExternalDB
                 {
                     throw;
                 }
+            }
+            finally
+            {
+                if (client.State != CommunicationState.Closed) client.Abort();
             }
 
             send_message("Decoding...");
@@ -392,7 +397,7 @@ namespace TagManager.ExternalDB
             if (InstanceData.GetParamInt(animal_type) == 1) atype_str = "D";
             bool is_slaughter = (InstanceData.GetParamInt(slaughter) == 0);
             string disposal_str;
-            int disposal_ind = InstanceData.GetParamInt(disposal_slaughter);
+            int disposal_ind = InstanceData.GetParamInt(is_slaughter ? disposal_slaughter : disposal_nonslaughter);
             // For slaughter the option index becomes a letter counted from A: index 0 (Home Kill)
             // gives A, index 2 gives C, index 4 gives E.
             if (is_slaughter)
