@@ -153,6 +153,9 @@ public abstract class NLISTransaction : ITransaction {
             }
             throw;
         }
+        finally {
+            wClient.Dispose();
+        }
         return result;
 
     }
@@ -501,11 +504,11 @@ public class NLIS_ID_Or_RFID_Parameter : Parameter {
         if (input.Length < 15 || input.Length > 16) // Can have leading space...
             return false;
 
-        // Character positions are counted from the start, so a 16 character input with a leading
-        // space shifts these checks by one.
-        if (!"XELDGMKQBR".Contains(input[8]))
+        // Character positions are counted after any leading space.
+        int offset = (input[0] == ' ') ? 1 : 0;
+        if (!"XELDGMKQBR".Contains(input[8 + offset]))
             return false;
-        if (!"BCEFSTKLA".Contains(input[9]))
+        if (!"BCEFSTKLA".Contains(input[9 + offset]))
             return false;
 
         int workingNum;
