@@ -139,6 +139,8 @@ namespace TagManager.Tests
             OneOfTwo(Nlis("!Producer Transfer", new string[0], Tags(), "Movement Date", "2026-03-04",
                 "PIC From", "3ABCD007", "PIC To", "3BCDE002", "Authorisation Level", "0", "First Name", "A",
                 "Surname", "B", "Disclaimer Accepted", "True"));
+            // The request, with the password in it, is not left on disk.
+            Assert.False(System.IO.File.Exists(System.Windows.Forms.Application.UserAppDataPath + "\\nlis_upload_temp.xml"));
         }
 
         [Fact]

@@ -197,6 +197,10 @@ namespace TagManager.ExternalDB
 				}
 				throw;
 			}
+			finally
+			{
+				File.Delete(fs.Name);
+			}
 
 			return response;
 		}
