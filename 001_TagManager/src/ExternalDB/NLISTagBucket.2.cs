@@ -187,18 +187,23 @@ namespace TagManager.ExternalDB
                 elements = elements.Item(0).ChildNodes;
                 int cnt = elements.Count;
                 string message_text = null;
-                // Each child of the results group is one device record; index i is used both as
-                // the record number and as the index into InstanceData.Tags.
+                // Each child of the results group is one record; index i is the record number,
+                // and a record's fields go to the tag created from its own rfid.
                 for (int i = 0; i < cnt; i++)
                 {
                     XmlNode item = elements[i];
 
                     XmlNodeList details = item.ChildNodes;
+                    TagManager.Entities.TagRead record_tag = null;
                     foreach (XmlNode node in details)
                     {
+                        // Until the record's rfid has been read there is no tag to hold its
+                        // fields, so only the message is taken from such nodes.
+                        if (record_tag == null && node.Name != "rfid" && node.Name != "MessageText")
+                            continue;
+
                         // The rfid element must come before the other fields of its record,
-                        // because the later branches write to Tags[i], which exists only after
-                        // this Add. A record without an rfid shifts or breaks that indexing.
+                        // because the later branches write to the tag created by this Add.
                         if (node.Name == "rfid")
                         {
                             TagManager.Entities.TagRead tag = new Entities.TagRead();
@@ -208,6 +213,7 @@ namespace TagManager.ExternalDB
                             tag.Timestamp = DateTime.Now;
                             tag.FieldData = new List<string>();
                             InstanceData.Tags.Add(tag);
+                            record_tag = tag;
                         }
                         else if (node.Name == "nlisid")
                         {
@@ -215,43 +221,43 @@ namespace TagManager.ExternalDB
                             // response. They match the column headers only if the service sends
                             // fields in the same order as field_params.
                             if (InstanceData.GetParamBool(show_nlisid))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "transferDate")
                         {
                             if (InstanceData.GetParamBool(show_transferDate))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "issueDate")
                         {
                             if (InstanceData.GetParamBool(show_issueDate))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "lt")
                         {
                             if (InstanceData.GetParamBool(show_lt))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "TagEUStatus")
                         {
                             if (InstanceData.GetParamBool(show_TagEUStatus))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "VisualID")
                         {
                             if (InstanceData.GetParamBool(show_VisualID))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "Status")
                         {
                             if (InstanceData.GetParamBool(show_Status))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "Active")
                         {
                             // Active
                             if (InstanceData.GetParamBool(show_Active))
-                                InstanceData.Tags[i].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "MessageText")
                         {
