@@ -183,8 +183,9 @@ namespace TagManager.ExternalDB
             RememberedValues = store.LoadValues(this);
             // With Prefill, the first stored value replaces any current input. An empty store
             // leaves the input as it was.
-            if (Prefill && RememberedValues.Length > 0)
+            if (Prefill && RememberedValues != null && RememberedValues.Length > 0)
             {
+                Column = -1;
                 InputValue = RememberedValues[0];
             }
         }
