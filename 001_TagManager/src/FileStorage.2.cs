@@ -81,9 +81,14 @@ namespace TagManager
                 String line = (count++) + delim
                     + ((TagManager.RFIDTag)tag.RFID).ToString(Properties.Settings.Default.Tag_Display_Format) + delim
                     + tag.Timestamp.ToString();
-                if (tag.FieldData != null) foreach (String data in tag.FieldData) line = line + delim + data;
+                if (tag.FieldData != null) foreach (String data in tag.FieldData) line = line + delim + csv_field(data);
                 output.WriteLine(line);
             }
+        }
+        private static String csv_field(String value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', ';' }) < 0) return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
         public static void SaveSession_CSV(TagGroup file, String filename)
         {
@@ -101,7 +106,7 @@ namespace TagManager
                 {
                     // The apostrophe prefix and the "(n records)" suffix are the markers
                     // import_csv_file uses to find and name each group.
-                    output.WriteLine("'" + tg.Name + " (" + tg.TagCount + " records)");
+                    output.WriteLine(csv_field("'" + tg.Name + " (" + tg.TagCount + " records)"));
                     print_file_csv(tg, output);
                 }
             }
@@ -127,7 +132,8 @@ namespace TagManager
         {
             List<TagGroup> tagfiles = new List<TagGroup>();
 
-            TextFieldParser parser = new TextFieldParser(file_info.FullName);
+            using (TextFieldParser parser = new TextFieldParser(file_info.FullName))
+            {
             var row_no = 0;
             // Both comma and semicolon split fields, so files written with either list separator
             // can be read. A semicolon inside an unquoted value will also split that value.
@@ -205,6 +211,7 @@ namespace TagManager
             }
 
             return tagfiles.ToArray();
+            }
         }
 
         [SuppressMessage("Microsoft.Security", "CA2100:Review SQL queries for security vulnerabilities")]
@@ -246,11 +253,10 @@ namespace TagManager
 
                 List<string> header_list = new List<string>();
 
-                for (int i = 0; i < headers.Count(); i++)
+                for (int i = 0; i < headers.LastCellNum; i++)
                 {
                     ICell cell = headers.GetCell(i);
-                    if (cell == null) continue;
-                    header_list.Add(cell.ToString());
+                    header_list.Add(cell == null ? "" : cell.ToString());
                 }
 
                 // FieldNames is rebuilt on each try so that names from a rejected row are not
@@ -338,9 +344,9 @@ namespace TagManager
                 }
                 else if (i == time_col)
                 {
-                    // DateTime.Parse uses the current culture and throws on an empty value. A row
-                    // with an empty timestamp cell therefore fails the import.
-                    timestamp = DateTime.Parse(data);
+                    // DateTime.Parse uses the current culture. A row with an empty timestamp cell
+                    // leaves the timestamp unset.
+                    timestamp = String.IsNullOrWhiteSpace(data) ? (DateTime?)null : DateTime.Parse(data);
                 }
                 else if (i == count_col)
                 {
