@@ -70,14 +70,21 @@ namespace TagManager
 					// with the Tag_Display_Format setting, the same one the CSV writer uses.
 					r.CreateCell(colnum++).SetCellValue(((RFIDTag)read.RFID).ToString(TagManager.Properties.Settings.Default.Tag_Display_Format));
 					r.CreateCell(colnum++).SetCellValue(read.Timestamp.HasValue ? read.Timestamp.Value.ToString() : "");
-					// Field data is written by position, one cell per field name, so FieldData
-					// needs at least as many entries as FieldNames.
+					// Field data is written by position, one cell per field name. Missing
+					// FieldData entries are written as empty cells.
 					for (int j = 0; j < file.FieldNames.Count(); j++)
-						r.CreateCell(colnum++).SetCellValue(read.FieldData[j]);
+						r.CreateCell(colnum++).SetCellValue(j < read.FieldData.Count() ? read.FieldData[j] : "");
 					rownum++;
 				}
 				xslxWorkbook.Write(fs);
 			}
+		}
+
+		private static string quote_csv(string value)
+		{
+			if (value == null || value.IndexOfAny(new[] { ',', ';', '"' }) < 0)
+				return value;
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
 		}
 
 		private static void print_file_csv(TagGroup file, StreamWriter output)
@@ -88,17 +95,17 @@ namespace TagManager
 			string hdr = "Count" + SEP + "RFID" + SEP + "Timestamp";
 			if (file.FieldNames != null)
 				foreach (string field in file.FieldNames)
-					hdr += SEP + field;
+					hdr += SEP + quote_csv(field);
 			output.WriteLine(hdr);
 			int count = 1;
 			foreach (TagRead read in file.Tags)
 			{							
 				// A null timestamp becomes an empty string through Nullable.ToString. Unlike the
 				// Excel writer, every FieldData entry is written.
-				string row = (count++) + SEP + ((RFIDTag)read.RFID).ToString(TagManager.Properties.Settings.Default.Tag_Display_Format) + SEP + read.Timestamp.ToString();
+				string row = (count++) + SEP + quote_csv(((RFIDTag)read.RFID).ToString(TagManager.Properties.Settings.Default.Tag_Display_Format)) + SEP + quote_csv(read.Timestamp.ToString());
 				if(read.FieldData != null)
 					foreach (string field in read.FieldData)
-						row += SEP + field;
+						row += SEP + quote_csv(field);
 				output.WriteLine(row);
 			}
 		}
@@ -130,7 +137,7 @@ namespace TagManager
 					// Each group is preceded by a title line starting with an apostrophe, for
 					// example "'Paddock 3 (25 records)". The importer uses that marker to start a
 					// new group and drops the text from the last "(" onwards.
-					output.WriteLine("'" + file.Name + " (" + file.TagCount.ToString() + " records)");
+					output.WriteLine(quote_csv("'" + file.Name + " (" + file.TagCount.ToString() + " records)"));
 					print_file_csv(file, output);					
 				}				
 			}
@@ -163,7 +170,8 @@ namespace TagManager
 		{
 			List<TagGroup> ret = new List<TagGroup>();
 			
-			var reader = new Microsoft.VisualBasic.FileIO.TextFieldParser(file_info.FullName);
+			using (var reader = new Microsoft.VisualBasic.FileIO.TextFieldParser(file_info.FullName))
+			{
 			int line_num = 0;
 			reader.SetDelimiters(new string[] { ",", ";" });
 
@@ -237,6 +245,7 @@ namespace TagManager
 			}
 
 			return ret.ToArray();
+			}
 		}
 
 		private static TagGroup[] import_excel_file(FileInfo file_info)
@@ -273,11 +282,10 @@ namespace TagManager
 				if (r == null)
 					continue;
 				List<string> headers = new List<string>();
-				for (int j = 0; j < r.Count(); j++)
+				for (int j = 0; j < r.LastCellNum; j++)
 				{
 					NPOI.SS.UserModel.ICell c = r.GetCell(j);
-					if (c != null)
-						headers.Add("" + c);
+					headers.Add("" + c);
 				}
 
 				tf.FieldNames = new List<string>();
@@ -366,7 +374,8 @@ namespace TagManager
 				}
 				else if (i == time_col)
 				{
-					date = DateTime.Parse(cell_value);
+					if (cell_value.Length > 0)
+						date = DateTime.Parse(cell_value);
 				}
 				else if (i == count_col)
 				{

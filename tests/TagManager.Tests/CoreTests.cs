@@ -80,6 +80,8 @@ namespace TagManager.Tests
             model.AddTag("Pen 1", Tag("982 000123456789", "450"));
             string file = TempFile(ext);
             TagGroup workspace = model.GetTags(true, null, true);
+            // A read with no time (as a reader session may hold) and a value holding the list separators.
+            workspace.Tags.Add(new TagRead { RFID = Rfid("982 000123456790"), FieldData = new List<string> { "4,5;6" } });
             if (ext == ".csv")
                 FileStorage.SaveSession_CSV(workspace, file);
             else
@@ -89,9 +91,11 @@ namespace TagManager.Tests
                 Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, File.ReadAllBytes(file).Take(4));
             TagGroup back = FileStorage.ImportFile(file).Single();
             Assert.Equal(new[] { "Weight" }, back.FieldNames);
-            Assert.Equal(Rfid("982 000123456789"), back.Tags.Single().RFID);
+            Assert.Equal(new[] { Rfid("982 000123456789"), Rfid("982 000123456790") }, back.Tags.Select(t => t.RFID));
             Assert.Equal(When, back.Tags[0].Timestamp);
             Assert.Equal("450", back.Tags[0].FieldData[0]);
+            Assert.Null(back.Tags[1].Timestamp);
+            Assert.Equal("4,5;6", back.Tags[1].FieldData[0]);
             File.Delete(file);
         }
 
@@ -102,12 +106,13 @@ namespace TagManager.Tests
             model.AddTag("Pen A", Tag("982 000000000001"));
             model.AddTag("Pen A", Tag("982 000000000002"));
             model.AddTag("Pen B (north)", Tag("982 000000000003"));
+            model.AddTag("Pen C, east", Tag("982 000000000004"));
             string file = TempFile(".csv");
             FileStorage.SaveSessions_CombinedCsv(model.GetTagGroups(true, null, true), file);
 
             TagGroup[] back = FileStorage.ImportFile(file);
-            Assert.Equal(new[] { "Pen A", "Pen B (north)" }, back.Select(g => g.Name));
-            Assert.Equal(new[] { 2, 1 }, back.Select(g => g.Tags.Count));
+            Assert.Equal(new[] { "Pen A", "Pen B (north)", "Pen C, east" }, back.Select(g => g.Name));
+            Assert.Equal(new[] { 2, 1, 1 }, back.Select(g => g.Tags.Count));
             File.Delete(file);
         }
 
