@@ -193,7 +193,7 @@ namespace TagManager
         // 
         // Comm_buttCancel
         // 
-        this.Comm_buttCancel.DialogResult = System.Windows.Forms.DialogResult.OK;
+        this.Comm_buttCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
         resources.ApplyResources(this.Comm_buttCancel, "Comm_buttCancel");
         this.Comm_buttCancel.Name = "Comm_buttCancel";
         this.Comm_buttCancel.Click += new System.EventHandler(this.Comm_buttCancel_Click);
