@@ -72,20 +72,22 @@ namespace TagManager
       /// <summary>
       /// Every action is disabled during the scan. On completion only Discovery and the list come
       /// back, and the other buttons wait for a row click. If the worker is already busy, nothing
-      /// starts and the controls stay disabled.
+      /// starts and the controls stay as they are.
       /// </summary>
       private void DiscoverBluetooth()
       {
+          if (BGW_Connection.IsBusy)
+              return;
           m_buttPair.Enabled = false;
           m_buttDiscovery.Enabled = false;
           m_buttDisconnect.Enabled = false;
           m_buttProtocol.Enabled = false;
           this.listBlutooth.Enabled = false;
-          CommCmd = "discover_devices";
           try
           {
               if (!(BGW_Connection.IsBusy))	//if background worker has finished it's job
               {
+                  CommCmd = "discover_devices";
                   System.Windows.Forms.Application.UseWaitCursor = true;
                   Application.DoEvents();
                   BGW_Connection.RunWorkerAsync();
@@ -132,10 +134,10 @@ namespace TagManager
         btpin = Microsoft.VisualBasic.Interaction.InputBox(Resource_Labels.MessageBoxBlueTooth_PIN, Resource_Labels.MessageBoxBlueTooth_title, "1234", 200, 200);
         if (btpin.Length > 0 )
         {
-          CommCmd = "pair_device";
           m_buttPair.Enabled = false;
           if (!(BGW_Connection.IsBusy))	//if background worker has finished it's job
           {
+            CommCmd = "pair_device";
             BGW_Connection.RunWorkerAsync();
           }
         }
@@ -172,8 +174,11 @@ namespace TagManager
       {
         {
           // Runs on the worker thread, so the ListView is only touched through Invoke.
-          System.Windows.Forms.Application.UseWaitCursor = true;
-          this.UseWaitCursor = true;
+          this.Invoke((MethodInvoker)delegate()
+          {
+              System.Windows.Forms.Application.UseWaitCursor = true;
+              this.UseWaitCursor = true;
+          });
           Application.DoEvents();
           // Pairing codes: 0 means success, 1 means pairing failed, 2 means paired but not
           // connected. The connect branch replaces this with a bool.
@@ -337,11 +342,11 @@ namespace TagManager
           Application.DoEvents();
           this.m_buttProtocol.Enabled = false;
           this.m_buttDisconnect.Enabled = false;
-          this.CommCmd = "connect_reader";
           try
           {
             if (!(BGW_Connection.IsBusy))	//if background worker has finished it's job
             {
+              this.CommCmd = "connect_reader";
               BGW_Connection.RunWorkerAsync(_PortCom);
             }
           }
