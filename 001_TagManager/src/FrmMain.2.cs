@@ -722,12 +722,15 @@ namespace TagManager
 
         #region PRINTING
         // Fonts used in printed document
-        private Font titlefont { get { return new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline); } }
+        private static readonly Font titlefont_value = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline);
+        private static readonly Font boldfont_value = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold);
+        private static readonly Font datafont_value = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular);
+        private Font titlefont { get { return titlefont_value; } }
         /// <summary>
-        /// Each access of these font properties creates a new Font.
+        /// These font properties return fonts created once and shared by every print.
         /// </summary>
-        private Font boldfont { get { return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold); } }
-        private Font datafont { get { return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular); } }
+        private Font boldfont { get { return boldfont_value; } }
+        private Font datafont { get { return datafont_value; } }
 
         private string[] column_names;
         private int[] column_widths;
@@ -1048,7 +1051,7 @@ namespace TagManager
             int cellHeight = 16;
             int ret = 1;
 
-            for (int i = 0; i < count; ++i)
+            for (int i = 0; count > 0; ++i)
             {
                 ypos += cellHeight;
                 if (ypos > bounds.Bottom)
@@ -1200,13 +1203,12 @@ namespace TagManager
                 string[] xparts = x.Split('.');
                 string[] yparts = y.Split('.');
 
-                if (xparts.Length != yparts.Length)
-                    return 1;
+                int n = Math.Max(xparts.Length, yparts.Length);
 
-                for (int i = 0; i < xparts.Length; ++i)
+                for (int i = 0; i < n; ++i)
                 {
-                    int xval = int.Parse(xparts[i]);
-                    int yval = int.Parse(yparts[i]);
+                    int xval = i < xparts.Length ? int.Parse(xparts[i]) : 0;
+                    int yval = i < yparts.Length ? int.Parse(yparts[i]) : 0;
 
                     if (xval > yval)
                         return 1;
