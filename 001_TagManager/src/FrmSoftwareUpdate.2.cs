@@ -15,6 +15,7 @@ namespace TagManager
 
         SoftwareUpdater updater = null;
         Thread work_thread;
+        private readonly ManualResetEvent handle_ready = new ManualResetEvent(false);
         private SoftwareUpdater.UpdateInformation available_update = null;
 
         private System.Windows.Forms.GroupBox ultraGroupBox1;
@@ -54,13 +55,28 @@ namespace TagManager
             okButton.Enabled = false;
             // FindUpdate runs on its own thread so the dialog stays responsive during the check.
             work_thread = new Thread(find_updates_thread);
+            work_thread.IsBackground = true;
             work_thread.Start();
         }
 
         private void find_updates_thread() {
             SoftwareUpdater.UpdateInformation update;
             bool avail = updater.FindUpdate(out update);
-            find_updates_complete(avail, update);
+            // wait until the form has a window handle (or is disposed) before marshalling back
+            handle_ready.WaitOne();
+            try {
+                this.BeginInvoke(new MethodInvoker(() => {
+                    find_updates_complete(avail, update);
+                }));
+            }
+            catch (InvalidOperationException) {
+                // the dialog was closed before the check finished
+            }
+        }
+
+        protected override void OnHandleCreated(EventArgs e) {
+            base.OnHandleCreated(e);
+            handle_ready.Set();
         }
 
         private void find_updates_complete(bool update_available, SoftwareUpdater.UpdateInformation update) {
@@ -125,6 +141,12 @@ namespace TagManager
                 }));
                 return;
             }
+            if (e.TotalBytesToReceive < 0) {
+                // total size unknown
+                progressBar1.Style = ProgressBarStyle.Marquee;
+                lblProgress.Text = (e.BytesReceived / 1000).ToString() + " KB";
+                return;
+            }
             progressBar1.Style = ProgressBarStyle.Blocks;
             progressBar1.Maximum = (int)e.TotalBytesToReceive;
             // Maximum is set before Value, as the bar requires Value to stay within range. The
@@ -158,6 +180,7 @@ namespace TagManager
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            handle_ready.Set();
             base.Dispose(disposing);
         }
 
