@@ -45,7 +45,9 @@ namespace TagManager
                     InputControl = new ctrlNullableDateTime() { Format = DateTimePickerFormat.Time };
                     break;
                 case ExternalDB.ParameterType.DateTime:
-                    InputControl = new ctrlNullableDateTime() { Format = DateTimePickerFormat.Short };
+                    InputControl = new ctrlNullableDateTime() { Format = DateTimePickerFormat.Custom,
+                        CustomFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " +
+                                       System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern };
                     break;
                 case ExternalDB.ParameterType.Text:
                     // With no options the field is free text. Otherwise it is a combo box that
@@ -142,7 +144,11 @@ namespace TagManager
                     cb.TextChanged += new EventHandler(ParameterX_ValueChanged);
                     if (value_to_fill != null)
                     {
-                        cb.Text = value_to_fill;
+                        if (Param.Type == ExternalDB.ParameterType.SingleOption &&
+                            Param.RememberedValues != null && Param.RememberedValues.Length > 0)
+                            cb.SelectedIndex = int.Parse(value_to_fill);
+                        else
+                            cb.Text = value_to_fill;
                     }
                 }
             }
@@ -243,7 +249,7 @@ namespace TagManager
                 // 1+4 = "5". This only works for fewer than 32 items.
                 for (int i = 0; i < ctrl.Items.Count; i++)
                 {
-                    if (ctrl.SelectedIndices.Contains(i))
+                    if (ctrl.CheckedIndices.Contains(i))
                         val += 1 << i;
                 }
                 return val.ToString();
@@ -284,8 +290,7 @@ namespace TagManager
                 ctrl.SelectedIndices.Clear();
                 for (int i = 0; i < ctrl.Items.Count; i++)
                 {
-                    if ((value & (1 << i)) > 0)
-                        ctrl.SelectedIndices.Add(i);
+                    ctrl.SetItemChecked(i, (value & (1 << i)) != 0);
                 }
             }
             else if (InputControl is CheckBox)
