@@ -51,10 +51,10 @@ namespace TagManager
 				case TagManager.ExternalDB.ParameterType.Time:
 					this.InputControl = new ctrlNullableDateTime() { Format = System.Windows.Forms.DateTimePickerFormat.Time };
 					break;
-				// DateTime uses the same Short format as Date, so the picker shows and edits only
-				// the date part.
+				// DateTime uses a custom format built from the current culture's short date and
+				// long time patterns, so the picker shows and edits both parts.
 				case TagManager.ExternalDB.ParameterType.DateTime:
-					this.InputControl = new ctrlNullableDateTime() { Format = System.Windows.Forms.DateTimePickerFormat.Short };
+					this.InputControl = new ctrlNullableDateTime() { Format = System.Windows.Forms.DateTimePickerFormat.Custom, CustomFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern };
 					break;
 				case TagManager.ExternalDB.ParameterType.Text:
 					// A Text parameter with options becomes an editable ComboBox. Free text is
@@ -125,10 +125,10 @@ namespace TagManager
 			else if (this.InputControl is ComboBox)
 			{
 				ComboBox cb = this.InputControl as ComboBox;
-				// A remembered value for a DropDownList is the stored option index, parsed back
-				// into SelectedIndex. Without Prefill the list starts at -1, meaning no selection,
-				// which HasInput treats as empty.
-				if (cb.DropDownStyle == ComboBoxStyle.DropDownList)
+				// A remembered value for a DropDownList or SingleOption is the stored option index,
+				// parsed back into SelectedIndex. Without Prefill the list starts at -1, meaning no
+				// selection, which HasInput treats as empty.
+				if (cb.DropDownStyle == ComboBoxStyle.DropDownList || Param.Type == TagManager.ExternalDB.ParameterType.SingleOption)
 				{
 					cb.SelectedIndexChanged += ParameterX_ValueChanged;
 					if (Param.Prefill)
@@ -148,7 +148,7 @@ namespace TagManager
 			}
 			else if (this.InputControl is CheckedListBox)
 			{
-				(this.InputControl as CheckedListBox).SelectedValueChanged += ParameterX_ValueChanged;
+				(this.InputControl as CheckedListBox).ItemCheck += CheckedList_ItemCheck;
 			}
 			else if (this.InputControl is CheckBox)
 			{
@@ -175,6 +175,15 @@ namespace TagManager
 			if (Param.Column >= 0)
 				return;
 			this.ValidateInput();
+		}
+
+		private void CheckedList_ItemCheck(object sender, ItemCheckEventArgs e)
+		{
+			// the new check state is applied after this event, so handle it once it has been
+			if (this.InputControl.IsHandleCreated)
+				this.InputControl.BeginInvoke(new Action(() => ParameterX_ValueChanged(sender, e)));
+			else
+				ParameterX_ValueChanged(sender, e);
 		}
 
 		private void ParameterX_ValueChanged(object sender, EventArgs e)
@@ -252,12 +261,12 @@ namespace TagManager
 			}
 			else if (this.InputControl is CheckedListBox)
 			{
-				// Encodes the selection from SelectedIndices as a bit mask in which index i adds
+				// Encodes the checked items from CheckedIndices as a bit mask in which index i adds
 				// 2^i. For example, items 0 and 2 give 1 + 4 = 5.
 				CheckedListBox clb = this.InputControl as CheckedListBox;
 				int sum = 0;
 				for (int i = 0; i < clb.Items.Count; i++)
-					if (clb.SelectedIndices.Contains(i))
+					if (clb.CheckedIndices.Contains(i))
 						sum += 1 << i;
 				return sum.ToString();
 			}
@@ -293,14 +302,13 @@ namespace TagManager
 			}
 			else if (this.InputControl is CheckedListBox)
 			{
-				// This reverses the mask: 5 is binary 101, so indices 0 and 2 are selected again.
-				// Clearing first makes unset bits end up unselected.
+				// This reverses the mask: 5 is binary 101, so indices 0 and 2 are checked again.
+				// Every item is set, so unset bits end up unchecked.
 				int sum = Int32.Parse(val);
 				CheckedListBox clb = this.InputControl as CheckedListBox;
 				clb.SelectedIndices.Clear();
 				for (int i = 0; i < clb.Items.Count; i++)
-					if ((sum & 1 << i) > 0)
-						clb.SelectedIndices.Add(i);
+					clb.SetItemChecked(i, (sum & 1 << i) > 0);
 			}
 			else if (this.InputControl is CheckBox)
 			{
