@@ -149,8 +149,8 @@ namespace TagManager {
                     connection_error(Resource_Labels.Connection_lost);
                 }
 
-                // This removes the active device, not necessarily the sender that closed.
-                RemoveDevice(); 
+                // This removes the device that closed.
+                RemoveDevice(sender as ReaderProtocol); 
             }
         }
 
