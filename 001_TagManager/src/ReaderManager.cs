@@ -193,15 +193,17 @@ namespace TagManager
         // In case reader suddenly disconnect or lost power
         private void Reader_ConnectionClose(object sender, ReaderConnectionChangeEventArgs e)
         {
+            ReaderProtocol closed = sender as ReaderProtocol;
+
             // Close the reader if it's not already closed
-            if (ActiveDevice != null)
+            if (closed != null && devices.Contains(closed))
             {
                 // Send a connection error message
                 if (e.Error)
                     connection_error(Resource_Labels.Connection_lost);
 
                 // Remove reader without closing connection
-                RemoveDevice();
+                RemoveDevice(closed);
             }
         }
 

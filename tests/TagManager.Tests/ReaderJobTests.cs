@@ -130,7 +130,7 @@ namespace TagManager.Tests
         [Fact]
         public void Wifi_dialog_finds_the_reader_by_its_broadcast_and_connects_it()
         {
-            while (ReaderManager.Instance.DeviceCount > 0) ReaderManager.Instance.RemoveDevice();
+            ReaderProtocol serial = StandIn.Reader(fresh: true);
             using (var dialog = new FrmDeviceWifi())
             {
                 dialog.Show();
@@ -142,6 +142,13 @@ namespace TagManager.Tests
             }
             Assert.IsType<ReaderWifi>(ReaderManager.Instance.ActiveDevice.Connection);
             Assert.Equal("RS430-00042", ReaderManager.Instance.ActiveDevice.DeviceID);
+
+            // The serial reader, no longer the active one, loses its link: only it is removed.
+            serial.Disconnect();
+            Assert.Equal(1, ReaderManager.Instance.DeviceCount);
+            Assert.IsType<ReaderWifi>(ReaderManager.Instance.ActiveDevice.Connection);
+            ReaderManager.Instance.RemoveDevice();
+            Assert.Null(ReaderManager.Instance.ActiveDevice);
         }
 
         [Theory]
