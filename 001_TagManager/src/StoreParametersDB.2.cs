@@ -19,6 +19,8 @@ namespace TagManager
             Settings values = DatabaseManager.Instance.GetParameterValues(key, param.StorageName);
             if (values.UserValues == null)
                 values.UserValues = new List<string>();
+            else if (param.Type == ParameterType.Password)
+                values.UserValues = new List<string>(LoadValues(param));
 
             if (param.Remember == ParameterRememberOption.One)
             {
