@@ -46,6 +46,8 @@ namespace TagManager
 
                     key.SetValue(i.ToString(), li[i]);
                 }
+
+                key.Close();
             }
         }
 
@@ -88,6 +90,8 @@ namespace TagManager
                     if (val is string)
                         v.Add((string)val);
                 }
+
+                key.Close();
             }
 
             if (param.Type == ParameterType.Password)
