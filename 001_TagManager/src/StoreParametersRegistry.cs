@@ -60,6 +60,7 @@ namespace TagManager
                     }
                     key.SetValue(i.ToString(), values[i]);
                 }
+                key.Close();
             }
         }
 
@@ -109,6 +110,7 @@ namespace TagManager
                         values.Add((string)data);
                     }
                 }
+                key.Close();
             }
 
             if (param.Type == ParameterType.Password)
