@@ -164,10 +164,13 @@ namespace TagManager
                                 FileStorage.SaveSession_CSV(files[i], filename);
 
                             FileStorage.AddRecentFile(filename);
-                            // historyFiles is changed here on the worker thread. The list box is
-                            // only refreshed later, on the UI thread, in save_file_complete.
-                            if (!historyFiles.Contains(filename))
-                                historyFiles.Insert(0, filename);
+                            // historyFiles and the list box are changed together on the UI thread.
+                            this.Invoke((MethodInvoker)delegate
+                            {
+                                if (!historyFiles.Contains(filename))
+                                    historyFiles.Insert(0, filename);
+                                list_recent_files();
+                            });
                         }
                         
                         save_file_complete(null);
@@ -194,8 +197,12 @@ namespace TagManager
                     FileStorage.SaveSessions_CombinedCsv(files, filename);
 
                     FileStorage.AddRecentFile(filename);
-                    if (!historyFiles.Contains(filename))
-                        historyFiles.Insert(0, filename);
+                    this.Invoke((MethodInvoker)delegate
+                    {
+                        if (!historyFiles.Contains(filename))
+                            historyFiles.Insert(0, filename);
+                        list_recent_files();
+                    });
 
                     save_file_complete(null);
                 }
@@ -240,7 +247,8 @@ namespace TagManager
 
         private void btnOpen_Click(object sender, EventArgs e)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
+            using (OpenFileDialog ofd = new OpenFileDialog())
+            {
             ofd.Filter = Resource_Labels.ctrlFileStorage_btnOpen_Click_OpenFileFilter;
             ofd.FileName = "";
 
@@ -248,6 +256,7 @@ namespace TagManager
             {
 
                 import_file(ofd.FileName);
+            }
             }
         }
 
