@@ -134,7 +134,7 @@ namespace TagManager
                     btnBack.Text = Resource_Labels.ctrlNLIS_change_step_Back;
                     if (step == 3) //Submit
                     {
-                        btnNext.Text = Resource_Labels.ctrlNLIS_change_step_Submit; //Submit
+                        btnNext.Text = chkSave.Checked ? Resource_Labels.Save : Resource_Labels.ctrlNLIS_change_step_Submit; //Submit
                     }
                     else
                     {
@@ -526,6 +526,9 @@ namespace TagManager
 
                 msgbox.SetText(transaction.SummaryText);
                 msgbox.SetCloseTimer(1000);
+
+                transaction.Message -= new EventHandler<StatusEventArgs>(transaction_Message);
+                transaction.Progress -= new EventHandler<ProgressEventArgs>(transaction_Progress);
 
                 // Cleared before moving on, so Unload no longer sees a running thread.
                 t_thread = null;
