@@ -229,12 +229,14 @@ namespace TagManager
 
         private void btnImportBrowse_Click(object sender, EventArgs e)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Filter = Resource_Labels.ctrlOpenTags_btnImportBrowse_Click_filterString; 
-
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                import_file(ofd.FileName);
+                ofd.Filter = Resource_Labels.ctrlOpenTags_btnImportBrowse_Click_filterString; 
+
+                if (ofd.ShowDialog() == DialogResult.OK)
+                {
+                    import_file(ofd.FileName);
+                }
             }
         }
 
