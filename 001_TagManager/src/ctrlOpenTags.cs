@@ -270,12 +270,14 @@ namespace TagManager
 
         private void btnImportBrowse_Click(object sender, EventArgs e)
         {
-            OpenFileDialog f = new OpenFileDialog();
-            f.Filter = Resource_Labels.ctrlOpenTags_btnImportBrowse_Click_filterString;
-
-            if (f.ShowDialog()== DialogResult.OK)
+            using (OpenFileDialog f = new OpenFileDialog())
             {
-                import_file(f.FileName);
+                f.Filter = Resource_Labels.ctrlOpenTags_btnImportBrowse_Click_filterString;
+
+                if (f.ShowDialog()== DialogResult.OK)
+                {
+                    import_file(f.FileName);
+                }
             }
         }
 
