@@ -28,6 +28,7 @@ namespace TagManager
             SelectionMode = Janus.Windows.GridEX.SelectionMode.MultipleSelection;
             LostFocus += new EventHandler(ctrlTagGrid_LostFocus);
             Properties.Settings.Default.PropertyChanged += Setting_changed_handler;
+            Disposed += (s, e) => Properties.Settings.Default.PropertyChanged -= Setting_changed_handler;
         }
 
         private bool can_look_up()
@@ -81,6 +82,7 @@ namespace TagManager
         private object lookup_thread_sync = new object();
         private Thread lookup_thread = null;
         private bool lookup_abort = false;
+        private List<GridTagRead> lookup_reads = new List<GridTagRead>();
 
         public void initRootTable()
         {
@@ -296,7 +298,7 @@ namespace TagManager
                 FieldData = new List<string>()
             };
             group_data.Add(grd_tag);
-            GridEXRow row = AddItem(new object[] { group, group_data.Count, grd_tag.Selected, (RFIDTag)grd_tag.RFID, grd_tag.Timestamp });
+            GridEXRow row = AddItem(new object[] { group, group_data.Count, grd_tag.Selected, (RFIDTag)grd_tag.RFID, grd_tag.LookupValue, grd_tag.Timestamp });
             MoveTo(row);
             send_tags_changed();
         }
@@ -726,21 +728,17 @@ namespace TagManager
         /// </summary>
         private void fill_lookup_values()
         {
-            for (int i = 0; i < RowCount; i++)
+            for (int i = 0; i < lookup_reads.Count; i++)
             {
                 lock (lookup_thread_sync)
                 {
                     if (lookup_abort)
                         return;
                 }
-                GridEXRow row = GetRow(i);
-                if (row.RowType != RowType.Record)
-                    continue;
-                string group = (string)row.Cells[0].Value;
-                int index = (int)row.Cells[1].Value - 1;
+                GridTagRead read = lookup_reads[i];
                 // Values are written only to the data. The grid shows them when end_fill_lookup
                 // rebuilds it.
-                grid_data[group][index].LookupValue = GetLookupValue(grid_data[group][index]);
+                read.LookupValue = GetLookupValue(read);
             }
         }
 
@@ -751,6 +749,7 @@ namespace TagManager
                 return;
             lookup_abort = false;
             show_busy_message(Resource_Labels.Loading_ + LOOKUP_FIELD+"...", true, false);
+            lookup_reads = new List<GridTagRead>(GetRows(false));
             lookup_thread = new Thread(() => { fill_lookup_values(); end_fill_lookup(); });
             lookup_thread.Start();
         }
@@ -1192,6 +1191,7 @@ namespace TagManager
 
         // used for deleting columns, filling columns, set lookup column
         private int menu_col_index = -1;
+        private int menu_row_index = -1;
 
         /// <summary>
         /// A right click picks the menu from what is under the pointer. A negative row position
@@ -1207,6 +1207,7 @@ namespace TagManager
                 menu_col_index = col == null ? -1 : col.Index;
 
                 int row_index = RowPositionFromPoint(e.X, e.Y);
+                menu_row_index = row_index;
                 if (row_index >= 0)
                 {
                     switch (GetRow(row_index).RowType)
@@ -1284,8 +1285,8 @@ namespace TagManager
             }
             else if (menu_mode == MenuMode.Group)
             {
-                // Acts on the current row, which the right click does not move.
-                GridEXRow row = GetRow();
+                // Acts on the row that was right-clicked.
+                GridEXRow row = GetRow(menu_row_index);
                 if (row.RowType == RowType.GroupHeader)
                     delete_group(row.GroupValue.ToString());
             }
@@ -1297,6 +1298,7 @@ namespace TagManager
                     if (gsi.RowType == RowType.Record)
                         rows.Add(gsi.Position);
                 }
+                rows.Sort();
                 delete_rows(rows.ToArray());
             }
         }
@@ -1335,17 +1337,20 @@ namespace TagManager
         }
 
         /// <summary>
-        /// Shows the database value of the first user column for the current row's tag.
+        /// Selects every record in the group of the right-clicked row.
         /// </summary>
         private void menuSelectGroup_Click(object sender, EventArgs e)
         {
-            // testing/debugging
-            if (menu_mode == MenuMode.Row)
+            GridEXRow clicked = GetRow(menu_row_index);
+            object group = menu_mode == MenuMode.Group ? clicked.GroupValue : clicked.Cells[0].Value;
+            if (group == null)
+                return;
+            SelectedItems.Clear();
+            for (int i = 0; i < RowCount; i++)
             {
-                GridEXRow row = GetRow();
-                long rfid = (long)RFIDTag.FromString(row.Cells[3].Value.ToString(), RFIDTag.RFIDParseMode.FullTagRightAligned);
-                string field = RootTable.Columns[7].Caption;
-                MessageBox.Show(DatabaseManager.Instance.LatestFieldValue(rfid, field));
+                GridEXRow row = GetRow(i);
+                if (row.RowType == RowType.Record && group.ToString() == (string)row.Cells[0].Value)
+                    SelectedItems.Add(i);
             }
         }
 
