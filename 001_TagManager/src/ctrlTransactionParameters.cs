@@ -302,7 +302,7 @@ namespace TagManager
             }
 
             // Finally insert the validity label
-            p.lblValid.Visible = true;
+            p.lblValid.Visible = p.InputMask.Text.Length == 0 && !(p.InputControl is Label);
             this.Controls.Add(p.lblValid);
 
             area.Width = x - area.X;
