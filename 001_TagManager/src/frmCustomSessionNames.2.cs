@@ -77,6 +77,7 @@ namespace TagManager
             else
             { 
                 lblNames.Text = lvCustomNames.Items.Count + " " + Resource_Labels.names;  
+                btNameAdd.Enabled = lvCustomNames.Items.Count < MAX_SESSION_NAMES;
                 _currentList.Clear();
                 foreach (ListViewItem lvi in lvCustomNames.Items)
                 {
@@ -115,7 +116,8 @@ namespace TagManager
 
         private void btOk_Click(object sender, EventArgs e)
         {
-            bgWorkerApply.RunWorkerAsync();
+            if (!bgWorkerApply.IsBusy)
+                bgWorkerApply.RunWorkerAsync();
         }
 
         private void btDataEntryAdd_Click(object sender, EventArgs e)
@@ -219,7 +221,7 @@ namespace TagManager
                 }
             }
 
-            RefreshCurrentState();
+            this.BeginInvoke(new MethodInvoker(RefreshCurrentState));
         }
 
         private void btClearAll_Click(object sender, EventArgs e)
@@ -276,6 +278,12 @@ namespace TagManager
 
         private void bgWorkerApply_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, Resource_Labels.MessageBoxDataEntry_Caption,
+                                MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             MessageBox.Show(Resource_Labels.MessageBoxUploadsuccess);
             this.DialogResult = DialogResult.OK;
         }
