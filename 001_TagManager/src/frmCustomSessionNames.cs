@@ -106,6 +106,11 @@ namespace TagManager
             {
                 this.lblNames.Text = this.lvCustomNames.Items.Count.ToString() + " " + Resource_Labels.names;
 
+                if (this.lvCustomNames.Items.Count < MAX_SESSION_NAMES)
+                {
+                    this.btNameAdd.Enabled = true;
+                }
+
                 _currentList.Clear();
                 foreach (ListViewItem name in this.lvCustomNames.Items)
                 {
@@ -151,7 +156,10 @@ namespace TagManager
 
         private void btOk_Click(object sender, EventArgs e)
         {                              
-            bgWorkerApply.RunWorkerAsync();           
+            if (!bgWorkerApply.IsBusy)
+            {
+                bgWorkerApply.RunWorkerAsync();
+            }
         }
 
         private void btDataEntryAdd_Click(object sender, EventArgs e)
@@ -257,7 +265,8 @@ namespace TagManager
                 }
             }
 
-            RefreshCurrentState();
+            // The item text changes only after this event returns, so the refresh is posted.
+            this.BeginInvoke((MethodInvoker)delegate() { RefreshCurrentState(); });
         }
 
         private void btClearAll_Click(object sender, EventArgs e)
@@ -275,7 +284,14 @@ namespace TagManager
             List<String> names = new List<String>();
             // Blocking reader call on the worker thread. A null result is treated as a read
             // failure.
-            names = _device.GetSessionNames();
+            try
+            {
+                names = _device.GetSessionNames();
+            }
+            catch (Exception)
+            {
+                names = null;
+            }
 
             if (names != null)
             {
@@ -316,6 +332,11 @@ namespace TagManager
 
         private void bgWorkerApply_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, Resource_Labels.MessageBoxDataEntry_Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             MessageBox.Show(Resource_Labels.MessageBoxUploadsuccess);
             this.DialogResult = DialogResult.OK;
         }
