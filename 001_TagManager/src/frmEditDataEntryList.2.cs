@@ -143,6 +143,7 @@ namespace TagManager
             {
                 int i = lvDataEntries.SelectedItems[0].Index;
                 lvDataEntries.Items.Remove(lvDataEntries.Items[i]);
+                btDataEntryAdd.Enabled = true;
                 // After a delete the previous row is selected. If row 0 was deleted, the new row 0
                 // is selected, and nothing is selected once the list is empty.
                 if (i > 0) i--;
