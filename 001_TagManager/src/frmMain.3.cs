@@ -758,9 +758,12 @@ namespace TagManager
         #endregion
         #region ==== PRINT ===
 
-        Font titlefont { get { return new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline); } }
-        Font boldfont { get { return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold); } }
-        Font datafont { get { return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular); } }
+        readonly Font title_font = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline);
+        readonly Font bold_font = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold);
+        readonly Font data_font = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular);
+        Font titlefont { get { return title_font; } }
+        Font boldfont { get { return bold_font; } }
+        Font datafont { get { return data_font; } }
 
         /// <summary>
         /// Print column i maps to grid column i + 1, and the names at 0 and 1 are replaced.
@@ -813,6 +816,8 @@ namespace TagManager
 
                 printdoc.Print();
             }
+            form.Dispose();
+            pd.Dispose();
         }
         private PrintDocument printdoc;
         
@@ -1068,7 +1073,7 @@ namespace TagManager
             int estimated_height = cellHeight;
             int total_pages = 1;
 
-            for (int i = 0; i < count; i++)
+            for (int i = 0; count > 0; i++)
             {
                 ypos += estimated_height;
                 if (ypos > bounds.Bottom)
