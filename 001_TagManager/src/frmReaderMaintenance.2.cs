@@ -11,6 +11,11 @@ namespace TagManager
         {
             InitializeComponent();
             reader = r;
+            Disposed += (s, e) =>
+            {
+                if (reader != null)
+                    reader.TaskMessage -= reader_TaskMessage;
+            };
             // ConnectionClose can be raised off the UI thread, so Close is marshalled with
             // BeginInvoke.
             if(reader != null)
@@ -28,7 +33,11 @@ namespace TagManager
         /// </summary>
         public void Clear()
         {
+            Control[] rows = new Control[panel.Controls.Count];
+            panel.Controls.CopyTo(rows, 0);
             panel.Controls.Clear();
+            foreach (Control row in rows)
+                row.Dispose();
         }
 
         /// <summary>
@@ -132,6 +141,7 @@ namespace TagManager
                 f.UpdateDownloaded += f_UpdateDownloaded;
                 f.FormClosed += f_FormClosed;
                 f.ShowDialog();
+                f.Dispose();
             }
         }
 
@@ -158,6 +168,7 @@ namespace TagManager
                 if (b.Tag is ReaderProtocol.ActionTask)
                 {
                     ReaderProtocol.ActionTask task = (ReaderProtocol.ActionTask)b.Tag;
+                    reader.TaskMessage -= reader_TaskMessage;
                     reader.TaskMessage += reader_TaskMessage;
                     // Tasks run on a worker thread so the dialog stays responsive. Their callbacks
                     // marshal back with BeginInvoke.
@@ -171,6 +182,7 @@ namespace TagManager
                 else if (b.Tag is ReaderProtocol.InformationTask)
                 {
                     ReaderProtocol.InformationTask task = (ReaderProtocol.InformationTask)b.Tag;
+                    reader.TaskMessage -= reader_TaskMessage;
                     reader.TaskMessage += reader_TaskMessage;
                     System.Threading.Thread thread = new System.Threading.Thread(() =>
                     {
