@@ -183,6 +183,7 @@ namespace TagManager
 				frm.UpdateDownloaded += f_UpdateDownloaded;
 				frm.FormClosed += f_FormClosed;
 				frm.ShowDialog();
+				frm.Dispose();
 			}
 		}
 
@@ -268,6 +269,8 @@ namespace TagManager
 				return;
 			}
 
+			reader.TaskMessage -= reader_TaskMessage;
+
 			// (Re)Close progress dialog
 			if(msgProgressBox != null && !msgProgressBox.IsDisposed && msgProgressBox.Visible)
 			{
@@ -285,6 +288,8 @@ namespace TagManager
 				BeginInvoke(new System.Windows.Forms.MethodInvoker(() => { get_info_complete(title, info); }));
 				return;
 			}
+
+			reader.TaskMessage -= reader_TaskMessage;
 
 			// (Re)Close progress dialog
 			if(msgProgressBox != null && !msgProgressBox.IsDisposed && msgProgressBox.Visible)
