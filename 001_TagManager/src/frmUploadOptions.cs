@@ -66,7 +66,7 @@ namespace TagManager {
 
         public CompareAction CompareAction {
             // The combo's item order maps directly onto CompareAction values by index.
-            get { return (CompareAction)comboAlert.SelectedIndex; }
+            get { return comboAlert.SelectedIndex < 0 ? CompareAction.None : (CompareAction)comboAlert.SelectedIndex; }
         }
 
         private void btnUpload_Click(object sender, EventArgs e) {

@@ -246,6 +246,12 @@ namespace TagManager.Tests
             Assert.Equal(reads.Select(r => r.Tag), back.Select(r => r.Tag));
             Assert.Equal(new[] { "470", "L2" }, back[1].Fields.Take(2));
             Assert.Equal(When, back[1].Timestamp);
+
+            // An alert left unchosen in the dialog turns the reader's alert off.
+            using (var options = new frmUploadOptions(new[] { "Weight" }, reader))
+                Assert.True(reader.CompareSession(session, options.CompareAction));
+            Assert.True(reader.GetVariable(312, out alert));
+            Assert.StartsWith(((int)CompareAction.None + 1).ToString(), alert);
         }
 
         [Fact]
