@@ -35,7 +35,7 @@ namespace GarlaFen
 			new VarInfo {varId = 0xC9, name = "Keypad"				, type = ConfigVariableType.Enumerate	, min = 0L, max = 1L , options = keypad},
 			new VarInfo {varId = 0xCA, name = "Language"			, type = ConfigVariableType.Enumerate	, min = 0L, max = 3L , options = languages},
 			new VarInfo {varId = 0xCB, name = "Wireless Sync"		, type = ConfigVariableType.Boolean		, min = 0L, max = 1L},
-			new VarInfo {varId = 0xCC, name = "ID Code Format"		, type = ConfigVariableType.Enumerate	, min = 0L, max = 0L , options = id_code_format},
+			new VarInfo {varId = 0xCC, name = "ID Code Format"		, type = ConfigVariableType.Enumerate	, min = 0L, max = 2L , options = id_code_format},
 			new VarInfo {varId = 0xCD, name = "Temperature Transmission", type = ConfigVariableType.Boolean	, min = 0L, max = 1L},
 			new VarInfo {varId = 0xCE, name = "Temperature Unit"	, type = ConfigVariableType.Enumerate	, min = 0L, max = 1L , options = temperature_unit},
 			 
