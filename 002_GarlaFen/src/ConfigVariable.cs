@@ -166,17 +166,14 @@ namespace GarlaFen
             string[] x_parts = x.Split('.');
             string[] y_parts = y.Split('.');
 
-            // Strings with a different number of parts return 1 whichever order they are passed
-            // in.
-            if (x_parts.Length != y_parts.Length) return 1;
-
+            // A missing part counts as 0, so "2.1" equals "2.1.0" and "2.2" is above "2.1.4".
             // The first skip parts are ignored, so with skip 1 "4.2.7" and "5.2.7" compare equal.
-            for (int i = skip; i < x_parts.Length; i++)
+            for (int i = skip; i < Math.Max(x_parts.Length, y_parts.Length); i++)
             {
                 // Every compared part must be a plain integer, or int.Parse throws. Example:
                 // "1.2.10" against "1.2.9" returns 1, so 10 sorts after 9 rather than as text.
-                int x_number = int.Parse(x_parts[i]);
-                int y_number = int.Parse(y_parts[i]);
+                int x_number = i < x_parts.Length ? int.Parse(x_parts[i]) : 0;
+                int y_number = i < y_parts.Length ? int.Parse(y_parts[i]) : 0;
                 if (x_number != y_number) return x_number - y_number;
             }
             return 0;

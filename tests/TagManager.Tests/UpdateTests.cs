@@ -129,6 +129,10 @@ namespace TagManager.Tests
             Assert.Equal(0, compare.Compare("1.2.3", "1.2.3"));
             Assert.Equal(0, compare.Compare("1.2", "1.2.0"));
             Assert.True(compare.Compare("1.2.0.1", "1.2") > 0);
+            // The reader firmware updates compare the same way.
+            compare = new GarlaFen.VersionStringCompare();
+            Assert.True(compare.Compare("2.2", "2.1.4") > 0);
+            Assert.True(compare.Compare("2.1.4", "2.2") < 0);
         }
 
         [Fact]
