@@ -111,7 +111,8 @@ namespace GarlaFen
             {
                 // Takes the first two characters of SoftwareVersion; Updateables compares them
                 // with "06", and the firmware folder name embeds them.
-                return SoftwareVersion.Substring(0, 2);
+                string version = SoftwareVersion;
+                return version.Length >= 2 ? version.Substring(0, 2) : version;
             }
         }
 
@@ -243,7 +244,7 @@ namespace GarlaFen
                     string[] var_list = new string[4];
                     for (int var_idx = 0; var_idx < 4; var_idx++)
                     {
-                        var_list[var_idx] = fields_res[5 + var_idx];
+                        var_list[var_idx] = (5 + var_idx < fields_res.Length) ? fields_res[5 + var_idx] : "";
                         var_list[var_idx] = var_list[var_idx].Trim(new char[] { '"' });
                         // Labels lose their quotes and are cut to three characters, matching the
                         // three-character labels write_session_header sends: "Weight" becomes
@@ -400,14 +401,16 @@ namespace GarlaFen
             // Parse am/pm flag
             if (res[3].Contains("PM"))
             {
-                // A PM hour has 12 added, and 24 becomes 12: 3 PM gives 15 and 12 PM stays 12. AM
-                // hours are left as sent.
+                // A PM hour has 12 added, and 24 becomes 12: 3 PM gives 15 and 12 PM stays 12. 12 AM
+                // becomes 0; other AM hours are left as sent.
                 int my_hour = Int32.Parse(res[1]);
                 my_hour += 12;
                 if (my_hour == 24)
                     my_hour = 12;
                 res[1] = my_hour.ToString();
             }
+            else if (res[3].Contains("AM") && Int32.Parse(res[1]) == 12)
+                res[1] = "0";
             // Get the seconds
             res[3] = res[3].Substring(0, 2);
 
