@@ -307,31 +307,33 @@ namespace GarlaFen
 
             string command = "+vw " + var.ID + " " + value + "\r";
 
-            // The cached entry with the same ID takes the new value before the write is sent,
-            // whatever the reader then replies.
-            if (vars != null && vars.Count > 0)
-            {
-                int index = -1;
-                foreach (ConfigVariable tmpVar in vars)
-                {
-                    if (tmpVar.ID == var.ID)
-                    {
-                        index = vars.IndexOf(tmpVar);
-                    }
-                }
-
-                if (index != -1)
-                {
-                    vars[index].Value = var.Value;
-                }
-            }
-
             try
             {
                 // Success needs both a completed exchange and a reply that starts with OK.
                 if (_connection.Command(command, 2000, out string reply, 500))
                 {
-                    return reply.Trim().StartsWith("OK");
+                    if (!reply.Trim().StartsWith("OK"))
+                        return false;
+
+                    // The cached entry with the same ID takes the new value only once the
+                    // reader has accepted the write.
+                    if (vars != null && vars.Count > 0)
+                    {
+                        int index = -1;
+                        foreach (ConfigVariable tmpVar in vars)
+                        {
+                            if (tmpVar.ID == var.ID)
+                            {
+                                index = vars.IndexOf(tmpVar);
+                            }
+                        }
+
+                        if (index != -1)
+                        {
+                            vars[index].Value = var.Value;
+                        }
+                    }
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -450,7 +452,7 @@ namespace GarlaFen
             new VarInfo() { varId = 201, name = "Keypad", type = ConfigVariableType.Enumerate, min = 0, max = 1, options = keypad },
             new VarInfo() { varId = 202, name = "Language", type = ConfigVariableType.Enumerate, min = 0, max = 3, options = languages },
             new VarInfo() { varId = 203, name = "Wireless Sync", type = ConfigVariableType.Boolean, min = 0, max = 1 },
-            new VarInfo() { varId = 204, name = "ID Code Format", type = ConfigVariableType.Enumerate, min = 0, max = 0, options = id_code_format },
+            new VarInfo() { varId = 204, name = "ID Code Format", type = ConfigVariableType.Enumerate, min = 0, max = 2, options = id_code_format },
             new VarInfo() { varId = 205, name = "Temperature Transmission", type = ConfigVariableType.Boolean, min = 0, max = 1 },
             new VarInfo() { varId = 206, name = "Temperature Unit", type = ConfigVariableType.Enumerate, min = 0, max = 1, options = temperature_unit }
         };
