@@ -118,7 +118,7 @@ namespace GarlaFen
             // [ ]: null-terminated headers
             // [ ]: null-terminated filename
 
-            if (rx.Count < 12)
+            if (rx.Count < 15)
                 return -1;
 
             int output_index = 3;
