@@ -246,10 +246,10 @@ namespace GarlaFen
             string name = string.Empty;
             for (int i = 0; i < nameLen; i++)
             {
-                name += (char)rx[i + 8];
+                name += (char)rx[i + 11];
             }
 
-            return nameLen + 9; ;
+            return nameLen + 12; ;
         }
 
         /// <summary>
@@ -789,6 +789,10 @@ namespace GarlaFen
                     else if (used == 0)
                     {
                         rx.RemoveAt(0);
+                    }
+                    else
+                    {
+                        break; // need more bytes
                     }
                 }
                 // The 5 s window restarts only after bytes arrived, because the empty-buffer path
