@@ -26,9 +26,12 @@ namespace GarlaFen
 
         public static bool ForceReprogram(string filename)
         {
-            var f = new Form1((int)m_vid, (int)m_pid, true) {filename = filename}.ShowDialog();
-            // True only when the dialog closes with OK.
-            return f == DialogResult.OK;
+            using (var form = new Form1((int)m_vid, (int)m_pid, true) {filename = filename})
+            {
+                var f = form.ShowDialog();
+                // True only when the dialog closes with OK.
+                return f == DialogResult.OK;
+            }
         }
 
         public static bool ReadyToReprogram()
