@@ -24,6 +24,11 @@ namespace GarlaFen
         /// thread.
         /// </summary>
         private object thread_lock = new object();
+        /// <summary>
+        /// Serializes Disconnect, so only one caller closes the connection and raises
+        /// ConnectionClose.
+        /// </summary>
+        private object disconnect_lock = new object();
 
         public ReaderProtocol()
         {
@@ -83,21 +88,28 @@ namespace GarlaFen
             // The listener is stopped first so it does not keep reading from a connection that is
             // about to close.
             if(LiveRecording) StopLiveRecording();
-            if(_connection!=null)
+            // A thread that finds another one disconnecting returns at once, so it never waits on
+            // the port lock that the other holds.
+            if(!Monitor.TryEnter(disconnect_lock)) return;
+            try
             {
-                if(_connection.Connected)
+                if(_connection!=null)
                 {
-                    // Runs while the link is still open, so a derived protocol can still send a
-                    // last command.
-                    closing_connection();
-                    _connection.Close();
+                    if(_connection.Connected)
+                    {
+                        // Runs while the link is still open, so a derived protocol can still send a
+                        // last command.
+                        closing_connection();
+                        _connection.Close();
+                    }
+                    // Cleared before raising ConnectionClose, and the event fires only when a
+                    // connection existed, so repeated calls raise it once. Clearing it also makes the
+                    // ping thread end on its next pass.
+                    _connection = null;
+                    if(ConnectionClose!=null) ConnectionClose(this, new ReaderConnectionChangeEventArgs(false, error));
                 }
-                // Cleared before raising ConnectionClose, and the event fires only when a
-                // connection existed, so repeated calls raise it once. Clearing it also makes the
-                // ping thread end on its next pass.
-                _connection = null;
-                if(ConnectionClose!=null) ConnectionClose(this, new ReaderConnectionChangeEventArgs(false, error));
             }
+            finally { Monitor.Exit(disconnect_lock); }
         }
         
         protected virtual void closing_connection()
@@ -218,15 +230,17 @@ namespace GarlaFen
         /// </summary>
         public void StopLiveRecording()
         {
+            Thread t;
             lock (thread_lock)
             {
                 // Only the flag is set under the lock; the listener checks it once per pass.
                 this.abort_thread = true;
+                t = listen_thread;
             }
             // Joined outside the lock, because the listener takes thread_lock on every pass. Waits
-            // at most 2 seconds, then drops the reference anyway. Live recording must have been
-            // started first, or listen_thread is null here.
-            listen_thread.Join(2000);
+            // at most 2 seconds, then drops the reference anyway. Nothing is joined if no listener
+            // thread is set.
+            if (t != null) t.Join(2000);
             listen_thread = null;
             Console.WriteLine("StopLiveRecording");
         }
@@ -356,6 +370,7 @@ namespace GarlaFen
             {
                 lock( ping_thread )
                 {
+                    if( ping_thread != Thread.CurrentThread ) return;
                     try
                     {
                         if(_connection==null || !_connection.Connected)
