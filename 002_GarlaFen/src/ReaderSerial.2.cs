@@ -62,8 +62,12 @@ namespace GarlaFen
                 {
                     if (length < 1) length = port.BytesToRead;
                     byte[] inData = new byte[length];
-                    if (port.Read(inData, 0, length) > 0)
+                    int read = port.Read(inData, 0, length);
+                    if (read > 0)
+                    {
+                        if (read < length) Array.Resize(ref inData, read);
                         return inData;
+                    }
                 }
                 catch (Exception e) { Debug.WriteLine("Receive Bytes error " + e.Message); }
                 return null;
@@ -97,7 +101,7 @@ namespace GarlaFen
             {
                 try
                 {
-                    if (length > 0 && port.BytesToRead > length)
+                    if (length > 0 && port.BytesToRead >= length)
                     {
                         char[] read_chars = new char[length];
                         port.Read(read_chars, 0, length);
@@ -196,21 +200,22 @@ namespace GarlaFen
         public static void GetAllPortList(List<string> listPort, string[] defs = null)
         {
             string serialPortStr = string.Empty;
+            Microsoft.Win32.RegistryKey key = null;
 
             try
             {
                 string[] commConnected;
 
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine;
-                key = key.OpenSubKey("HARDWARE");
-                key = key.OpenSubKey("DEVICEMAP");
-                key = key.OpenSubKey("SERIALCOMM");
+                using (Microsoft.Win32.RegistryKey hardware = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("HARDWARE"))
+                using (Microsoft.Win32.RegistryKey devicemap = hardware.OpenSubKey("DEVICEMAP"))
+                    key = devicemap.OpenSubKey("SERIALCOMM");
                 commConnected = key.GetValueNames();
 
                 foreach (string s in commConnected)
                 {
                     string _ = "";
-                    key.OpenSubKey((string)key.GetValue(s));
+                    Microsoft.Win32.RegistryKey sub = key.OpenSubKey((string)key.GetValue(s));
+                    if (sub != null) sub.Close();
                     key.Flush();
                     serialPortStr = (string)key.GetValue(s);
 
@@ -264,6 +269,10 @@ namespace GarlaFen
             }
             catch
             {
+            }
+            finally
+            {
+                if (key != null) key.Close();
             }
         }
     }
