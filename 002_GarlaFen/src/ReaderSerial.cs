@@ -103,8 +103,11 @@ namespace GarlaFen
                }
                byte[] halfByte = new byte[length];
 
-               if( port.Read( halfByte, 0, length ) > 0 )
+               int read = port.Read( halfByte, 0, length );
+               if( read > 0 )
                {
+                  if( read < length )
+                     Array.Resize( ref halfByte, read );
                   return halfByte;
                }
             } catch( Exception ) {
@@ -238,14 +241,18 @@ namespace GarlaFen
          try {
             Microsoft.Win32.RegistryKey rkLocalMachine = Microsoft.Win32.Registry.LocalMachine;
 
-            rkLocalMachine = rkLocalMachine.OpenSubKey( "HARDWARE" );
-            rkLocalMachine = rkLocalMachine.OpenSubKey( "DEVICEMAP" );
-            rkLocalMachine = rkLocalMachine.OpenSubKey( "SERIALCOMM" );
+            Microsoft.Win32.RegistryKey rkHardware = rkLocalMachine.OpenSubKey( "HARDWARE" );
+            Microsoft.Win32.RegistryKey rkDeviceMap = rkHardware.OpenSubKey( "DEVICEMAP" );
+            rkHardware.Close();
+            rkLocalMachine = rkDeviceMap.OpenSubKey( "SERIALCOMM" );
+            rkDeviceMap.Close();
 
             foreach( string strNamePort in rkLocalMachine.GetValueNames() )
             {
                string partialComName = "";
-               rkLocalMachine.OpenSubKey((string)rkLocalMachine.GetValue(strNamePort));
+               Microsoft.Win32.RegistryKey rkValue = rkLocalMachine.OpenSubKey((string)rkLocalMachine.GetValue(strNamePort));
+               if( rkValue != null )
+                  rkValue.Close();
 
                rkLocalMachine.Flush();
 
@@ -302,6 +309,7 @@ namespace GarlaFen
 
             // Sorts by string. Any registry error ends the scan silently, leaving the names added
             // so far unsorted.
+            rkLocalMachine.Close();
             listPort.Sort();
          } catch { }
       }
