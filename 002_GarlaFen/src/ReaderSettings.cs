@@ -125,7 +125,7 @@ namespace GarlaFen
 			IdMemoryFillLevel = -1;
 			IdCodeMemorySetings = 0x00;
 			Set_BluetoothReaderName(String.Empty);
-			Set_BluetoothReaderName(String.Empty);
+			Set_BluetoothPairingID(String.Empty);
 			m_bCanRaiseEvent = true;
 		}
 		/// <summary>
