@@ -338,7 +338,8 @@ namespace GarlaFen
             }
 
             // remove stx, etx, leading INLAXH zeros
-            txt = txt.TrimStart('\x02', 'I', 'L', 'A', 'X', '#', 'H', 'F');
+            txt = txt.TrimStart('\x02', 'I', 'L', 'X', '#', 'H');
+            if (txt.Length != 10) txt = txt.TrimStart('\x02', 'I', 'L', 'A', 'X', '#', 'H', 'F');
 
             // Nine characters are read as AVID decimal and ten as FDX-A hex; anything else is read
             // as country code and ID.

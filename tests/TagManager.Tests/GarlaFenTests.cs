@@ -71,6 +71,7 @@ namespace TagManager.Tests
         [Theory]
         [InlineData("AVID*123*456*789", eTagType.AVID, "AVID*123*456*789")]
         [InlineData("12ABCD3456", eTagType.FDXA, "12ABCD3456")]
+        [InlineData("A123456789", eTagType.FDXA, "A123456789")]
         [InlineData("TR 12-ABCD-3456", eTagType.TRV, "TR 12-ABCD-3456")]
         public void Other_tag_types_round_trip(string text, eTagType type, string expected)
         {
