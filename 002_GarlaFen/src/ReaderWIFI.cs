@@ -135,7 +135,7 @@ namespace GarlaFen
       }
 
       /// <summary>
-      /// Takes the same length cap as ReceivedBytes and decodes with Encoding.Default. Returns an
+      /// Takes the same length cap as ReceivedBytes and decodes with get_encoding(). Returns an
       /// empty string when nothing is available or the read throws.
       /// </summary>
       public override string ReceivedString( int length = -1 )
@@ -157,7 +157,7 @@ namespace GarlaFen
                byte[] b = new byte[length];
                stream.Read( b, 0, length );
 
-               return System.Text.Encoding.Default.GetString( b );
+               return get_encoding().GetString( b );
             }
          } catch( Exception ) {
          }
@@ -190,7 +190,7 @@ namespace GarlaFen
          lock( lock_obj )
          {
             port.Close();
-            return port.Connected;
+            return true;
          }
       }
 
