@@ -107,7 +107,7 @@ namespace GarlaFen
                     byte[] inData = new byte[length];
                     stream.Read(inData, 0, length);
 
-                    return Encoding.Default.GetString(inData);
+                    return get_encoding().GetString(inData);
                 }
             }
             catch (Exception e)
