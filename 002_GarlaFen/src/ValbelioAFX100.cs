@@ -178,9 +178,9 @@ namespace GarlaFen
 			}
 			string request = "+vw " + var.ID.ToString() + " " + value + "\r";
 
+			int idValue = -1;
 			if (vars != null && vars.Count > 0)
 			{
-				int idValue = -1;
 				foreach (ConfigVariable v in vars)
 				{
 					if (v.ID.Equals(var.ID))
@@ -188,15 +188,16 @@ namespace GarlaFen
 						idValue = vars.IndexOf(v);
 					}
 				}
-				if (idValue != -1)
-				{
-					// The cache is updated before the write, even if the device then rejects it.
-					vars[idValue].Value = var.Value;
-				}
 			}
 			try
 			{
-				if (_connection.Command(request, 2000, out reply, 500)) return reply.Trim().StartsWith("OK");
+				if (_connection.Command(request, 2000, out reply, 500))
+				{
+					if (!reply.Trim().StartsWith("OK")) return false;
+					// The cache is updated only after the device accepts the write.
+					if (idValue != -1) vars[idValue].Value = var.Value;
+					return true;
+				}
 			}
 			catch (Exception ex) { connection_error(); throw new Exception("SetVariable() response error " + ex.Message); }
 			return false;
