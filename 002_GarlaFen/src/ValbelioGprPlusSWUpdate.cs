@@ -19,11 +19,12 @@ namespace GarlaFen
 		public static Boolean ForceReprogram(String filename)
 		{
 			// These are the VID and PID the bootloader dialog looks for, as ReadyToReprogram does.
-			Form1 dlg = new Form1(m_vid, m_pid, true);
+			using (Form1 dlg = new Form1(m_vid, m_pid, true))
+			{
+				dlg.filename = filename;
 
-			dlg.filename = filename;
-
-			return dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+				return dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+			}
 		}
 
 		public static Boolean ReadyToReprogram()
