@@ -47,14 +47,14 @@ namespace GarlaFen
         public bool StartReprogram(string filename)
         {
             if (reader != null) reader.Disconnect(false);
-            var frm = new Form1((int)VID, (int)PID, true) { filename = filename };
-            return frm.ShowDialog()==System.Windows.Forms.DialogResult.OK;
+            using (var frm = new Form1((int)VID, (int)PID, true) { filename = filename })
+                return frm.ShowDialog()==System.Windows.Forms.DialogResult.OK;
         }
 
         public static bool ForceReprogram(string filename)
         {
-            var frm = new Form1((int)VID, (int)PID, true) { filename = filename };
-            return frm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+            using (var frm = new Form1((int)VID, (int)PID, true) { filename = filename })
+                return frm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
         }
         public static bool ReadyToReprogram()
         {
