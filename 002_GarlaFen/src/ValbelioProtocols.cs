@@ -36,9 +36,9 @@ namespace GarlaFen
             get
             {
                 string ver = cached_ri_value("BT FW");
-                // A null or empty BT FW value is returned as is; otherwise only its first six
-                // characters are kept.
-                if (string.IsNullOrEmpty(ver)) return ver;
+                // A null or empty BT FW value, or one shorter than six characters, is returned as
+                // is; otherwise only its first six characters are kept.
+                if (string.IsNullOrEmpty(ver) || ver.Length < 6) return ver;
                 return ver.Substring(0, 6);
             } 
         }
@@ -154,7 +154,7 @@ namespace GarlaFen
             s = s.Trim();
             if (s.Length < 6) return false;
             t = t.Trim();
-            if (t.Length < 4) return false;
+            if (t.Length < 6) return false;
 
             // The two-digit year is prefixed with 20, so a yy of 31 becomes year 2031; the
             // remaining pairs are month, day, hour, minute and second.
@@ -227,7 +227,7 @@ namespace GarlaFen
             if (v.Contains("(en")) language = "en";
             else if (v.Contains("(fr")) language = "fr";
             else if (v.Contains("(es")) language = "es";
-            else if (v.Contains("por")) language = "pr";
+            else if (v.Contains("por")) language = "pt";
             else
             {
                 language = "en";    //ENGLISH
@@ -499,8 +499,10 @@ namespace GarlaFen
             // receives the subclass's VID and PID and the firmware file, and success means the
             // dialog closed with OK.
             if (reader != null) reader.Disconnect(false);
-            var frm = new HIDBootLoader.Form1((int)VID, (int)PID, true) { filename = filename };
-            return frm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+            using (var frm = new HIDBootLoader.Form1((int)VID, (int)PID, true) { filename = filename })
+            {
+                return frm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+            }
         }
 
     }
