@@ -80,9 +80,11 @@ namespace GarlaFen
             // until that process exits.
             Disconnect(false);
             ProcessStartInfo psi = new ProcessStartInfo("Configurator.exe");
-            var proc = new Process() { StartInfo = psi };
-            proc.Start();
-            proc.WaitForExit();
+            using (var proc = new Process() { StartInfo = psi })
+            {
+                proc.Start();
+                proc.WaitForExit();
+            }
         }
     }
 }
