@@ -69,11 +69,19 @@ namespace GarlaFen
             {
                 // Blocks the calling thread until the tool exits, so the whole transfer runs
                 // inside this call.
-                Process.Start("ezbl_comm.exe",arguments).WaitForExit();
+                using (var process = Process.Start("ezbl_comm.exe",arguments))
+                {
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                    {
+                        test = false;
+                    }
+                }
             }
             catch (Exception e)
             {
                 System.Console.WriteLine("Failed to program RF board. Error:" + e);
+                try { File.Delete(log_file); } catch { }
                 return false;
             }
 
