@@ -375,7 +375,7 @@ namespace GarlaFen
             }
             else if (configVar.Contains("por"))
             {
-                language = "pr";
+                language = "pt";
             }
             else
             {
