@@ -67,10 +67,16 @@ namespace GarlaFen
          // Binds the sending socket to the given local address so the broadcast leaves on that
          // address's network. Port 7755 is both the bound local port and the destination port.
          UdpClient client = new UdpClient( new IPEndPoint( address, 7755 ) );
-         IPEndPoint ip = new IPEndPoint( IPAddress.Broadcast, 7755 );
-         byte[] buf = Encoding.ASCII.GetBytes( "Wazzaup rm4 bitces!!!!!" );
-         client.Send( buf, buf.Length, ip );
-         client.Close();
+         try
+         {
+            IPEndPoint ip = new IPEndPoint( IPAddress.Broadcast, 7755 );
+            byte[] buf = Encoding.ASCII.GetBytes( "Wazzaup rm4 bitces!!!!!" );
+            client.Send( buf, buf.Length, ip );
+         }
+         finally
+         {
+            client.Close();
+         }
       }
 
       /// <summary>
