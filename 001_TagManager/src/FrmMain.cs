@@ -854,26 +854,29 @@ namespace TagManager
         }
 
         /// <summary>
-        /// Print fonts: a new Font is built on each read. titlefont is used for the report and
+        /// Print fonts, made once and shared by every print. titlefont is used for the report and
         /// transaction-log titles, datafont for headings, cells and the date line.
         /// </summary>
+        static readonly Font titlefont_value = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline);
+        static readonly Font boldfont_value = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold);
+        static readonly Font datafont_value = new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular);
         Font titlefont {
             get{
-                return new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold | FontStyle.Underline); 
+                return titlefont_value; 
             }
         }
         Font boldfont
         {
             get
             {
-                return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Bold);
+                return boldfont_value;
             }
         }
         Font datafont
         {
             get
             {
-                return new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular);
+                return datafont_value;
             }
         }
 
@@ -945,6 +948,8 @@ namespace TagManager
                     MessageBox.Show(this, ex.Message, Resource_Labels.Print);
                 }
             }
+            fprnoptions.Dispose();
+            printdialog.Dispose();
         }
 
         /// <summary>
