@@ -157,6 +157,13 @@ namespace TagManager
                 this.BeginInvoke(new MethodInvoker(delegate { updater_Progress(sender, e); }));
                 return;
             }
+            if (e.TotalBytesToReceive < 0)
+            {
+                // total size unknown
+                progressBar1.Style = ProgressBarStyle.Marquee;
+                lblProgress.Text = (e.BytesReceived / 1000).ToString() + " KB";
+                return;
+            }
 			progressBar1.Style = ProgressBarStyle.Blocks;
 			// Byte counts arrive as long and are cast to int for the bar. The label divides by
 			// 1000: 2,345,678 of 5,000,000 bytes reads "2345/5000 KB".
