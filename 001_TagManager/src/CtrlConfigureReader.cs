@@ -521,8 +521,9 @@ namespace TagManager
             string currentGroup = "";
             bool secondGroupMerged = false;
 
-            // Read-only variables get no input in this view, although Save still writes them.
-            foreach (ConfigVariable variable in config_list.Where(config_item => config_item.Type != ConfigVariableType.READONLY))
+            // Read-only, Unknown and GsmPlan variables get no input in this view, although Save still writes them.
+            foreach (ConfigVariable variable in config_list.Where(config_item => config_item.Type != ConfigVariableType.READONLY
+                && config_item.Type != ConfigVariableType.Unknown && config_item.Type != ConfigVariableType.GsmPlan))
             {
                 translate_config_variable(variable);
                 ConfigUI ui = new ConfigUI(variable);
@@ -552,12 +553,13 @@ namespace TagManager
                     catch
                     {
                         // Without a reader the screen is cleared and building stops. Any other
-                        // failure keeps groupName as it is.
+                        // failure names the tab by the variable's group.
                         if (reader == null)
                         {
                             ClearControls();
                             return;
                         }
+                        groupName = variable.Group;
                     }
 
                     string label = LangManager.GetLabel(name_to_localization_id(groupName));
@@ -978,12 +980,15 @@ namespace TagManager
             {
                 foreach (KeyValuePair<ConfigUI, string> pair in dict)
                 {
+                    string previous = pair.Key.Variable.Value;
                     pair.Key.Variable.Value = pair.Value;
                     if ((reader as IReaderConfig).SetVariable(pair.Key.Variable))
                     {
                         pair.Key.ResetModified();
                         success++;
                     }
+                    else
+                        pair.Key.Variable.Value = previous;
                 }
 
                 if (success > 0)
@@ -1001,8 +1006,8 @@ namespace TagManager
             try
             {
                 // Any exception while opening or using the clock dialog clears the screen.
-                frmClockRS420 frmClock = new frmClockRS420((IReaderClock)reader);
-                frmClock.ShowDialog();
+                using (frmClockRS420 frmClock = new frmClockRS420((IReaderClock)reader))
+                    frmClock.ShowDialog();
             }
             catch 
             {
@@ -1015,8 +1020,8 @@ namespace TagManager
             //m_buttProfiles_Click event method
             if (reader is IReaderProfiles)
             {
-                frmProfiles frmProf = new frmProfiles((IReaderProfiles)reader);
-                frmProf.ShowDialog();
+                using (frmProfiles frmProf = new frmProfiles((IReaderProfiles)reader))
+                    frmProf.ShowDialog();
             }
 
         }
@@ -1110,7 +1115,7 @@ namespace TagManager
                         // A differing software version only warns. The first line is read but
                         // never checked, and a file with a single line skips the check because the
                         // second ReadLine returns null.
-                        if (storedSoftwareVersion != null && storedSoftwareVersion != reader.SoftwareVersion.TrimEnd())
+                        if (storedSoftwareVersion != null && storedSoftwareVersion.TrimEnd() != reader.SoftwareVersion.TrimEnd())
                         {
                             string msg = string.Format(Resource_Labels.ctrlConfigureReader_btnLoad_WarningMsgP1 + "\n\n" +
                             Resource_Labels.File_Version + " = \"" + storedSoftwareVersion.TrimEnd() + "\""
