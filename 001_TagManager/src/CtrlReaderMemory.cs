@@ -115,6 +115,8 @@ namespace TagManager
             }
             else
             {
+                if (reader != null && reader != ReaderManager.Instance.ActiveDevice && reader.LiveRecording)
+                    stop_Live_recording();
                 if (ReaderManager.Instance.ActiveDevice != null)
                 {
                     reader = ReaderManager.Instance.ActiveDevice;
@@ -903,9 +905,9 @@ namespace TagManager
                 ret_str = ret_str + " ";
                 ret_str = ret_str + tmp_str.Substring(11, 12);
             }
-            else if (tmp_str[0] == '1')
+            else if (tmp_str[0] == '1' && tmp_str.Length >= 22)
             {
-                // A token starting with '1' takes characters 7 to 9 and 10 to 21, so it needs at
+                // A token starting with '1' takes characters 7 to 9 and 10 to 21 when it has at
                 // least 22 characters.
                 ret_str = tmp_str.Substring(7, 3);
                 ret_str = ret_str + " ";
