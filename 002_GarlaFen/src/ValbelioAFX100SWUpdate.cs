@@ -76,9 +76,11 @@ namespace GarlaFen
                 reader.Disconnect(false);
             }
 
-            HIDBootLoader.Form1 reprog = new HIDBootLoader.Form1(VID, PID, true);
-            reprog.filename = filename;
-            return (reprog.ShowDialog() == System.Windows.Forms.DialogResult.OK);
+            using (HIDBootLoader.Form1 reprog = new HIDBootLoader.Form1(VID, PID, true))
+            {
+                reprog.filename = filename;
+                return (reprog.ShowDialog() == System.Windows.Forms.DialogResult.OK);
+            }
         }
         #region Static methods
         /// <summary>
@@ -89,9 +91,11 @@ namespace GarlaFen
         public static bool ForceReprogram(string filename)
         {
             // Same dialog as StartReprogram, but there is no reader to disconnect.
-            Form1 reprog = new Form1(VID, PID, true);
-            reprog.filename = filename;
-            return (reprog.ShowDialog() == System.Windows.Forms.DialogResult.OK);
+            using (Form1 reprog = new Form1(VID, PID, true))
+            {
+                reprog.filename = filename;
+                return (reprog.ShowDialog() == System.Windows.Forms.DialogResult.OK);
+            }
         }
 
         /// <summary>

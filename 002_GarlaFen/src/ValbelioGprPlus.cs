@@ -204,9 +204,11 @@ namespace GarlaFen
         {
             // Static, so it runs without a reader instance. The dialog is modal and only
             // DialogResult.OK counts as success.
-            HIDBootLoader.Form1 reprog = new HIDBootLoader.Form1(m_vid, m_pid, true);
-            reprog.filename = filename;
-            return (reprog.ShowDialog() == DialogResult.OK);
+            using (HIDBootLoader.Form1 reprog = new HIDBootLoader.Form1(m_vid, m_pid, true))
+            {
+                reprog.filename = filename;
+                return (reprog.ShowDialog() == DialogResult.OK);
+            }
         }
 
         /// <summary>

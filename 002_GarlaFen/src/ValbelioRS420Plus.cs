@@ -192,7 +192,8 @@ namespace GarlaFen
             {
                 // The detected port name is the only argument handed to the batch file, and the
                 // call blocks until the batch file exits.
-                Process.Start(current_path+"sam-ba\\program_firmware.bat",serPort).WaitForExit();                
+                using (var process = Process.Start(current_path+"sam-ba\\program_firmware.bat",serPort))
+                    process.WaitForExit();                
             }
             catch (Exception e)
             {
