@@ -37,9 +37,9 @@ namespace GarlaFen
             get
             {
                 string ver = cached_ri_value("BT FW");
-                // A null or empty BT FW value is passed through unchanged; otherwise only its
-                // first six characters are kept.
-                if (string.IsNullOrEmpty(ver)) return ver;
+                // A null or empty BT FW value, or one shorter than six characters, is passed
+                // through unchanged; otherwise only its first six characters are kept.
+                if (string.IsNullOrEmpty(ver) || ver.Length < 6) return ver;
                 return ver.Substring(0, 6);
             }
         }

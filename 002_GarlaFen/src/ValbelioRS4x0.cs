@@ -62,9 +62,9 @@ namespace GarlaFen
             get
             {
                 // Only the first six characters of the cached value are kept; an empty or missing
-                // value gives an empty string instead.
+                // value gives an empty string instead, and a shorter one is returned as is.
                 string version = cached_ri_value("BT FW");
-                return string.IsNullOrEmpty(version) ? string.Empty : version.Substring(0, 6);
+                return string.IsNullOrEmpty(version) ? string.Empty : (version.Length < 6 ? version : version.Substring(0, 6));
             }
         }
         public override string BluetoothHardware
@@ -284,7 +284,7 @@ namespace GarlaFen
             // because the transport itself worked.
             if (strDate.Length < 6) return false;
             strTime = strTime.Trim();
-            if (strTime.Length < 4) return false;
+            if (strTime.Length < 6) return false;
             dt = new DateTime(
                 int.Parse("20"+strDate.Substring(0, 2)), // Year
                 int.Parse(strDate.Substring(2, 2)), // Month
