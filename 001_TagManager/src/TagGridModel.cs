@@ -951,10 +951,14 @@ namespace TagManager
             {
                 lookup_abort = false; 
                 show_busy_message(Resource_Labels.Loading_ + lookup_field + "...", true);
+                // The rows and their tags are read here, so the thread never walks tables that
+                // the user changes behind the busy dialog.
+                var rows = _gridTableData.Values.SelectMany(t => t.Rows.Cast<DataRow>())
+                    .Select(r => new KeyValuePair<DataRow, string>(r, r[RFID].ToString())).ToList();
 
                 lookup_thread = new System.Threading.Thread(() =>
                 {
-                    fill_lookup_values();
+                    fill_lookup_values(rows);
                     end_fill_lookup();
                 });
 
@@ -964,26 +968,25 @@ namespace TagManager
 
         /// <summary>
         /// Runs on the lookup thread and stops at the next row after a cancel. Each value is written
-        /// to its row on the thread that owns the window, since the rows are bound to the grid.
+        /// to its row on the thread that owns the window, since the rows are bound to the grid; a
+        /// row removed meanwhile is skipped.
         /// </summary>
-        private void fill_lookup_values()
+        private void fill_lookup_values(List<KeyValuePair<DataRow, string>> rows)
         {
             Control owner = _parent as Control;
-            foreach (DataTable table in _gridTableData.Values.ToList())
+            foreach (var pair in rows)
             {
-                foreach (DataRow row in table.Rows.Cast<DataRow>().ToList())
+                DataRow row = pair.Key;
+                lock (lookup_thread_sync)
                 {
-                    lock (lookup_thread_sync)
-                    {
-                        if (lookup_abort)
-                            return;
-                    }
-                    string value = GetLookupValue(new TagRead { RFID = (long)RFIDTag.FromString(row[RFID].ToString(), true) });
-                    if (owner != null && owner.InvokeRequired)
-                        owner.BeginInvoke(new Action(() => row[Lookup] = value));
-                    else
-                        row[Lookup] = value;
+                    if (lookup_abort)
+                        return;
                 }
+                string value = GetLookupValue(new TagRead { RFID = (long)RFIDTag.FromString(pair.Value, true) });
+                if (owner != null && owner.InvokeRequired)
+                    owner.BeginInvoke(new Action(() => { if (row.RowState != DataRowState.Detached) row[Lookup] = value; }));
+                else if (row.RowState != DataRowState.Detached)
+                    row[Lookup] = value;
             }
         }
 
