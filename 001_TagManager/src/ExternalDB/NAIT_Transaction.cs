@@ -43,16 +43,22 @@ namespace TagManager.ExternalDB
                 result = client.Operation(request);
                 client.Close();   
             } 
-            catch (WebException e)
+            catch (Exception ex) when (ex is WebException || ex.InnerException is WebException)
             {
+                WebException e = ex as WebException ?? (WebException)ex.InnerException;
                 if (e.Response is HttpWebResponse)
 	            {              
-                    // A 407 response is rewrapped with a hint about proxy settings; every other
-                    // web error is rethrown unchanged.
+                    // A 407 response, which may arrive wrapped in a communication exception, is
+                    // rewrapped with a hint about proxy settings; every other error is rethrown
+                    // unchanged.
                     if (((HttpWebResponse)e.Response).StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                         throw new Exception("A proxy authentication error has occured, enter proxy settings in the Options screen.", e);
 	            }
                 throw;
+            }
+            finally
+            {
+                if (client.State != CommunicationState.Closed) client.Abort();
             }
 
             send_message("Decoding...");
