@@ -208,14 +208,21 @@ namespace TagManager.ExternalDB
             {
                 // Submit runs on a worker thread, so the grid is cleared on the UI thread.
                 FrmMain.Instance.Invoke(new Action(() => FrmMain.Instance.TagGrid.ClearTagsGrid(true, true)));
-                // Each child of the first results group is one device record, indexed by n below.
+                // Each child of the first results group is one record; its fields go to the tag
+                // created from its own rfid.
                 soapNodeList = soapNodeList.Item(0).ChildNodes;
                 int nodeCount = soapNodeList.Count;
                 string message = null;
                 for (int n = 0; n < nodeCount; n++)
                 {
+                    TagRead record_tag = null;
                     foreach (XmlNode node in soapNodeList[n].ChildNodes)
                     {
+                        // Until the record's rfid has been read there is no tag to hold its
+                        // fields, so only the message is taken from such nodes.
+                        if (record_tag == null && node.Name != "rfid" && node.Name != "MessageText")
+                            continue;
+
                         // Each rfid element creates a new TagRead with an empty FieldData list,
                         // which the following detail elements fill.
                         if (node.Name == "rfid")
@@ -227,49 +234,49 @@ namespace TagManager.ExternalDB
                                 FieldData = new List<string>()
                             };
                             this.InstanceData.Tags.Add(tag);
+                            record_tag = tag;
                         }
                         else if (node.Name == "nlisid")
                         {
-                            // Details go to Tags[n], the tag made from this record's rfid. So
-                            // within a record, rfid must come before the detail elements, and
-                            // every earlier record must have added exactly one tag.
+                            // Details go to the tag made from this record's rfid, so within a
+                            // record, rfid must come before the detail elements.
                             if (this.InstanceData.GetParamBool(show_nlisid))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "transferDate")
                         {
                             if (this.InstanceData.GetParamBool(show_transferDate))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "issueDate")
                         {
                             if (this.InstanceData.GetParamBool(show_issueDate))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "lt")
                         {
                             if (this.InstanceData.GetParamBool(show_lt))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "TagEUStatus")
                         {
                             if (this.InstanceData.GetParamBool(show_TagEUStatus))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "VisualID")
                         {
                             if (this.InstanceData.GetParamBool(show_VisualID))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "Status")
                         {
                             if (this.InstanceData.GetParamBool(show_Status))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "Active")
                         {
                             if (this.InstanceData.GetParamBool(show_Active))
-                                this.InstanceData.Tags[n].FieldData.Add(node.InnerText);
+                                record_tag.FieldData.Add(node.InnerText);
                         }
                         else if (node.Name == "MessageText")
                         {
