@@ -181,7 +181,7 @@ namespace TagManager
                     // default behaviour for back/next
                     btnBack.Text = Resource_Labels.ctrlNLIS_change_step_Back;
                     if (step == 3)
-                        btnNext.Text = Resource_Labels.ctrlNLIS_change_step_Submit;
+                        btnNext.Text = chkSave.Checked ? Resource_Labels.Save : Resource_Labels.ctrlNLIS_change_step_Submit;
                     else
                         btnNext.Text = Resource_Labels.ctrlNLIS_change_step_Next;
                 }
