@@ -199,6 +199,7 @@ namespace TagManager.ExternalDB
 			}
 			finally
 			{
+				w.Dispose();
 				File.Delete(fs.Name);
 			}
 
