@@ -56,7 +56,9 @@ namespace TagManager.Tests
         public void TagGroupIsSavedListedOpenedAndDeletedInTheDatabase()
         {
             string name = "Paddock " + Guid.NewGuid().ToString("N");
-            Assert.True(DatabaseManager.Instance.AddTagGroup(name, new[] { "Weight" }, new List<TagRead> { Tag("982 000123456789", "450"), Tag("982 000123456790", "470") }));
+            TagRead hdx = Tag("982 000123456789", "450");
+            hdx.TagType = eTagType.HDX;
+            Assert.True(DatabaseManager.Instance.AddTagGroup(name, new[] { "Weight" }, new List<TagRead> { hdx, Tag("982 000123456790", "470") }));
 
             TagGroup listed = DatabaseManager.Instance.ListTagGroups().Single(g => g.Name == name);
             Assert.Equal(2, listed.TagCount);
@@ -64,6 +66,7 @@ namespace TagManager.Tests
             Assert.Equal(new[] { "Weight" }, opened.FieldNames);
             Assert.Equal(Rfid("982 000123456790"), opened.Tags[1].RFID);
             Assert.Equal("470", opened.Tags[1].FieldData[0]);
+            Assert.Equal(eTagType.HDX, opened.Tags[0].TagType);
 
             DatabaseManager.Instance.DeleteTagGroup(listed);
             Assert.DoesNotContain(DatabaseManager.Instance.ListTagGroups(), g => g.Name == name);

@@ -37,6 +37,7 @@ namespace TagManager.Database
 		public TagReadMap()
 		{
 			this.Id(x => x.Id);
+			this.Map(x => x.TagType);
 			this.Map(x => x.RFID);
 			this.Map(x => x.Timestamp);
 
