@@ -263,6 +263,7 @@ namespace GarlaFen
             catch
             {
             }
+            if (m_RegKeys != null) m_RegKeys.Close();
 
 
             List<BlueToothClass> List_Bluetooth = new List<BlueToothClass>();
@@ -325,7 +326,8 @@ namespace GarlaFen
                 {
                     foreach (string skey in subkeys)
                     {
-                        addFoundPortsToList(regkey.OpenSubKey(skey), ref Ports, ref adress);
+                        using (RegistryKey sub = regkey.OpenSubKey(skey))
+                            addFoundPortsToList(sub, ref Ports, ref adress);
                     }
                 }
                 if (regkey.Name.EndsWith("Device Parameters"))
