@@ -21,7 +21,7 @@ namespace TagManager
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.uiGroupBox1 = new System.Windows.Forms.Panel();
             this.label1 = new System.Windows.Forms.Label();
-            this.userControl11 = new TagManager.Controls.UserControl1();
+            this.tagGridControl = new TagManager.Controls.TagGridControl();
             this.ctrlMenuBar1 = new TagManager.Controls.CtrlMenuBar();
             this.btnTagsSave = new System.Windows.Forms.Button();
             this.btnPrint = new System.Windows.Forms.Button();
@@ -86,7 +86,7 @@ namespace TagManager
             this.uiGroupBox1.BackColor = System.Drawing.SystemColors.AppWorkspace;
             this.uiGroupBox1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.uiGroupBox1.Controls.Add(this.label1);
-            this.uiGroupBox1.Controls.Add(this.userControl11);
+            this.uiGroupBox1.Controls.Add(this.tagGridControl);
             this.uiGroupBox1.Controls.Add(this.btnTagsSave);
             this.uiGroupBox1.Controls.Add(this.btnPrint);
             this.uiGroupBox1.Controls.Add(this.btnTagWorkspace);
@@ -96,11 +96,11 @@ namespace TagManager
             resources.ApplyResources(this.uiGroupBox1, "uiGroupBox1");
             this.uiGroupBox1.Name = "uiGroupBox1";
             // 
-            // userControl11
+            // tagGridControl
             // 
-            resources.ApplyResources(this.userControl11, "userControl11");
-            this.userControl11.BackColor = System.Drawing.SystemColors.Window;
-            this.userControl11.Name = "userControl11";
+            resources.ApplyResources(this.tagGridControl, "tagGridControl");
+            this.tagGridControl.BackColor = System.Drawing.SystemColors.Window;
+            this.tagGridControl.Name = "tagGridControl";
             // 
             // label1
             // 
@@ -394,7 +394,7 @@ namespace TagManager
 
         #endregion
 
-        private TagManager.Controls.UserControl1 userControl11;
+        private TagManager.Controls.TagGridControl tagGridControl;
         private TagManager.Controls.CtrlMenuBar ctrlMenuBar1;
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.ToolStripDropDownButton connectiontoolstripButton;

@@ -35,7 +35,7 @@ namespace TagManager
     public partial class FrmMain : Form
     {
         /// <summary>
-        /// Grid model shared by the workspace control (userControl11) and every caller of TagGrid;
+        /// Grid model shared by the workspace control (tagGridControl) and every caller of TagGrid;
         /// it is created at the end of the constructor, so TagGrid returns null before that point.
         /// </summary>
         private TagGridModel _tagGridModel;
@@ -174,7 +174,7 @@ namespace TagManager
             _tagGridModel = new TagGridModel(this);
             // The workspace control reads and edits tags through this model; DisplayTagWorkspace
             // controls how much of the control can be seen.
-            userControl11.setModel(_tagGridModel);
+            tagGridControl.setModel(_tagGridModel);
             // This handler only writes to the console; grid behaviour does not depend on it.
             _tagGridModel.headerDataTable.ColumnChanged += new DataColumnChangeEventHandler((ee, ea) => { Console.WriteLine("Data source changed"); });
             toolStripStatusLabelConnection.ImageScaling = ToolStripItemImageScaling.None;
@@ -906,7 +906,7 @@ namespace TagManager
             for (int i=0; i < pOptions.Length; i++)
             {
                 pOptions[i] = i != 1 && !_tagGridModel.IsColumnHidden(i);
-                column_widths[i] = userControl11.getColumnWidth(i);
+                column_widths[i] = tagGridControl.getColumnWidth(i);
             }
 
             PrintDialog printdialog = new PrintDialog();

@@ -132,7 +132,7 @@ namespace TagManager.Tests
 
             Assert.True(main.Visible);
             Assert.True(MainWindow.Find<CtrlMenuBar>(main, "ctrlMenuBar1").Visible);
-            Assert.True(MainWindow.Find<UserControl1>(main, "userControl11").Visible);
+            Assert.True(MainWindow.Find<TagGridControl>(main, "tagGridControl").Visible);
             Assert.NotNull(main.TagGrid);
         }
 
@@ -272,7 +272,7 @@ namespace TagManager.Tests
             main.TagGrid.AddTag("Pen 1", new TagRead { RFID = 982000123456781, Timestamp = DateTime.Now, FieldData = new[] { "450", "" } });
             Application.DoEvents();
             // A wide column, and the group grid scrolled sideways to its last cell.
-            UserControl1 workspace = MainWindow.Find<UserControl1>(main, "userControl11");
+            TagGridControl workspace = MainWindow.Find<TagGridControl>(main, "tagGridControl");
             workspace.Controls.OfType<DataGridView>().Single().Columns[2].Width = 1500;
             DataGridView pen = workspace.Controls.OfType<TableLayoutPanel>().Single().Controls.OfType<DataGridView>().Single();
             pen.CurrentCell = pen.Rows[0].Cells[pen.ColumnCount - 1];

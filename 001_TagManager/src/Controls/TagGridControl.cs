@@ -23,7 +23,7 @@ namespace TagManager.Controls
     /// Column widths are copied by position, so every group DataTable is expected to share
     /// headerDataTable's column order.
     /// </summary>
-    public class UserControl1 : UserControl
+    public class TagGridControl : UserControl
     {
         /// <summary>
         /// Null until setModel runs; only updateColumnVisibilities checks for that, and the other
@@ -57,7 +57,7 @@ namespace TagManager.Controls
         private System.Windows.Forms.DataGridView dataGridViewHeader;
         private System.Windows.Forms.TableLayoutPanel layout;
 
-        public UserControl1()
+        public TagGridControl()
         {
             InitializeComponent();
             dataGridViewHeader.BackgroundColor = System.Drawing.Color.White;
@@ -719,14 +719,14 @@ namespace TagManager.Controls
             this.layout.Size = new System.Drawing.Size(614, 328);
             this.layout.TabIndex = 1;
             // 
-            // UserControl1
+            // TagGridControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.layout);
             this.Controls.Add(this.dataGridViewHeader);
             this.Margin = new System.Windows.Forms.Padding(2);
-            this.Name = "UserControl1";
+            this.Name = "TagGridControl";
             this.Size = new System.Drawing.Size(614, 348);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewHeader)).EndInit();
             this.ResumeLayout(false);
