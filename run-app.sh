@@ -34,4 +34,4 @@ echo "Live tag:    echo \"982 000123456789\" > $run/reader-control"
 export HOME=${TM_HOME:-$run/home}; unset XDG_DATA_HOME XDG_CONFIG_HOME; mkdir -p "$HOME"
 . "$run/reader.env"   # exports MONO_REGISTRY_PATH, MONO_CONFIG; cd to the stand-in's folder
 if [ -n "$TM_HOME" ]; then mkdir -p "$TM_HOME/Data"; ln -s "$TM_HOME/Data" Data; fi
-mono "$root/001_TagManager/bin/Debug/net48/TagManager.exe"
+mono "$root/TagManager/bin/Debug/net48/TagManager.exe"
