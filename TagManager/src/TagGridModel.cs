@@ -983,10 +983,11 @@ namespace TagManager
                         return;
                 }
                 string value = GetLookupValue(new TagRead { RFID = (long)RFIDTag.FromString(pair.Value, true) });
+                Action write = () => { if (row.RowState != DataRowState.Detached) row[Lookup] = value; };
                 if (owner != null && owner.InvokeRequired)
-                    owner.BeginInvoke(new Action(() => { if (row.RowState != DataRowState.Detached) row[Lookup] = value; }));
-                else if (row.RowState != DataRowState.Detached)
-                    row[Lookup] = value;
+                    owner.BeginInvoke(write);
+                else
+                    write();
             }
         }
 
