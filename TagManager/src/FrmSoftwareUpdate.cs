@@ -87,6 +87,9 @@ namespace TagManager
 
 		private void find_updates_complete(bool update_available, SoftwareUpdater.UpdateInformation update)
 		{
+            // A dialog closed while the check ran has lost its handle: the answer is dropped.
+            if (!IsHandleCreated)
+                return;
 			// Must invoke since this is called synchronously on a worker thread.
             if (InvokeRequired)
             {

@@ -118,6 +118,22 @@ namespace TagManager.Tests
                 new SoftwareUpdater("SameVersion", "1.0.0", AppVersionCompare()).FindUpdate(out update)));
             Assert.Null(update.Version);
             Assert.False(string.IsNullOrEmpty(update.Message));
+
+            // A server that answers late, after the user closed the dialog: the check's end leaves it alone.
+            var slow = new TcpListener(IPAddress.Loopback, 0);
+            slow.Start();
+            var dialog = new FrmSoftwareUpdate(new SoftwareUpdater("TagManager", "1.0.0", AppVersionCompare()), "");
+            Thread check = null;
+            TcpClient asked = WithAddress("http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/", () =>
+            {
+                dialog.Show();
+                check = (Thread)typeof(FrmSoftwareUpdate).GetField("work_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                return slow.AcceptTcpClient();
+            });
+            dialog.Close();
+            asked.Close();
+            slow.Stop();
+            Assert.True(check.Join(10000));
         }
 
         [Fact]
