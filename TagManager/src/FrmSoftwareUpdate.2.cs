@@ -148,11 +148,13 @@ namespace TagManager
                 return;
             }
             progressBar1.Style = ProgressBarStyle.Blocks;
-            progressBar1.Maximum = (int)e.TotalBytesToReceive;
+            // A file over 2 GB is counted in KB, so its total still fits an int.
+            long scale = e.TotalBytesToReceive > int.MaxValue ? 1000 : 1;
+            progressBar1.Maximum = (int)(e.TotalBytesToReceive / scale);
             // Maximum is set before Value, as the bar requires Value to stay within range. The
             // label divides by 1000 with truncation, so 2,500,999 of 10,000,000 bytes shows
             // "2500/10000 KB".
-            progressBar1.Value = (int)e.BytesReceived;
+            progressBar1.Value = (int)(e.BytesReceived / scale);
             lblProgress.Text=(e.BytesReceived / 1000).ToString() + "/" + (e.TotalBytesToReceive / 1000).ToString() + " KB";
         }
 

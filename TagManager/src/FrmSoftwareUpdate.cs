@@ -168,10 +168,11 @@ namespace TagManager
                 return;
             }
 			progressBar1.Style = ProgressBarStyle.Blocks;
-			// Byte counts arrive as long and are cast to int for the bar. The label divides by
-			// 1000: 2,345,678 of 5,000,000 bytes reads "2345/5000 KB".
-			progressBar1.Maximum = (int)e.TotalBytesToReceive;
-			progressBar1.Value = (int)e.BytesReceived;
+			// Byte counts arrive as long and are cast to int for the bar, counted in KB for a file
+			// over 2 GB. The label divides by 1000: 2,345,678 of 5,000,000 bytes reads "2345/5000 KB".
+			long scale = e.TotalBytesToReceive > int.MaxValue ? 1000 : 1;
+			progressBar1.Maximum = (int)(e.TotalBytesToReceive / scale);
+			progressBar1.Value = (int)(e.BytesReceived / scale);
             lblProgress.Text = (e.BytesReceived / 1000).ToString() + "/" + (e.TotalBytesToReceive / 1000).ToString() + " KB";
 		}
 

@@ -101,6 +101,15 @@ namespace TagManager.Tests
             Assert.EndsWith(".zip", done.Filename);
             Assert.Equal("package 1.0.1", File.ReadAllText(done.Filename));
             File.Delete(done.Filename);
+
+            // The dialog's bar takes a file over 2 GB: the updater reports 5,000 of 3,000,000,000 bytes.
+            using (var dialog = new FrmSoftwareUpdate(updater, ""))
+            {
+                var progress = (DownloadProgressChangedEventArgs)Activator.CreateInstance(typeof(DownloadProgressChangedEventArgs),
+                    BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { 0, null, 5000L, 3000000000L }, null);
+                ((DownloadProgressChangedEventHandler)typeof(SoftwareUpdater).GetField("Progress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(updater))(updater, progress);
+                Assert.Equal("5/3000000 KB", dialog.Controls.Find("lblProgress", true)[0].Text);
+            }
         }
 
         [Fact]
