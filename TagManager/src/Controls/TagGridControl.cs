@@ -158,7 +158,8 @@ namespace TagManager.Controls
 
         /// <summary>
         /// Handles the model's GroupAdded event: builds a grid for a group not yet shown, reading
-        /// its table from _gridTableData, then copies the header widths so the new grid lines up.
+        /// its table from _gridTableData, then copies the header widths and column visibilities so
+        /// the new grid lines up.
         /// </summary>
         private void addGroup(string groupName)
         {
@@ -171,6 +172,7 @@ namespace TagManager.Controls
             }
 
             updateColumnWidths();
+            updateColumnVisibilities();
         }
 
         /// <summary>
