@@ -129,16 +129,15 @@ namespace GarlaFen
       }
 
       /// <summary>
-      /// Reads exactly length chars only when more than length bytes are waiting. A negative length
-      /// returns everything buffered. Every other case returns an empty string, including length 0
-      /// or exactly length bytes waiting.
+      /// Reads exactly length chars only when at least length bytes are waiting. A negative length
+      /// returns everything buffered. Every other case returns an empty string, including length 0.
       /// </summary>
       public override string ReceivedString( int length )
       {
          lock( mutex_lock )
          {
             try {
-               if( length > 0 && port.BytesToRead > length )
+               if( length > 0 && port.BytesToRead >= length )
                {
                   char[] data = new char[length];
                   port.Read( data, 0, length );
