@@ -141,7 +141,7 @@ namespace GarlaFen
 		/// <summary>
 		/// End the update. Then the events will be raised
 		/// </summary>
-		void EndUpdate()
+		public void EndUpdate()
 		{
 			// Re-enables notifications for later changes only.
 			m_bCanRaiseEvent = true;
