@@ -307,6 +307,20 @@ namespace GarlaFen
 
             string command = "+vw " + var.ID + " " + value + "\r";
 
+            // The cached entry with the same ID takes the new value once the reader accepts
+            // the write.
+            int index = -1;
+            if (vars != null && vars.Count > 0)
+            {
+                foreach (ConfigVariable tmpVar in vars)
+                {
+                    if (tmpVar.ID == var.ID)
+                    {
+                        index = vars.IndexOf(tmpVar);
+                    }
+                }
+            }
+
             try
             {
                 // Success needs both a completed exchange and a reply that starts with OK.
@@ -314,24 +328,9 @@ namespace GarlaFen
                 {
                     if (!reply.Trim().StartsWith("OK"))
                         return false;
-
-                    // The cached entry with the same ID takes the new value only once the
-                    // reader has accepted the write.
-                    if (vars != null && vars.Count > 0)
+                    if (index != -1)
                     {
-                        int index = -1;
-                        foreach (ConfigVariable tmpVar in vars)
-                        {
-                            if (tmpVar.ID == var.ID)
-                            {
-                                index = vars.IndexOf(tmpVar);
-                            }
-                        }
-
-                        if (index != -1)
-                        {
-                            vars[index].Value = var.Value;
-                        }
+                        vars[index].Value = var.Value;
                     }
                     return true;
                 }
